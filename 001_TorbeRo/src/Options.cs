@@ -1,0 +1,258 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+
+
+using System.Xml.Serialization;
+using System.Security.Cryptography;
+using System.Resources;
+using System.Runtime.Versioning;
+using TorbeRo.Box.Engine;
+
+//######################################
+
+
+public abstract class TrayIconBase
+{
+    protected TrayApplicationContext Host;
+    protected IconAnimator TrayIconManager;
+
+    protected NotifyIcon TrayIcon;
+    protected ContextMenuStrip TrayMenu;
+
+    protected virtual string BuildTooltip()
+    {
+        string text = string.Format(Resources.StringTable.GetString27(), ProductSettings.ProductName, ProductSettings.Version);
+        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.ManualSync)
+        {
+            text = text + Environment.NewLine + Resources.StringTable.GetString28();
+        }
+
+        return text;
+    }
+
+    protected TrayIconBase(TrayApplicationContext host)
+    {
+        Host = host;
+        TrayIconManager = host.Animator;
+        TrayIcon = host.TrayIcon;
+        TrayMenu = host.TrayMenu;
+    }
+
+    public virtual void RefreshIcon()
+    {
+        UpdateIcon();
+        this.SetTooltip(null);
+    }
+
+    public virtual bool CloseMenu()
+    {
+        if (TrayIcon != null && TrayIcon.ContextMenuStrip != null && TrayIcon.ContextMenuStrip.IsDropDown)
+        {
+            TrayIcon.ContextMenuStrip.Close();
+        }
+
+        return true;
+    }
+
+    public virtual void UpdateIcon()
+    {
+        TrayIcon.Icon = ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.AutoSync ? TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIcon : TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIconDisabled;
+        TrayIconManager.SetBaseIcon(TrayIcon.Icon);
+    }
+
+    public virtual void SetTooltip(string statusText = null)
+    {
+        string text = this.BuildTooltip();
+        if (!string.IsNullOrEmpty(statusText))
+        {
+            text = text + Environment.NewLine + statusText;
+        }
+
+        int textLength1 = text.Length;
+
+        if (textLength1 >= 128)
+        {
+            var baseText = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            if (baseText.Length == 1)
+            {
+                text = text.Substring(0, 127);
+            }
+            else
+            {
+                int lenSecondLine = baseText[1].Length;
+                int lenIntro = textLength1 - lenSecondLine;
+
+                // 126 = 128 -1 -1
+                // 126 - text length before message - 3 symbols for ellipsis
+                lenSecondLine = 126 - lenIntro - 3;
+                baseText[1] = baseText[1].Substring(0, lenSecondLine) + Resources.StringTable.GetString29();
+
+                text = string.Join(Environment.NewLine, baseText);
+            }
+        }
+
+        SetNotifyText(TrayIcon, text);
+    }
+
+    protected static void SetNotifyText(NotifyIcon notifyIcon, string text)
+    {
+        if (text.Length >= 128) text = text.Substring(0, 127);
+        Type typeFromHandle = typeof(NotifyIcon);
+        BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
+        string name = Resources.StringTable.GetString30();
+        FieldInfo field = typeFromHandle.GetField(name, bindingFlags);
+        field.SetValue(notifyIcon, text);
+        bool flag = (bool)typeFromHandle.GetField(Resources.StringTable.GetString31(), bindingFlags).GetValue(notifyIcon);
+        if (flag)
+        {
+            MethodInfo method = typeFromHandle.GetMethod(Resources.StringTable.GetString32(), bindingFlags);
+            method.Invoke(notifyIcon, new object[]
+                       {
+                            true
+                       });
+        }
+    }
+
+    public virtual void OnTrayClick(object sender, MouseEventArgs e)
+    {
+        if (e.Button == MouseButtons.Left)
+        {
+            Host.ApplyInputSettings(this, EventArgs.Empty);
+        }
+    }
+
+    public virtual void OnStart()
+    {
+    }
+}
+
+
+//######################################
+
+public class WindowTrayIcon : TrayIconBase
+{
+
+    public bool WindowOpen;
+
+    public WindowTrayIcon(TrayApplicationContext host)
+        : base(host)
+    {
+    }
+
+    public override void RefreshIcon()
+    {
+        base.RefreshIcon();
+        TrayIconManager.SetAnimating(false);
+        TrayIcon.ContextMenuStrip = null;
+    }
+
+    public override bool CloseMenu()
+    {
+        return Host.UnregisteredWindow == null;
+    }
+
+    public override void OnTrayClick(object sender, MouseEventArgs e)
+    {
+        if (Host.UnregisteredWindow != null)
+        {
+            Host.UnregisteredWindow.Activate();
+        }
+    }
+}
+
+//######################################
+
+
+public class DisabledTrayIcon : TrayIconBase
+{
+    protected override string BuildTooltip()
+    {
+        return Resources.StringTable.GetString33();
+    }
+
+    public DisabledTrayIcon(TrayApplicationContext host)
+        : base(host)
+    {
+    }
+
+    public override void RefreshIcon()
+    {
+        base.RefreshIcon();
+        TrayIconManager.SetAnimating(false);
+        TrayIcon.ContextMenuStrip = null;
+    }
+
+    public override bool CloseMenu()
+    {
+        return Host.LicenseReleaseCancelled;
+    }
+
+    public override void OnTrayClick(object sender, MouseEventArgs e)
+    {
+    }
+
+    public override void SetTooltip(string statusText = null)
+    {
+        base.SetTooltip(null);
+    }
+}
+
+
+
+//######################################
+
+public class StatusTrayIcon : TrayIconBase
+{
+    protected override string BuildTooltip()
+    {
+        string text;
+
+        if (LicenseInfo.GetExpireDate() < DateTime.MaxValue)
+        {
+            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strBetaVersionTooltip, LicenseInfo.GetExpireDate().ToShortDateString());
+        }
+        else
+        {
+            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strTrialVersionTooltip, LicenseChecker<LicenseInfo>.GetDaysLeft());
+        }
+
+        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.ManualSync)
+        {
+            text = text + Environment.NewLine + Resources.StringTable.GetString28();
+        }
+
+        return text;
+    }
+
+    public StatusTrayIcon(TrayApplicationContext host)
+        : base(host)
+    {
+    }
+
+    public override void RefreshIcon()
+    {
+        base.RefreshIcon();
+        TrayIcon.ContextMenuStrip = TrayMenu;
+        TrayIconManager.SetAnimating(true);
+        Host.ActivationItem.Visible = true;
+        if (Host.IsFirstRun)
+        {
+            Host.BeginNotifications(true);
+        }
+
+        Host.StartSync(false);
+        if (Host.NoAccountsRegistered)
+        {
+            Host.ShowOptionsFirstRun();
+        }
+    }
+
+    public override bool CloseMenu()
+    {
+        Host.Animator.SetAnimating(false);
+        Host.ActivationItem.Visible = false;
+        return base.CloseMenu();
+    }
+}

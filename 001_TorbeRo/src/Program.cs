@@ -1,0 +1,88 @@
+using System;
+using System.Windows.Forms;
+using TorbeRo.Box.TrayApp.Properties;
+using TorbeRo.Box.Engine.Implementation;
+using Resources;
+
+static class Program
+{
+    private const int ErrorExitCode = 1;
+    private const int SuccessExitCode = 0;
+
+    /// <summary>
+    /// O ponto de entrada principal para o aplicativo.
+    /// </summary>
+    [STAThread]
+    static int Main()
+    {
+        AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
+
+        try
+        {   
+            Diagnostics2.A(200);
+            Diagnostics2.A(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.a());
+            Diagnostics2.A(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.A());
+
+            Logger2.a(StringTable.GetString87(), TorbeRo.Box.Engine.ProductSettings.ProductName, TorbeRo.Box.Engine.ProductSettings.Version);
+            TorbeRo.Box.Engine.ProductSettings.RegisteredAccounts.ProxySettings.Apply();
+
+            string id = TorbeRo.Box.Engine.ProductSettings.ProductID + StringTable.GetString88() + System.Security.Principal.WindowsIdentity.GetCurrent().User;
+            bool alreadyRunning;
+            using (var instanceLock = PasswordCipher.A(id, out alreadyRunning, false))
+            {
+                if (alreadyRunning)
+                {
+                    Logger2.B(StringTable.GetString89());
+                    return ErrorExitCode;
+                }
+
+                CertificateWatcher.A().a(true);
+
+                CertificateWatcher.Qz = () => TorbeRo.Base.Options.Certificates.SslIgnoreListInOptions.Load(TorbeRo.Box.Engine.ProductSettings.CertificateExceptionsFullPath);
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+                Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
+
+                var context = new TrayApplicationContext();
+                if (!String.IsNullOrEmpty(context.Tag as String) && context.Tag as string == StringTable.GetString90())
+                {
+                    return ErrorExitCode;
+                }
+
+                Application.Run(context);
+                Application.ThreadException -= new System.Threading.ThreadExceptionEventHandler(OnThreadException);
+                return 0;
+            }
+        }
+        catch (Exception ex)
+        {
+            try
+            {
+                Logger2.b(StringTable.GetString91(), ex);
+            }
+            catch
+            {
+            }
+            return ErrorExitCode;
+        }
+    }
+
+    private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+    {
+        try
+        {
+            if (e.ExceptionObject is Exception)
+                Logger2.b(StringTable.GetString92(), (Exception)e.ExceptionObject);
+            else
+                Logger2.b(StringTable.GetString93(), e.ExceptionObject);
+        }
+        catch
+        {
+        }
+    }
+
+    private static void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+    {
+        Logger2.C(StringTable.GetString94(), e.Exception);
+    }
+}

@@ -1,0 +1,35 @@
+using TorbeRo.Base;
+using TorbeRo.Box.Engine;
+using TorbeRo.Base.Arguments;
+using Resources;
+using System.Windows.Forms;
+using TorbeRo.Box.Engine.Implementation;
+using TorbeRo.Client;
+using TorbeRo.ServerProto.Storage;
+using TorbeRo.Base.Serialization;
+using TorbeRo.Client.Request;
+
+public class TrayIconContext : TrayIconBase
+{
+    public TrayIconContext(TrayApplicationContext host) : base(host)
+    {
+    }
+    public override void RefreshIcon()
+    {
+        base.RefreshIcon();
+        TrayIconManager.A(true);
+        Host.ReleaseItem.Visible = true;
+        TrayIcon.ContextMenuStrip = TrayMenu;
+        if (Host.IsFirstRun)
+            Host.BeginNotifications(true);
+        Host.StartSync(false);
+        if (Host.NoAccountsRegistered)
+            Host.ShowOptionsFirstRun();
+    }
+    public override bool CloseMenu()
+    {
+        Host.Animator.A(false);
+        Host.ReleaseItem.Visible = false;
+        return base.CloseMenu();
+    }
+}

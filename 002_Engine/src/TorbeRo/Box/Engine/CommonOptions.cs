@@ -1,0 +1,16 @@
+using System.Reflection;
+using TorbeRo.Base.Options;
+
+namespace TorbeRo.Box.Engine
+{
+	[Obfuscation]
+	public class CommonOptions
+	{
+		public DateProirity SyncDate;
+		public ManualAuto SyncType = ManualAuto.auto;
+		public long SyncPeriod = 30; // sec
+		public YesNo UseSyncMarker;
+		public YesNo DeleteToTrash;
+		public string SystemFolder = ".CloudBerryBoxSync";
+	}
+}
