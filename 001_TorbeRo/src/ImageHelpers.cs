@@ -78,7 +78,7 @@ public static class ImageHelpers
 			}
 			catch (Exception exc)
 			{
-				Logger2.Warning(string.Format(StringTable.GetString141(), path), exc);
+				Log.Warn(string.Format(StringTable.GetString141(), path), exc);
 				throw;
 			}
 		}).Start();
@@ -90,13 +90,13 @@ public static class ImageHelpers
 		SolleToAccountSettings accountSettingsById = ProductSettings.RegisteredAccounts.GetById(pairSettings.AccountID.ToString());
 		if (accountSettingsById == null)
 		{
-			Logger2.Info(StringTable.GetString119(), pairSettings.AccountID, pairSettings.Name);
+			Log.InfoFormat(StringTable.GetString119(), pairSettings.AccountID, pairSettings.Name);
 			return result;
 		}
 		accountSettings = accountSettingsById.Settings;
 		if (accountSettings == null)
 		{
-			Logger2.Info(StringTable.GetString119(), pairSettings.AccountID, pairSettings.Name);
+			Log.InfoFormat(StringTable.GetString119(), pairSettings.AccountID, pairSettings.Name);
 			return result;
 		}
 		CloudType cloudType = accountSettings.CloudType;
@@ -130,7 +130,7 @@ public static class ImageHelpers
 		}
 		catch (Exception ex)
 		{
-			Logger2.Info(StringTable.GetString122() + source, ex);
+			Log.Info(StringTable.GetString122() + source, ex);
 			result = source;
 		}
 		if (string.IsNullOrEmpty(result))

@@ -140,7 +140,7 @@ public class IssueReporter
 	            if (this.IncludeLogFile)
 	            {
 	                tmpFileName = LogPaths.CreateTempFile(LogPaths.CreateSendLogsFolder(), StringTable.GetString115());
-	                Diagnostics2.SetLoggingLevel(LoggingLevel.Debug);
+	                Diagnostics2.SetLogLevel(LoggingLevel.Debug);
 	                Logger2.ZipLogFiles(tmpFileName);
 	                if (this.m_isExiting)
 	                {
@@ -164,14 +164,14 @@ public class IssueReporter
 	                    LicenseSettings.Instance.ActivateKey, out errorStatus);
 	                if (!success)
 	                {
-	                    Logger2.Warning(StringTable.GetString116(), this.ContactEmail);
+	                    Log.WarnFormat(StringTable.GetString116(), this.ContactEmail);
 	                }
 	            }
 	        }
 	        catch (Exception exc)
 	        {
 	            e.Result = exc;
-	            Logger2.Warning(StringTable.GetString117() + exc.Message);
+	            Log.Warn(StringTable.GetString117() + exc.Message);
 	        }
 	        finally
 	        {
@@ -186,7 +186,7 @@ public class IssueReporter
 	                }
 	                catch (Exception exc2)
 	                {
-	                    Logger2.Warning(StringTable.GetString118(), exc2);
+	                    Log.Warn(StringTable.GetString118(), exc2);
 	                }
 	            }
 	        }

@@ -24,7 +24,7 @@ public abstract class TrayIconBase
     protected virtual string BuildTooltip()
     {
         string text = string.Format(Resources.StringTable.GetString27(), ProductSettings.ProductName, ProductSettings.Version);
-        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.ManualSync)
+        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.manual)
         {
             text = text + Environment.NewLine + Resources.StringTable.GetString28();
         }
@@ -58,7 +58,7 @@ public abstract class TrayIconBase
 
     public virtual void UpdateIcon()
     {
-        TrayIcon.Icon = ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.AutoSync ? TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIcon : TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIconDisabled;
+        TrayIcon.Icon = ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.auto ? TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIcon : TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIconDisabled;
         TrayIconManager.SetBaseIcon(TrayIcon.Icon);
     }
 
@@ -218,7 +218,7 @@ public class StatusTrayIcon : TrayIconBase
             text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strTrialVersionTooltip, LicenseChecker<LicenseInfo>.GetDaysLeft());
         }
 
-        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.ManualSync)
+        if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.manual)
         {
             text = text + Environment.NewLine + Resources.StringTable.GetString28();
         }

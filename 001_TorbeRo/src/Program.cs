@@ -19,11 +19,11 @@ static class Program
 
         try
         {   
-            Diagnostics2.A(200);
-            Diagnostics2.A(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.a());
-            Diagnostics2.A(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.A());
+            Diagnostics2.SetMaxFileSize(200);
+            Diagnostics2.SetLogPath(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.Path);
+            Diagnostics2.SetLogLevel(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.LoggingLevel);
 
-            Logger2.a(StringTable.GetString87(), TorbeRo.Box.Engine.ProductSettings.ProductName, TorbeRo.Box.Engine.ProductSettings.Version);
+            Log.InfoFormat(StringTable.GetString87(), TorbeRo.Box.Engine.ProductSettings.ProductName, TorbeRo.Box.Engine.ProductSettings.Version);
             TorbeRo.Box.Engine.ProductSettings.RegisteredAccounts.ProxySettings.Apply();
 
             string id = TorbeRo.Box.Engine.ProductSettings.ProductID + StringTable.GetString88() + System.Security.Principal.WindowsIdentity.GetCurrent().User;
@@ -32,7 +32,7 @@ static class Program
             {
                 if (alreadyRunning)
                 {
-                    Logger2.B(StringTable.GetString89());
+                    Log.Error(StringTable.GetString89());
                     return ErrorExitCode;
                 }
 
@@ -58,7 +58,7 @@ static class Program
         {
             try
             {
-                Logger2.b(StringTable.GetString91(), ex);
+                Log.Error(StringTable.GetString91(), ex);
             }
             catch
             {
@@ -72,9 +72,9 @@ static class Program
         try
         {
             if (e.ExceptionObject is Exception)
-                Logger2.b(StringTable.GetString92(), (Exception)e.ExceptionObject);
+                Log.Error(StringTable.GetString92(), (Exception)e.ExceptionObject);
             else
-                Logger2.b(StringTable.GetString93(), e.ExceptionObject);
+                Log.Error(StringTable.GetString93() + e.ExceptionObject);
         }
         catch
         {
@@ -83,6 +83,6 @@ static class Program
 
     private static void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
     {
-        Logger2.C(StringTable.GetString94(), e.Exception);
+        Log.Error(StringTable.GetString94(), e.Exception);
     }
 }

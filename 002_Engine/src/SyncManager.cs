@@ -217,7 +217,7 @@ public class SyncManager
                     if (byId == null)
                     {
                         IsConfigured = 0;
-                        Log.B(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
+                        Log.ErrorFormat(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
                         SyncTimer.Stop();
                         SyncTimer.Start(30L, 30L);
                         return;
@@ -276,7 +276,7 @@ public class SyncManager
         scheduler = new CommandScheduler();
         completionEvent = new AutoResetEvent(false);
         PairStates = new List<PairState>();
-        AppContext.A().a().AdvancedOptions.ChunkTransparency = false;
+        AppContext.GetInstance().GetSettings().AdvancedOptions.ChunkTransparency = false;
         scheduler.AddCommandStatusChanged(new EventHandler<QueueItemEventArgs>(OnQueueItemCompleted));
         scheduler.AddCommandStatusChanged(new EventHandler<EventArgs>(OnCommandStatusChanged));
         scheduler.AddCommandStatusChanged(new EventHandler<TransferProgressEventArgs>(OnTransferProgress));
@@ -286,7 +286,7 @@ public class SyncManager
         if (h.PairSettings == null || h.PairSettings.Count <= 0 || i.CBSettingsCollection == null || i.CBSettingsCollection.Count <= 0)
         {
             IsConfigured = 0;
-            Log.B(Messages.T());
+            Log.ErrorFormat(Messages.T());
             SyncTimer.Stop();
             SyncTimer.Start(30L, 30L);
         }
@@ -325,7 +325,7 @@ public class SyncManager
                     if (byId == null)
                     {
                         IsConfigured = 0;
-                        Log.B(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
+                        Log.ErrorFormat(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
                         SyncTimer.Stop();
                         SyncTimer.Start(30L, 30L);
                         return;
@@ -377,7 +377,7 @@ public class SyncManager
             SyncPeriod = loadedSettings.CommonOptions.SyncPeriod;
             if (previousPeriod != SyncPeriod)
             {
-                Log.a(Messages.U(), SyncPeriod.ToString());
+                Log.InfoFormat(Messages.U(), SyncPeriod.ToString());
                 SyncTimer.Stop();
                 SyncTimer.Start(0L, SyncPeriod);
             }
@@ -392,7 +392,7 @@ public class SyncManager
         }
         catch (Exception)
         {
-            Log.a(Messages.u());
+            Log.InfoFormat(Messages.u());
         }
     }
 
@@ -552,7 +552,7 @@ public class SyncManager
         }
         catch (Exception ex)
         {
-            Log.B(Messages.v(), text, h.StoragePath, ex);
+            Log.ErrorFormat(Messages.v(), text, h.StoragePath, ex);
             return DateTime.MinValue;
         }
     }
@@ -839,7 +839,7 @@ public class SyncManager
         }
         catch
         {
-            Log.B(Messages.w(), PairStates[h].StateKey, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.ErrorFormat(Messages.w(), PairStates[h].StateKey, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
             PairStates[h].LastCloudTime = DateTime.MinValue;
         }
         if (PairStates[h].LastCloudTime == DateTime.MinValue || PairStates[h].LastCloudTime == DateTime.MaxValue)
@@ -854,7 +854,7 @@ public class SyncManager
         }
         catch
         {
-            Log.B(Messages.X(), PairStates[h].StateKey, PairStates[h].LocalFolder);
+            Log.ErrorFormat(Messages.X(), PairStates[h].StateKey, PairStates[h].LocalFolder);
             dateTime = DateTime.MinValue;
         }
         if (PairStates[h].LastCloudTime > dateTime)
@@ -863,7 +863,7 @@ public class SyncManager
         }
         if (PairStates[h].LastCloudTime == dateTime)
         {
-            Log.a(Messages.x(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.x(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
             result = SyncOperation.OnlyUpload;
         }
         bool flag = HasLocalChanges(h);
@@ -885,7 +885,7 @@ public class SyncManager
     private bool HasLocalChanges(int h)
     {
         bool flag = false;
-        Log.a(Messages.Y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+        Log.InfoFormat(Messages.Y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
         RunIndexPhases(true, true, false, false, h);
         int num = 0;
         if (PairStates[h].LocalItems.Count != PairStates[h].FileIndex.Entries.Count)
@@ -928,11 +928,11 @@ public class SyncManager
         }
         if (flag)
         {
-            Log.a(Messages.y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
         }
         else
         {
-            Log.a(Messages.Z(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.Z(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
         }
         return flag;
     }
@@ -1071,7 +1071,7 @@ public class SyncManager
 
     public void ApplyCloudChanges(int h)
     {
-        Log.a(Messages.aA(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+        Log.InfoFormat(Messages.aA(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
         RunIndexPhases(false, false, true, true, h);
         for (int i = 0; i < PairStates[h].CloudItems.Count; i++)
         {
@@ -1208,11 +1208,11 @@ public class SyncManager
                 }
                 catch (OperationCanceledException)
                 {
-                    Log.a(Messages.aa());
+                    Log.InfoFormat(Messages.aa());
                 }
                 catch (Exception ex)
                 {
-                    Log.b(Messages.P(), ex);
+                    Log.Error(Messages.P(), ex);
                 }
             }
         }
@@ -1244,12 +1244,12 @@ public class SyncManager
         if (SyncMode == ManualAuto.auto)
         {
             SyncMode = ManualAuto.manual;
-            Log.a(Messages.aB());
+            Log.InfoFormat(Messages.aB());
         }
         else
         {
             SyncMode = ManualAuto.auto;
-            Log.a(Messages.ab());
+            Log.InfoFormat(Messages.ab());
         }
         return SyncMode;
     }
@@ -1267,7 +1267,7 @@ public class SyncManager
                 SyncPhase = 0;
                 scheduler.Restart();
             }
-            Log.a(Messages.aC());
+            Log.InfoFormat(Messages.aC());
             CompletedCount = 0;
             ReportSyncResult(CompletedCount);
         }
@@ -1277,7 +1277,7 @@ public class SyncManager
             {
                 scheduler.Stop();
             }
-            Log.a(Messages.ab());
+            Log.InfoFormat(Messages.ab());
             result = ManualAuto.auto;
         }
         return result;
@@ -1312,13 +1312,13 @@ public class SyncManager
                         {
                             RaisePairsChanged();
                             ResetCounters();
-                            Log.a(Messages.P());
-                            Log.a(Messages.ac(), DateTime.Now.ToString());
-                            Log.a(Messages.P());
+                            Log.InfoFormat(Messages.P());
+                            Log.InfoFormat(Messages.ac(), DateTime.Now.ToString());
+                            Log.InfoFormat(Messages.P());
                         }
-                        Log.a(Messages.aD(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                        Log.InfoFormat(Messages.aD(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                         PairStates[i].PairAction = DecidePairDirection(i);
-                        Log.a(Messages.ad(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder), PairStates[i].PairAction.ToString());
+                        Log.InfoFormat(Messages.ad(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder), PairStates[i].PairAction.ToString());
                         if (PairStates[i].PairAction != 0)
                         {
                             ComparisonStopwatch.Reset();
@@ -1328,23 +1328,23 @@ public class SyncManager
                             transaction = StateStore.BeginTransaction();
                             if (PairStates[i].PairAction != SyncOperation.OnlyUpload)
                             {
-                                Log.a(Messages.aE(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                                Log.InfoFormat(Messages.aE(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                                 ApplyCloudChanges(i);
-                                Log.a(Messages.ae(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                                Log.InfoFormat(Messages.ae(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                                 ReconcileLocalItems(i);
-                                Log.a(Messages.aF(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                                Log.InfoFormat(Messages.aF(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                                 ProcessTrash(i);
                             }
                             else
                             {
-                                Log.a(Messages.af(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                                Log.InfoFormat(Messages.af(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                                 PushLocalChanges(i);
                             }
                             StateStore.CommitTransaction(transaction);
                             SyncStopwatch.Stop();
                             if (i == LastActivePair)
                             {
-                                Log.a(Messages.aG());
+                                Log.InfoFormat(Messages.aG());
                                 SyncPhase = 2;
                                 SummaryPending = true;
                             }
@@ -1372,7 +1372,7 @@ public class SyncManager
                         QueuedCount = 0;
                         SyncPhase = 0;
                         scheduler.Restart();
-                        Log.a(Messages.ag(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
+                        Log.InfoFormat(Messages.ag(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                         CompletedCount = 0;
                         ReportSyncResult(CompletedCount);
                     }
@@ -1409,13 +1409,13 @@ public class SyncManager
             if (SyncPhase == 2 || (SyncPhase == 3 && CompletedCount > 0))
             {
                 QueuedCount = 0;
-                Log.a(Messages.aH(), UploadedCount.ToString(), DownloadedCount.ToString(), DeletedLocalCount.ToString(), DeletedCloudCount.ToString());
+                Log.InfoFormat(Messages.aH(), UploadedCount.ToString(), DownloadedCount.ToString(), DeletedLocalCount.ToString(), DeletedCloudCount.ToString());
                 ReportSyncResult(CompletedCount);
             }
             if (CompletedCount == 0 && SyncPhase == 3)
             {
                 QueuedCount = 0;
-                Log.A(Messages.ah());
+                Log.Info(Messages.ah());
                 ReportSyncResult(CompletedCount);
             }
         }
@@ -1744,7 +1744,7 @@ public class SyncManager
                 }
                 catch (Exception ex)
                 {
-                    Log.B(Messages.aL(), str, ex);
+                    Log.ErrorFormat(Messages.aL(), str, ex);
                     result = 0;
                 }
                 fileInfo.Delete();
@@ -1756,7 +1756,7 @@ public class SyncManager
         }
         catch (Exception ex2)
         {
-            Log.B(Messages.al(), str, ex2);
+            Log.ErrorFormat(Messages.al(), str, ex2);
             result = 0;
         }
         return result;
@@ -1792,7 +1792,7 @@ public class SyncManager
                 }
                 catch (Exception ex)
                 {
-                    Log.B(Messages.aM(), str, ex);
+                    Log.ErrorFormat(Messages.aM(), str, ex);
                     result = 0;
                 }
                 directoryInfo.Delete();
@@ -1804,7 +1804,7 @@ public class SyncManager
         }
         catch (Exception ex2)
         {
-            Log.B(Messages.am(), str, ex2);
+            Log.ErrorFormat(Messages.am(), str, ex2);
             result = 0;
         }
         return result;
@@ -1829,7 +1829,7 @@ public class SyncManager
                 }
                 catch (Exception ex)
                 {
-                    Log.B(Messages.aO(), entry.CS(), ex.Message);
+                    Log.ErrorFormat(Messages.aO(), entry.CS(), ex.Message);
                 }
             }
         }

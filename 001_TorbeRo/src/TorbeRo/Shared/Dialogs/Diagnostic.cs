@@ -251,7 +251,7 @@ namespace TorbeRo.Shared.Dialogs
         {
             Cursor = Cursors.WaitCursor;
 
-            Diagnostics2.FlushLog(LoggingLevel.None);
+            Diagnostics2.FlushLog(LoggingLevel.NoLog);
         
             var logInfo = new FileInfo( Diagnostics2.GetLogFilePath() );
             if (logInfo.Exists)
@@ -275,7 +275,7 @@ namespace TorbeRo.Shared.Dialogs
         {
             Cursor = Cursors.WaitCursor;
 
-            Diagnostics2.FlushLog(LoggingLevel.None);
+            Diagnostics2.FlushLog(LoggingLevel.NoLog);
 
             var logInfo = new FileInfo(Diagnostics2.GetLogFilePath());
             if (logInfo.Exists && (logInfo.Directory != null))

@@ -14,7 +14,7 @@ namespace TorbeRo.Shared.Dialogs
 
         bool m_showCreateDate;
 
-        public static Diagnostics2 Logger { get; set; }
+        public static log4net.ILog Logger { get; set; }
 
         public static LicenseActivator LicenseActivation { get; set; }
         public static LicenseSettingsStore LicenseSettings { get; set; }

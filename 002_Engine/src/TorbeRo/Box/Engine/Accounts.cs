@@ -43,7 +43,7 @@ namespace TorbeRo.Box.Engine
             {
                 FileLock.Lock(fileName);
 
-                var info = new DirectoryInfo(fileName.Substring(0, fileName.LastIndexOf("\\")));
+                var info = new DirectoryInfo(Path.GetDirectoryName(fileName));
                 if (!info.Exists) info.Create();
 
                 using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))

@@ -1,5 +1,4 @@
 using System.Reflection;
-using TorbeRo.Base.Options;
 
 namespace TorbeRo.Box.Engine
 {

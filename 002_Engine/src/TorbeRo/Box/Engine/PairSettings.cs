@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using TorbeRo.Base.Options;
 
 namespace TorbeRo.Box.Engine
 {

@@ -396,8 +396,8 @@ namespace TorbeRo.Box.Engine
 			// subst <path>: <drive>:\<path>\; file:///<drive>:/<path>/; 
 
 			string mess = String.Empty;
-			_localfolder += "\\";
-			_localpath += "\\";
+			_localfolder += Path.DirectorySeparatorChar;
+			_localpath += Path.DirectorySeparatorChar;
 
 			if (Directory.Exists(_localpath))
 			{
@@ -410,7 +410,7 @@ namespace TorbeRo.Box.Engine
 					{
 						if (ps[i].AccountID.ToString() == _accid)
 						{
-							string el = ps[i].LocalFolder + "\\";
+							string el = ps[i].LocalFolder + Path.DirectorySeparatorChar;
 
 							if (_localpath.Contains(el) || el.Contains(_localpath))
 							{
@@ -464,9 +464,9 @@ namespace TorbeRo.Box.Engine
 			this.VersionString = Version;
 			try
 			{
-				FileLock.GrantAccessToDirectory(fileName);
+				FileLock.Lock(fileName);
 
-				DirectoryInfo di = new DirectoryInfo(fileName.Substring(0,fileName.LastIndexOf("\\")));
+				DirectoryInfo di = new DirectoryInfo(Path.GetDirectoryName(fileName));
 
 				if (!di.Exists)
 				{
@@ -484,8 +484,7 @@ namespace TorbeRo.Box.Engine
 				Log.Error("Failed to save settings", e);
 			}
 			finally {
-				// Delete all rules.
-				FileLock.RemoveAccessRuleFrameWork(fileName);
+				FileLock.Unlock(fileName);
 			}
 		}
 

@@ -398,7 +398,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             }
             catch (Exception ex)
             {
-                Logger2.Error("Error on listing root folders", ex);
+                Log.Error("Error on listing root folders", ex);
                 e.Result = ex;
             }
         }

@@ -362,7 +362,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             }
             catch (Exception ex)
             {
-                Logger2.Error("Error of listing an existing syncronizations", ex);
+                Log.Error("Error of listing an existing syncronizations", ex);
                 e.Result = ex;
             }
         }

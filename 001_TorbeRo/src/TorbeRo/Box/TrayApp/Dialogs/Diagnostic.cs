@@ -67,7 +67,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             }
             catch
             {
-                Logger2.Error("Error on saving license data");
+                Log.Error("Error on saving license data");
                 throw; 
             }
 
@@ -86,7 +86,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             }
             catch (Exception ex)
             {
-                Logger2.Error("Error on sending error log", ex);
+                Log.Error("Error on sending error log", ex);
                 throw;
             }
         }

@@ -50,16 +50,16 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					btnTrial.Text = string.Format(Resources.strContinueTrialDaysLeft,
 						LicenseChecker<LicenseInfo>.TrialDaysLeft());
 
-					Logger2.LogMessage("License OK");
+					Log.Info("License OK");
 					break;
 
 				case LicenseState.ErrorExpired:
-					Logger2.LogError("License check failed");
+					Log.Error("License check failed");
 					btnTrial.Enabled = false;
 					break;
 
 				case LicenseState.TrialExpired:
-					Logger2.LogError("License expired");
+					Log.Error("License expired");
 					btnTrial.Text = string.Format(Resources.strContinueTrialDaysLeft, 0);
 					btnTrial.Enabled = false;
 					lblTrialHasExpired.Visible = true;
@@ -67,7 +67,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					break;
 
 				case LicenseState.Error:
-					Logger2.LogFormat("An error occurred on getting license. Please, contact us at {0}", ProductSettings.SupportEmail);
+					Log.InfoFormat("An error occurred on getting license. Please, contact us at {0}", ProductSettings.SupportEmail);
 					MessageBox.Show(string.Format(Resources.strErrorOccurredOnGettingLicense, ProductSettings.SupportEmail));
 					goto case LicenseState.TrialExpired;
 			}
@@ -183,7 +183,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
 			if ( !LicenseChecker<LicenseInfo>.InitializeEnvironmentVars() )
 			{
-				Logger2.LogWarning("An error occurred on getting environment details.");
+				Log.Warn("An error occurred on getting environment details.");
 				MessageBox.Show(this, string.Format(Resources.strErrorOnGettingEnvironmentDetails, ProductSettings.SupportEmail),
 								 Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
@@ -242,7 +242,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					msg = t.Exception.InnerException == null ? t.Exception.Message : t.Exception.InnerException.Message;
 				}
 
-				Logger2.LogFormat("Error on getting trial license: {0}", msg);
+				Log.InfoFormat("Error on getting trial license: {0}", msg);
 				
 				MessageBox.Show(this, String.Format(Resources.strTrialRequestFailed, ProductSettings.SupportEmail), 
 					Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -289,7 +289,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
 				if (t.Result.Item1)
 				{
-					Logger2.LogMessage("License activated");
+					Log.Info("License activated");
 					MessageBox.Show(this, t.Result.Item2, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 					m_isLocked = false;
 					DialogResult = DialogResult.OK;
@@ -297,7 +297,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 				}
 				else
 				{
-					Logger2.LogFormat("Failed to activate license: {0}", t.Result.Item2);
+					Log.InfoFormat("Failed to activate license: {0}", t.Result.Item2);
 					
 					MessageBox.Show(this, t.Result.Item2, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					LockControls(false);
@@ -338,7 +338,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 		private void lnkOfflineActivation_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		// ReSharper restore InconsistentNaming
 		{
-			OfflineActivation.Logger = Logger2.GetLogger();
+			OfflineActivation.Logger = Log.GetLogger();
 			OfflineActivation.LicenseActivation = LicenseChecker<LicenseInfo>.GetLicenseActivation();
 			OfflineActivation.LicenseSettings = LicenseSettings.Instance;
 

@@ -97,7 +97,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 		    catch (Exception ex)
 		    {
 
-		        Logger2.Error("MappedDrives.AddToGrid error.", ex);
+		        Log.Error("MappedDrives.AddToGrid error.", ex);
 		    }
 		}
 
@@ -115,7 +115,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
 				if (settings == null)
 				{
-					Logger2.Info("Could not find account with Id {0} for pair {1}", pairSettings.AccountID, pairSettings.Name);
+					Log.InfoFormat("Could not find account with Id {0} for pair {1}", pairSettings.AccountID, pairSettings.Name);
 					continue;
 				}
 
@@ -222,7 +222,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             }
             catch (Exception ex)
             {
-                Logger2.Error(String.Format("Explore drive. Path='{0}'", localFolder), ex);
+                Log.Error(String.Format("Explore drive. Path='{0}'", localFolder), ex);
 
                 ErrorForm.ShowErrorDialogOnOwner(this, "Error exploring local folder.", ex);
             }

@@ -43,11 +43,11 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         {
             m_skipOnChanged = true;
 
-            Logger2.Debug(Resources.StringTable.GetString0());
+            Log.Debug(Resources.StringTable.GetString0());
             var logLevels = new List<LoggingLevelItem>();
-            logLevels.Add(new LoggingLevelItem(LoggingLevel.Off));
+            logLevels.Add(new LoggingLevelItem(LoggingLevel.NoLog));
             logLevels.Add(new LoggingLevelItem(LoggingLevel.Warning));
-            logLevels.Add(new LoggingLevelItem(LoggingLevel.Verbose));
+            logLevels.Add(new LoggingLevelItem(LoggingLevel.Info));
 
             if (ProductSettings.Instance.LoggingOptions.LoggingLevel == LoggingLevel.Debug)
                 logLevels.Add(new LoggingLevelItem(LoggingLevel.Debug));
@@ -73,7 +73,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
         private void logLevels_SelectedValueChanged(object sender, EventArgs e)
         {
-            bool isLoggingEnabled = ((LoggingLevelItem)cbxLogLevel.SelectedValue).Level != LoggingLevel.Off;
+            bool isLoggingEnabled = ((LoggingLevelItem)cbxLogLevel.SelectedValue).Level != LoggingLevel.NoLog;
             txtPath.Enabled = isLoggingEnabled;
             btnPath.Enabled = isLoggingEnabled;
         }
@@ -223,11 +223,11 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             public bool IsEquivalentTo(LoggingLevelItem item)
             {
                 if (Level == item.Level) return true;
-                if (Level == LoggingLevel.Critical ||
+                if (Level == LoggingLevel.Fatal ||
                     Level == LoggingLevel.Error ||
                     Level == LoggingLevel.Warning)
                 {
-                    if (item.Level == LoggingLevel.Critical ||
+                    if (item.Level == LoggingLevel.Fatal ||
                         item.Level == LoggingLevel.Error ||
                         item.Level == LoggingLevel.Warning)
                         return true;

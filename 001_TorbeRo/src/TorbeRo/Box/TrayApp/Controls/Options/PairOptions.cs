@@ -274,7 +274,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             }
             catch (Exception ex)
             {
-                Logger2.Error("Error of listing an existing syncronizations", ex);
+                Log.Error("Error of listing an existing syncronizations", ex);
                 e.Result = ex;
             }
             if (backgroundWorker.CancellationPending)

@@ -133,7 +133,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             }
             catch (Exception ex)
             {
-                Logger2.Write("Error of listing an existing syncronizations", ex);
+                Log.Error("Error of listing an existing syncronizations", ex);
                 // The exception is handed to RunWorkerCompleted through e.Result instead of being
                 // thrown, where its type marks the run as failed.
                 e.Result = ex;

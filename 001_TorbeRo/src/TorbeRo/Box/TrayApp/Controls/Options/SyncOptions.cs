@@ -100,7 +100,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             else
                 LocalSyncFolder = ProductSettings.DefaultSyncFolderFullPath;
             SyncPeriod = ProductSettings.Instance.CommonOptions.SyncPeriod;
-            RemoveToRecycleBin = ProductSettings.Instance.CommonOptions.DeleteToTrash == YesNo.Yes;
+            RemoveToRecycleBin = ProductSettings.Instance.CommonOptions.DeleteToTrash == YesNo.yes;
             m_skipOnChanged = false;
         }
 
@@ -108,7 +108,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         {
             // Reading SyncPeriod here may rewrite the box text as described above.
             ProductSettings.Instance.CommonOptions.SyncPeriod = this.SyncPeriod;
-            ProductSettings.Instance.CommonOptions.DeleteToTrash = RemoveToRecycleBin ? YesNo.Yes : YesNo.No;
+            ProductSettings.Instance.CommonOptions.DeleteToTrash = RemoveToRecycleBin ? YesNo.yes : YesNo.no;
             return base.Apply();
         }
 

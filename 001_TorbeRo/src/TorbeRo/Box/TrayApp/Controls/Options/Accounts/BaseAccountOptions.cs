@@ -118,7 +118,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
             {
                 if (String.IsNullOrEmpty(m_errorMessage))
                 {
-                    Logger2.Error("m_errorMessage is empty");
+                    Log.Error("m_errorMessage is empty");
                     return;
                 }
 

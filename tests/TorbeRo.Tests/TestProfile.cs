@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Reflection;
+using TorbeRo.Box.Engine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TorbeRo.Tests
+{
+    /// <summary>
+    /// A fresh temporary user profile (home and application data) for the settings the program keeps in statics.
+    /// </summary>
+    public sealed class TestProfile : IDisposable
+    {
+        public string Root { get; }
+
+        public TestProfile()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "torbero-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("HOME", Root);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+            Reset();
+        }
+
+        public static void Reset()
+        {
+            foreach (var name in new[] { "m_registeredAccounts", "m_accountsSettingsFullPath", "m_productSettingsFullPath",
+                "m_databaseFullPath", "m_licenseSettingsFullPath", "m_allUserSettingsFolder", "m_localUserSettingsFolder",
+                "m_certificateExceptionsFullPath", "m_instance" })
+                typeof(ProductSettings).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        public void Dispose()
+        {
+            Reset();
+            try { Directory.Delete(Root, true); } catch (IOException) { }
+        }
+    }
+}
