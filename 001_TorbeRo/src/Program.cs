@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using TorbeRo.Box.TrayApp.Properties;
-using TorbeRo.Box.Engine.Implementation;
 using Resources;
 
 static class Program

@@ -1,13 +1,8 @@
 using TorbeRo.Base;
 using TorbeRo.Box.Engine;
-using TorbeRo.Base.Arguments;
 using Resources;
 using System.Windows.Forms;
-using TorbeRo.Box.Engine.Implementation;
 using TorbeRo.Client;
-using TorbeRo.ServerProto.Storage;
-using TorbeRo.Base.Serialization;
-using TorbeRo.Client.Request;
 
 public class TrayIconContext : TrayIconBase
 {

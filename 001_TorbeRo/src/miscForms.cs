@@ -18,6 +18,7 @@ public interface IOptionsPage
     void InitDoWork(object sender, DoWorkEventArgs e);
     void InitCompleted(object sender, RunWorkerCompletedEventArgs e);
     void SetFocusToInvalidControl();
+    event EventHandler Changed;
 }
 
 public struct MouseInput

@@ -4,7 +4,6 @@ using TorbeRo.Base;
 using TorbeRo.Client;
 using TorbeRo.Box.Engine;
 using Resources;
-using TorbeRo.Box.Engine.Implementation;
 using System.Windows.Forms;
 
 

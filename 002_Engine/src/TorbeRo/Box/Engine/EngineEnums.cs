@@ -43,6 +43,19 @@ namespace TorbeRo.Box.Engine {
 	};
 
 	[System.Reflection.Obfuscation]
+	public enum EngineAction {
+		DownloadMetadata,
+		UploadMetadata,
+		SyncUpload,
+		SyncDownload,
+		SyncDelete,
+		BackupMetadata,
+		RestoreMetadata,
+		CloudRestoreMetadata,
+		BackgroundSync
+	};
+
+	[System.Reflection.Obfuscation]
 	public enum DateProirity {
 		cloud,
 		local

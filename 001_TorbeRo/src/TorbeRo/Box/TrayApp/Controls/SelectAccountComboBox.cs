@@ -2,12 +2,9 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Reflection;
-using TorbeRo.Base.Win;
-using TorbeRo.Base.Exceptions;
 using TorbeRo.Base;
 using TorbeRo.Box.TrayApp.Dialogs;
 using TorbeRo.Box.TrayApp.Utils;
-using TorbeRo.Box.TrayApp.Utils.UUI;
 using TorbeRo.Box.Engine;
 
 namespace TorbeRo.Box.TrayApp.Controls

@@ -88,7 +88,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			resources.ApplyResources(this.blockControl, "blockControl");
 			this.blockControl.Name = "blockControl";
 			this.blockControl.TabStop = false;
-			this.blockControl.SetTextAlign(System.Drawing.ContentAlignment.TopLeft);
+			this.blockControl.SetTextAlignment(System.Drawing.ContentAlignment.TopLeft);
 			this.blockControl.Click += new System.EventHandler(this.blockControl_Click);
 			// 
 			// lnkProxySetting

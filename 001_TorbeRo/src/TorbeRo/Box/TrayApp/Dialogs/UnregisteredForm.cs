@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using TorbeRo.Base.DialogUtils;
 using TorbeRo.Box.Engine;
 using TorbeRo.Box.TrayApp.Properties;
 using TorbeRo.Shared.Dialogs;

@@ -80,43 +80,6 @@ namespace TorbeRo.Box.TrayApp.Utils
 				return CloudStorageHelper.m_imageList32;
 			}
 		}
-		public static Settings ImportOpenStackSettings(XmlNode xmlNode, string masterPassword, Type settingsType)
-		{
-			OpenStackSettings openStackSettings = (OpenStackSettings)Activator.CreateInstance(settingsType);
-			openStackSettings.Name = xmlNode["Name"].InnerText;
-			openStackSettings.AuthEndpoint = xmlNode["AuthEndpoint"].InnerText;
-			openStackSettings.UserName = xmlNode["UserName"].InnerText;
-			if (xmlNode["AuthType"] != null)
-			{
-				openStackSettings.AuthType = (OpenStackSettings.AuthTypes)Enum.Parse(typeof(OpenStackSettings.AuthTypes), xmlNode["AuthType"].InnerText);
-			}
-			if (xmlNode["TenantType"] != null)
-			{
-				openStackSettings.TenantType = (OpenStackSettings.TenantTypes)Enum.Parse(typeof(OpenStackSettings.TenantTypes), xmlNode["TenantType"].InnerText);
-			}
-			if (xmlNode["Tenant"] != null)
-			{
-				openStackSettings.Tenant = xmlNode["Tenant"].InnerText;
-			}
-			if (xmlNode["UseInternalUrls"] != null)
-			{
-				openStackSettings.UseInternalUrls = Convert.ToBoolean(xmlNode["UseInternalUrls"].InnerText);
-			}
-			if (xmlNode["RegionSeparator"] != null)
-			{
-				openStackSettings.RegionSeparatorString = xmlNode["RegionSeparator"].InnerText;
-			}
-			if (!string.IsNullOrEmpty(masterPassword))
-			{
-				string encryptedText = PasswordCipher.Decrypt(xmlNode["ApiAccessKey"].InnerText, masterPassword);
-				openStackSettings.ApiKey = Settings.Decrypt(encryptedText);
-			}
-			else
-			{
-				openStackSettings.ApiKey = Settings.Decrypt(xmlNode["ApiAccessKey"].InnerText);
-			}
-			return openStackSettings;
-		}
 		public static Settings ImportS3Settings(XmlNode xmlNode, string masterPassword, Type settingsType)
 		{
 			S3Settings s3Settings = (S3Settings)Activator.CreateInstance(settingsType);
@@ -140,24 +103,6 @@ namespace TorbeRo.Box.TrayApp.Utils
 		    s3Settings.ServicePoint = xmlNode["ServicePoint"].InnerText;
 		    return s3Settings;
 		}
-		public static Settings ImportAzureSettings(XmlNode xmlNode, string masterPassword, Type settingsType)
-		{
-			AzureSettings azureSettings = (AzureSettings)Activator.CreateInstance(settingsType);
-			azureSettings.Name = xmlNode["Name"].InnerText;
-			azureSettings.Account = xmlNode["Account"].InnerText;
-			azureSettings.UseSSL = Convert.ToBoolean(xmlNode["UseSSL"].InnerText);
-			azureSettings.IsDevStoreAccount = Convert.ToBoolean(xmlNode["IsDevStoreAccount"].InnerText);
-			if (!string.IsNullOrEmpty(masterPassword))
-			{
-				string encryptedText = PasswordCipher.Decrypt(xmlNode["SharedKey"].InnerText, masterPassword);
-				azureSettings.SharedKey = Settings.Decrypt(encryptedText);
-			}
-			else
-			{
-				azureSettings.SharedKey = Settings.Decrypt(xmlNode["SharedKey"].InnerText);
-			}
-			return azureSettings;
-		}
 		public static void SetCmdS3Settings(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL)
 		{
 			if (!string.IsNullOrEmpty(accessKey))
@@ -176,71 +121,6 @@ namespace TorbeRo.Box.TrayApp.Utils
 			{
 				((S3SettingsBase)accountSettings).UseSSL = useSSL.Value;
 			}
-		}
-		public static void SetCmdAzureSettings(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL)
-		{
-			if (!string.IsNullOrEmpty(accessKey))
-			{
-				((AzureSettings)accountSettings).Account = accessKey;
-			}
-			if (!string.IsNullOrEmpty(secretKey))
-			{
-				((AzureSettings)accountSettings).SharedKey = secretKey;
-			}
-			if (useSSL.HasValue)
-			{
-				((AzureSettings)accountSettings).UseSSL = useSSL.Value;
-			}
-		}
-		public static void SetCmdGoogleSettings(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL)
-		{
-			if (!string.IsNullOrEmpty(accessKey))
-			{
-				((GoogleSettings)accountSettings).AccessKey = accessKey;
-			}
-			if (!string.IsNullOrEmpty(secretKey))
-			{
-				((GoogleSettings)accountSettings).SecretKey = secretKey;
-			}
-			if (useSSL.HasValue)
-			{
-				((GoogleSettings)accountSettings).UseSSL = useSSL.Value;
-			}
-		}
-		public static void SetCmdOpenStackSettings(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL)
-		{
-			if (!string.IsNullOrEmpty(accessKey))
-			{
-				((OpenStackSettings)accountSettings).UserName = accessKey;
-			}
-			if (!string.IsNullOrEmpty(secretKey))
-			{
-				((OpenStackSettings)accountSettings).ApiKey = secretKey;
-			}
-			if (!string.IsNullOrEmpty(authService))
-			{
-				((OpenStackSettings)accountSettings).AuthEndpoint = authService;
-			}
-		}
-		public static void SetCmdRackspaceSettings(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL)
-		{
-			CloudStorageHelper.SetCmdOpenStackSettings(accountSettings, accessKey, secretKey, servicePoint, authService, rackspaceAccountType, useSSL);
-			if (string.IsNullOrEmpty(rackspaceAccountType))
-			{
-				throw new Exception("Account type for Rackspace storage is not specified.");
-			}
-			AccountType accountType;
-			if (!Enum.TryParse<AccountType>(rackspaceAccountType, true, out accountType))
-			{
-				throw new Exception(string.Format("Invalid Rackspace storage type: '{0}'.", rackspaceAccountType));
-			}
-			((RackSpaceSettings)accountSettings).AccountType = accountType;
-			if (accountType == AccountType.RackspaceUK)
-			{
-				((OpenStackSettings)((RackSpaceSettings)accountSettings)).AuthEndpoint = "https://lon.auth.api.rackspacecloud.com/v1.0";
-				return;
-			}
-			((OpenStackSettings)((RackSpaceSettings)accountSettings)).AuthEndpoint = "https://auth.api.rackspacecloud.com/v1.0";
 		}
 	}
 }

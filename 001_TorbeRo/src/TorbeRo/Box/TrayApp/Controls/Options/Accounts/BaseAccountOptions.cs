@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using TorbeRo.Base;
-using TorbeRo.Base.Strings;
 using TorbeRo.Box.Engine;
 using TorbeRo.Box.TrayApp.Dialogs ;
 using TorbeRo.Box.TrayApp.Utils;
