@@ -15,9 +15,11 @@ namespace TorbeRo.Tests
     {
         public string Root { get; }
 
+        private static string s_root;
+
         public TestProfile()
         {
-            Root = Path.Combine(Path.GetTempPath(), "torbero-test-" + Guid.NewGuid().ToString("N"));
+            Root = s_root = Path.Combine(Path.GetTempPath(), "torbero-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("HOME", Root);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
@@ -30,10 +32,15 @@ namespace TorbeRo.Tests
                 "m_databaseFullPath", "m_licenseSettingsFullPath", "m_allUserSettingsFolder", "m_localUserSettingsFolder",
                 "m_certificateExceptionsFullPath", "m_instance" })
                 typeof(ProductSettings).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // The all-users folder (license.xml) is not under HOME on Mono: keep it in the profile too.
+            typeof(ProductSettings).GetField("m_allUserSettingsFolder", BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, s_root == null ? null : Path.Combine(s_root, "AllUsers"));
+            typeof(LicenseSettings).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()
         {
+            s_root = null;
             Reset();
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }

@@ -28,7 +28,7 @@ namespace TorbeRo.Shared.Dialogs
         public Diagnostic()
         {
             InitializeComponent();
-            if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
+            if (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime)
             {
                 return;
             }
@@ -183,7 +183,7 @@ namespace TorbeRo.Shared.Dialogs
 
         private void Diagnostic_Load(object sender, EventArgs e)
         {
-            if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
+            if (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime)
             {
                 return;
             }
@@ -231,7 +231,7 @@ namespace TorbeRo.Shared.Dialogs
 
         private void Diagnostic_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
+            if (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime)
             {
                 return;
             }

@@ -175,7 +175,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             m_createBucketString = Properties.Resources.strCreateNewBucket;
             // Skipped in the designer; at run time this creates the single prompt entry that the
             // BucketName setter indexes.
-            if(LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
+            if(System.ComponentModel.LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
                 ClearBuckets();
         }
 

@@ -163,7 +163,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             m_createItemString = Properties.Resources.strCreateNewSync;
             // Skipped at design time; at run time this creates the single prompt entry the
             // SyncName setter indexes.
-            if (LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
+            if (System.ComponentModel.LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
                 ClearItems();
         }
 

@@ -22,7 +22,8 @@ namespace TorbeRo.Box.Engine.WebServices {
 
         /// <remarks/>
         public TrialActivation() {
-            this.Url = "http://www.vendor.example/payment/TrialActivation.asmx";
+            // The exe's .config, opened as a file: under Mono a SOAP proxy's constructor points ConfigurationManager.AppSettings at web.config.
+            this.Url = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).AppSettings.Settings["TrialActivationUrl"]?.Value ?? "http://www.vendor.example/payment/TrialActivation.asmx";
             this.AllowAutoRedirect = true;
         }
         

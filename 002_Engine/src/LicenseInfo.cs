@@ -1,0 +1,18 @@
+using System;
+
+/// <summary>
+/// The product's licence as the tray app sees it (LicenseChecker&lt;LicenseInfo&gt;): LicenseManager with the
+/// names the tray and About use for the beta deadline.
+/// </summary>
+public class LicenseInfo : LicenseManager
+{
+    public static DateTime GetBetaDeadline()
+    {
+        return GetExpirationDate();
+    }
+
+    public static DateTime GetExpireDate()
+    {
+        return GetExpirationDate();
+    }
+}
