@@ -114,7 +114,8 @@ public abstract class LicenseProviderBase
     }
 
     /// <summary>
-    /// Takes the activation service's answer: stores the licence when its key verifies.
+    /// Takes the activation service's answer: stores the licence when its licence key verifies. The licence type,
+    /// restriction values and activation id of the answer are kept by nothing in the product.
     /// </summary>
     protected bool Activate(string email, string activateKey, int licenseType, string activationKey, string licenseKey,
         DateTime renewExpireDate, int restrictionValue1, int restrictionValue2, DateTime? licenseExpireDate, out string errMsg)
