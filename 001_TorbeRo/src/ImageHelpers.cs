@@ -169,7 +169,7 @@ public static class ImageHelpers
 		case LoggingLevel.Info:
 			return TorbeRo.Box.TrayApp.Properties.Resources.strHighLevel;
 		case LoggingLevel.Debug:
-			return TorbeRo.Box.TrayApp.Properties.Resources.strDebugLevel;
+			return level.ToString();
 		case LoggingLevel.Warning:
 		case LoggingLevel.Error:
 		case LoggingLevel.Fatal:

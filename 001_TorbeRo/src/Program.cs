@@ -35,9 +35,9 @@ static class Program
                     return ErrorExitCode;
                 }
 
-                CertificateWatcher.A().a(true);
+                CertificateWatcher.GetInstance().SetEnabled(true);
 
-                CertificateWatcher.Qz = () => TorbeRo.Base.Options.Certificates.SslIgnoreListInOptions.Load(TorbeRo.Box.Engine.ProductSettings.CertificateExceptionsFullPath);
+                CertificateWatcher.IgnoreListLoader = () => TorbeRo.Base.Options.Certificates.SslIgnoreListInOptions.Load(TorbeRo.Box.Engine.ProductSettings.CertificateExceptionsFullPath);
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);

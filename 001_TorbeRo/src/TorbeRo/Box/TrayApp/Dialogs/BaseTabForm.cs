@@ -154,6 +154,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             // 
             resources.ApplyResources(btnOK, "btnOK");
             btnOK.Click += btnOk_Click;
+            // Mono closes a modal form as soon as DialogResult is set, before the Click handler could refuse: OK is set by the handler.
+            btnOK.DialogResult = DialogResult.None;
             // 
             // bottomLine
             // 

@@ -56,6 +56,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             // 
             resources.ApplyResources(this.btnOK, "btnOK");
             this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+            // Mono closes a modal form as soon as DialogResult is set, before the Click handler could refuse: OK is set by the handler.
+            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
             // 
             // bottomLine
             // 

@@ -154,8 +154,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             rbFromFreeware.Text = String.Format(rbFromFreeware.Text, m_nameOfExplorerFree);
             rbFromPRO.Text = String.Format(rbFromPRO.Text, m_nameOfExplorerPro);
 
-            bool settingsFreeExists = !string.IsNullOrEmpty(ExplorerFreeSettingsPath) && FileHelper.IsFileExist(ExplorerFreeSettingsPath);
-            bool settingsProExists = !string.IsNullOrEmpty(ExplorerProSettingsPath) && FileHelper.IsFileExist(ExplorerProSettingsPath);
+            bool settingsFreeExists = !string.IsNullOrEmpty(ExplorerFreeSettingsPath) && FileHelper.FileExists(ExplorerFreeSettingsPath);
+            bool settingsProExists = !string.IsNullOrEmpty(ExplorerProSettingsPath) && FileHelper.FileExists(ExplorerProSettingsPath);
 
             if (!settingsFreeExists)
             {
@@ -201,11 +201,10 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
                 this.Cursor = Cursors.WaitCursor;
 
-                SettingsFileStream fileStream = new SettingsFileStream(SettingsFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(fileStream);
+                using (SettingsFileStream fileStream = new SettingsFileStream(SettingsFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    doc.Load(fileStream);
                 
                 XmlNamespaceManager nsmgr = new XmlNamespaceManager(doc.NameTable);
                 nsmgr.AddNamespace("xsd", "http://www.w3.org/2001/XMLSchema");
@@ -346,6 +345,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             }
 
             ImportedSettings = CloudStorageHelper.StoragesResources[m_cloudType].ImportAccountSettings(((AccountComboBoxItem)cbxSelectAccount.SelectedItem).XmlNode, masterPassword);
+            DialogResult = DialogResult.OK;
         }
     }
 

@@ -8,6 +8,8 @@ using TorbeRo.Box.TrayApp.Properties;
 
 namespace TorbeRo.Box.TrayApp.Dialogs
 {
+	using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
 	[Obfuscation(Exclude = false, ApplyToMembers = true, StripAfterObfuscation = true)]
 	public class MasterPassword : BaseDialog
 	{
@@ -46,6 +48,10 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			{
 				MessageBox.Show(this, Resources.strPasswordIsIncorrect, TorbeRo.Box.Engine.ProductSettings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				DialogResult = DialogResult.None;
+			}
+			else
+			{
+				DialogResult = DialogResult.OK;
 			}
 
 		}
@@ -87,6 +93,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			// 
 			resources.ApplyResources(btnOK, "btnOK");
 			btnOK.Click += new EventHandler(btnOK_Click);
+			// Mono closes a modal form as soon as DialogResult is set, before the Click handler could refuse: OK is set by the handler.
+			btnOK.DialogResult = DialogResult.None;
 			// 
 			// bottomLine
 			// 

@@ -58,6 +58,9 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 		{
 			switch (tabPage)
 			{
+				case OptionsPage.SyncOptions:
+					tabControl.SelectedTab = tabPageSyncOptions;
+					break;
 				case OptionsPage.Proxy:
 					tabControl.SelectedTab = tabPageProxy;
 					break;

@@ -76,6 +76,12 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             bool isLoggingEnabled = ((LoggingLevelItem)cbxLogLevel.SelectedValue).Level != LoggingLevel.NoLog;
             txtPath.Enabled = isLoggingEnabled;
             btnPath.Enabled = isLoggingEnabled;
+            OnChanged();
+        }
+
+        private void txtPath_TextChanged(object sender, EventArgs e)
+        {
+            OnChanged();
         }
 
         private void btnPath_Click(object sender, EventArgs e)
@@ -175,6 +181,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             // 
             resources.ApplyResources(this.txtPath, Resources.StringTable.GetString8());
             this.txtPath.Name = Resources.StringTable.GetString8();
+            this.txtPath.TextChanged += new System.EventHandler(this.txtPath_TextChanged);
             // 
             // cbxLogLevel
             // 

@@ -81,6 +81,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             this.chkRemoveToRecycleBin.CheckState = System.Windows.Forms.CheckState.Checked;
             this.chkRemoveToRecycleBin.Name = "chkRemoveToRecycleBin";
             this.chkRemoveToRecycleBin.UseVisualStyleBackColor = true;
+            this.chkRemoveToRecycleBin.CheckedChanged += new System.EventHandler(this.chkRemoveToRecycleBin_CheckedChanged);
             // 
             // lblSyncFolder
             // 

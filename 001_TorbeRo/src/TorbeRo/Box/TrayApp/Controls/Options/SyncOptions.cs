@@ -139,6 +139,11 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             OnChanged();
         }
 
+        private void chkRemoveToRecycleBin_CheckedChanged(object sender, EventArgs e)
+        {
+            OnChanged();
+        }
+
         private void txtLocalSyncFolder_TextChanged(object sender, EventArgs e)
         {
             btnExplore.Enabled = !String.IsNullOrEmpty(LocalSyncFolder);
