@@ -104,10 +104,15 @@ public abstract class TrayIconBase
         string name = Resources.StringTable.GetString30();
         FieldInfo field = typeFromHandle.GetField(name, bindingFlags);
         field.SetValue(notifyIcon, text);
-        bool flag = (bool)typeFromHandle.GetField(Resources.StringTable.GetString31(), bindingFlags).GetValue(notifyIcon);
+        // Mono's NotifyIcon keeps its shown state in "systray_active" and refreshes with UpdateSystray().
+        FieldInfo shownField = typeFromHandle.GetField(Resources.StringTable.GetString31(), bindingFlags) ?? typeFromHandle.GetField("systray_active", bindingFlags);
+        bool flag = (bool)shownField.GetValue(notifyIcon);
         if (flag)
         {
             MethodInfo method = typeFromHandle.GetMethod(Resources.StringTable.GetString32(), bindingFlags);
+            if (method == null)
+                typeFromHandle.GetMethod("UpdateSystray", bindingFlags).Invoke(notifyIcon, null);
+            else
             method.Invoke(notifyIcon, new object[]
                        {
                             true

@@ -25,9 +25,9 @@ static class Program
             Log.InfoFormat(StringTable.GetString87(), TorbeRo.Box.Engine.ProductSettings.ProductName, TorbeRo.Box.Engine.ProductSettings.Version);
             TorbeRo.Box.Engine.ProductSettings.RegisteredAccounts.ProxySettings.Apply();
 
-            string id = TorbeRo.Box.Engine.ProductSettings.ProductID + StringTable.GetString88() + System.Security.Principal.WindowsIdentity.GetCurrent().User;
+            string id = TorbeRo.Box.Engine.ProductSettings.ProductID + StringTable.GetString88() + Environment.UserName;
             bool alreadyRunning;
-            using (var instanceLock = PasswordCipher.A(id, out alreadyRunning, false))
+            using (var instanceLock = SingleInstanceLock.Acquire(id, out alreadyRunning))
             {
                 if (alreadyRunning)
                 {

@@ -12,7 +12,7 @@ public class TrayIconContext : TrayIconBase
     public override void RefreshIcon()
     {
         base.RefreshIcon();
-        TrayIconManager.A(true);
+        TrayIconManager.SetAnimating(true);
         Host.ReleaseItem.Visible = true;
         TrayIcon.ContextMenuStrip = TrayMenu;
         if (Host.IsFirstRun)
@@ -23,7 +23,7 @@ public class TrayIconContext : TrayIconBase
     }
     public override bool CloseMenu()
     {
-        Host.Animator.A(false);
+        Host.Animator.SetAnimating(false);
         Host.ReleaseItem.Visible = false;
         return base.CloseMenu();
     }
