@@ -209,13 +209,13 @@ public class StatusTrayIcon : TrayIconBase
     {
         string text;
 
-        if (LicenseInfo.GetExpireDate() < DateTime.MaxValue)
+        if (LicenseInfo.GetBetaDeadline() < DateTime.MaxValue)
         {
-            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strBetaVersionTooltip, LicenseInfo.GetExpireDate().ToShortDateString());
+            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strBetaVersionTooltip, LicenseInfo.GetBetaDeadline().ToShortDateString());
         }
         else
         {
-            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strTrialVersionTooltip, LicenseChecker<LicenseInfo>.GetDaysLeft());
+            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strTrialVersionTooltip, LicenseChecker<LicenseInfo>.TrialDaysLeft());
         }
 
         if (ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.manual)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
@@ -54,6 +56,54 @@ public static class Diagnostics2
     public static string GetLogFilePath()
     {
         return Path.Combine(string.IsNullOrEmpty(s_folder) ? new LoggingOptions().Path : s_folder, ProductSettings.ProductName + ".log");
+    }
+
+    /// <summary>
+    /// The report the Diagnostic dialog shows: product, system, settings folder, log file and level, sync folders.
+    /// This build keeps no request counters, so <paramref name="showRequestCounters"/> adds nothing.
+    /// </summary>
+    public static string GetReport(bool showRequestCounters)
+    {
+        var report = new StringBuilder();
+        report.AppendLine("Product: " + ProductSettings.ProductName + " " + typeof(Diagnostics2).Assembly.GetName().Version);
+        report.AppendLine("Operating system: " + Environment.OSVersion + (Environment.Is64BitOperatingSystem ? ", 64-bit" : ", 32-bit"));
+        report.AppendLine("Runtime: " + Environment.Version);
+        report.AppendLine("Settings folder: " + ProductSettings.LocalUserSettingsFolder);
+        report.AppendLine("Log file: " + GetLogFilePath());
+        report.AppendLine("Logging level: " + s_level);
+        report.AppendLine("Sync folders: " + ProductSettings.Instance.PairSettings.Count);
+        foreach (PairSettings pair in ProductSettings.Instance.PairSettings)
+            report.AppendLine("  " + pair.Name + ": " + pair.LocalFolder + (pair.Active ? "" : " (disabled)"));
+        return report.ToString();
+    }
+
+    /// <summary>
+    /// Writes what the log holds to its file, before the file is opened or zipped. The callers pass NoLog: nothing
+    /// is added to the log.
+    /// </summary>
+    public static void FlushLog(LoggingLevel level)
+    {
+        LogManager.Flush(5000);
+    }
+
+    /// <summary>
+    /// Writes the log file and its rolled-over backups into the zip file <paramref name="zipFile"/> (replaced).
+    /// </summary>
+    public static void ZipLogFiles(string zipFile)
+    {
+        FlushLog(LoggingLevel.NoLog);
+        string logFile = GetLogFilePath();
+        using (var zip = new ZipArchive(new FileStream(zipFile, FileMode.Create), ZipArchiveMode.Create))
+        {
+            if (!Directory.Exists(Path.GetDirectoryName(logFile)))
+                return;
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(logFile), Path.GetFileName(logFile) + "*"))
+            {
+                using (var source = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (Stream entry = zip.CreateEntry(Path.GetFileName(file)).Open())
+                    source.CopyTo(entry);
+            }
+        }
     }
 
     private static void Configure()

@@ -88,11 +88,6 @@ public class LicenseChecker<T> : Singleton<T> where T : LicenseProviderBase, new
         return Math.Max(0, (int)Math.Ceiling((GetInstance().GetTrialEndDate() - DateTime.UtcNow).TotalDays));
     }
 
-    public static int GetDaysLeft()
-    {
-        return TrialDaysLeft();
-    }
-
     public static bool GetTrialLicense(string email, string trialCode, out string errMsg)
     {
         return GetInstance().TryStartTrial(email, trialCode, out errMsg);
