@@ -79,7 +79,6 @@ public static class ImageHelpers
 			catch (Exception exc)
 			{
 				Log.Warn(string.Format(StringTable.GetString141(), path), exc);
-				throw;
 			}
 		}).Start();
 	}

@@ -141,7 +141,7 @@ public class IssueReporter
 	            {
 	                tmpFileName = LogPaths.CreateTempFile(LogPaths.CreateSendLogsFolder(), StringTable.GetString115());
 	                Diagnostics2.SetLogLevel(LoggingLevel.Debug);
-	                Logger2.ZipLogFiles(tmpFileName);
+	                Diagnostics2.ZipLogFiles(tmpFileName);
 	                if (this.m_isExiting)
 	                {
 	                    e.Result = new OperationCanceledException();
@@ -165,6 +165,7 @@ public class IssueReporter
 	                if (!success)
 	                {
 	                    Log.WarnFormat(StringTable.GetString116(), this.ContactEmail);
+	                    e.Result = new Exception(TorbeRo.Box.TrayApp.Properties.Resources.strWeEncounteredAnError);
 	                }
 	            }
 	        }

@@ -93,7 +93,7 @@ namespace TorbeRo.Shared.Dialogs
                     msg = strThankYouForFeedback;
                 else
                     msg = e.Message;
-                MessageBox.Show( this, msg, Text, MessageBoxButtons.OK, MessageBoxIcon.Information );
+                MessageBox.Show( this, msg, Text, MessageBoxButtons.OK, e == null ? MessageBoxIcon.Information : MessageBoxIcon.Error );
             }
 
             try

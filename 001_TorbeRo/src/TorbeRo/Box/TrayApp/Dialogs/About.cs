@@ -19,7 +19,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             {
 
                 if (string.IsNullOrEmpty(value)) return;
-				lblVersion.Text = string.Format(TrayApp.Properties.Resources.strBuild, value)+" BETA";
+				lblVersion.Text = string.Format(TrayApp.Properties.Resources.strBuild + " {0}", value)+" BETA";
             }
         }
 
@@ -89,7 +89,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
             if (LicenseInfo.GetBetaDeadline() < DateTime.MaxValue)
             {
-                lblExpirationDate.Text = string.Format(Properties.Resources.strBetaVersionExpires,
+                lblExpirationDate.Text = string.Format(Properties.Resources.strBetaVersionExpires + " {0}",
                     LicenseInfo.GetBetaDeadline().ToShortDateString());
                 lblExpirationDate.Visible = true;
 				return;
@@ -103,7 +103,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
 	        if (LicenseChecker<LicenseInfo>.GetLicenseState() == LicenseState.Trial)
 	        {
-	            lblExpirationDate.Text = string.Format(Properties.Resources.strLabelTrialExpiresOn,
+	            lblExpirationDate.Text = string.Format(Properties.Resources.strLabelTrialExpiresOn + " {0}",
 	                LicenseChecker<LicenseInfo>.GetTrialExpirationDate().ToLongDateString());
 	        }
 	        else

@@ -7,6 +7,8 @@ using TorbeRo.Shared.Dialogs;
 
 namespace TorbeRo.Box.TrayApp.Dialogs
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [System.Reflection.Obfuscation]
     public class Diagnostic : Shared.Dialogs.Diagnostic
     {
@@ -100,10 +102,12 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
         protected override void lnkLoggingOptions_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
+#if OPTIONS_DIALOG // INTERIM: OptionsDialog is not in the build yet; the lead drops this #if when it joins
             OptionsDialog optionsDialog = new OptionsDialog();
             optionsDialog.ShowLinkToLog = false;
             optionsDialog.SelectPage(OptionsDialog.OptionsPage.Logging);
             optionsDialog.ShowDialog(this);
+#endif
         }
 
         private void btnClose_Click(object sender, EventArgs e)

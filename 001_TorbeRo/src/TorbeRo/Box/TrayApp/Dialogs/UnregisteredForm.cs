@@ -9,6 +9,8 @@ using TorbeRo.Shared.Dialogs;
 
 namespace TorbeRo.Box.TrayApp.Dialogs
 {
+	using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
 	[System.Reflection.Obfuscation]
 	public partial class UnregisteredForm : BaseBannerDialog
 	{
