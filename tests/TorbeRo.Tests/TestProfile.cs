@@ -36,6 +36,8 @@ namespace TorbeRo.Tests
             typeof(ProductSettings).GetField("m_allUserSettingsFolder", BindingFlags.Static | BindingFlags.NonPublic)
                 .SetValue(null, s_root == null ? null : Path.Combine(s_root, "AllUsers"));
             typeof(LicenseSettings).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // No log file of an earlier profile: a test that logs to a file sets its folder.
+            Diagnostics2.SetLogPath(null);
         }
 
         public void Dispose()
