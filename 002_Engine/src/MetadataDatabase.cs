@@ -303,7 +303,7 @@ public class MetadataDatabase
         UpdateTimer.Start();
 
         string path = item.StoragePath.Replace(Localization.Messages.FileMarker(), Localization.Messages.EscapedFileMarker());
-        string itemType = item.IsFolder() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
+        string itemType = item.IsFile() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
         string strxml = Localization.Messages.SQLUpdateRecord();
 
         using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml,
@@ -356,7 +356,7 @@ public class MetadataDatabase
         UpdateTimer.Start();
 
         string path = item.StoragePath.Replace(Localization.Messages.FileMarker(), Localization.Messages.EscapedFileMarker());
-        string itemType = item.IsFolder() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
+        string itemType = item.IsFile() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
         string strxml = Localization.Messages.SQLUpdateRecord();
 
         using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml,

@@ -406,11 +406,11 @@ public class SyncManager
     {
         PhysicalFileSettings settings = new PhysicalFileSettings();
         StorageClient localClient = new SettingsStorageClient(settings);
-        StorageFolder root = localClient.a();
-        StorageFolder folder = root.c(PairStates[h].LocalFolder);
-        folder.Cs();
+        StorageFolder root = localClient.GetRoot();
+        StorageFolder folder = root.GetFolder(PairStates[h].LocalFolder);
+        folder.Refresh();
         StorageListOptions options = null;
-        List<StorageEntry> entries = folder.A(options);
+        List<StorageEntry> entries = folder.ListRecursive(options);
         List<SyncRequest> requests = new List<SyncRequest>();
         foreach (StorageEntry entry in entries)
         {
@@ -442,10 +442,10 @@ public class SyncManager
 
     private List<StorageEntry> ListCloudEntries(int h)
     {
-        StorageFolder root = PairStates[h].Storage.a();
-        StorageFolder folder = root.c(PairStates[h].RemotePrefix);
+        StorageFolder root = PairStates[h].Storage.GetRoot();
+        StorageFolder folder = root.GetFolder(PairStates[h].RemotePrefix);
         StorageListOptions options = null;
-        return folder.A(options);
+        return folder.ListRecursive(options);
     }
 
     private List<SyncRequest> ToSyncRequests(List<StorageEntry> h, int i)
@@ -463,7 +463,7 @@ public class SyncManager
         DateTime modifiedTime;
         Parallel.ForEach<SyncRequest>(h, delegate(SyncRequest item)
         {
-            modifiedTime = item.c();
+            modifiedTime = item.GetOriginalModifiedTime();
         });
     }
 
@@ -534,7 +534,7 @@ public class SyncManager
     public StorageFolder ResolveCloudFolder(SyncRequest h, int i)
     {
         string str = h.GetParentPath().Replace(PairStates[i].LocalFolder, Messages.P()).Replace(Messages.o(), Messages.O());
-        return PairStates[i].Storage.Do(PairStates[i].RemotePrefix + str, true);
+        return PairStates[i].Storage.GetFolder(PairStates[i].RemotePrefix + str, true);
     }
 
     public DateTime GetRemoteTimestamp(SyncRequest h, int i)
@@ -542,9 +542,9 @@ public class SyncManager
         string text = PairStates[i].RemotePrefix + Messages.O() + h.StoragePath.Replace(Messages.o(), Messages.O());
         try
         {
-            if (h.IsFolder())
+            if (h.IsFile())
             {
-                StorageFile file = PairStates[i].Storage.DP(text, true);
+                StorageFile file = PairStates[i].Storage.GetFile(text, true);
                 string value = file.Headers[Messages.V()].Value;
                 return DateTime.Parse(value).ToUniversalTime();
             }
@@ -561,18 +561,18 @@ public class SyncManager
     {
         string path = h.GetParentPath().Replace(PairStates[i].RemotePrefix, Messages.P());
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        return localClient.Do(PairStates[i].LocalFolder + path, true);
+        return localClient.GetFolder(PairStates[i].LocalFolder + path, true);
     }
 
     public SyncRequest RefreshItemFromCloud(SyncRequest h, int i)
     {
-        if (!h.IsFolder())
+        if (!h.IsFile())
         {
             return h;
         }
         string text = PairStates[i].LocalFolder + Messages.o() + h.StoragePath.Replace(Messages.O(), Messages.o());
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        StorageFile file = localClient.DP(text, true);
+        StorageFile file = localClient.GetFile(text, true);
         SyncRequest request = new SyncRequest(file, i);
         request.StoragePath = request.GetFullPath().Replace(PairStates[i].LocalFolder + Messages.o(), Messages.P());
         return request;
@@ -588,7 +588,7 @@ public class SyncManager
         {
             if (text == PairStates[i].LocalItems[j].StoragePath)
             {
-                if (PairStates[i].LocalItems[j].IsFile())
+                if (PairStates[i].LocalItems[j].IsFolder())
                 {
                     h.Action = FolderState.EntryState.Skipped;
                     num = 2;
@@ -598,7 +598,7 @@ public class SyncManager
                 h.Action = FolderState.EntryState.Skipped;
                 num = 1;
                 long num2 = h.ModifiedUtc.Ticks / 10000000L;
-                long num3 = PairStates[i].LocalItems[j].D().Ticks / 10000000L;
+                long num3 = PairStates[i].LocalItems[j].GetModifiedTime().Ticks / 10000000L;
                 flag = (num2 < num3);
                 h.Revision = j;
                 break;
@@ -629,13 +629,13 @@ public class SyncManager
         {
             if (storagePath == PairStates[i].FileIndex.Entries[j].Path)
             {
-                if (h.IsFile())
+                if (h.IsFolder())
                 {
                     num = 2;
                     break;
                 }
                 num = 1;
-                long num2 = h.D().Ticks / 10000000L;
+                long num2 = h.GetModifiedTime().Ticks / 10000000L;
                 long num3 = PairStates[i].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                 flag = (num2 > num3);
                 break;
@@ -668,7 +668,7 @@ public class SyncManager
         {
             if (text == PairStates[i].LocalItems[j].StoragePath)
             {
-                if (h.IsFile())
+                if (h.IsFolder())
                 {
                     num = 2;
                 }
@@ -684,18 +684,18 @@ public class SyncManager
             if (text == PairStates[i].FileIndex.Entries[k].Path)
             {
                 num2 = 1;
-                if (!h.IsFile() && PairStates[i].PairAction != SyncOperation.OnlyUpload)
+                if (!h.IsFolder() && PairStates[i].PairAction != SyncOperation.OnlyUpload)
                 {
                     if (SyncPriority == DateProirity.local)
                     {
-                        DateTime dateTime = h.c();
+                        DateTime dateTime = h.GetOriginalModifiedTime();
                         long num3 = dateTime.Ticks / 10000000L;
                         long num4 = PairStates[i].FileIndex.Entries[k].ModifiedUtc.Ticks / 10000000L;
                         flag = (num3 > num4);
                     }
                     else
                     {
-                        DateTime universalTime = h.GetItem().Ct().ToUniversalTime();
+                        DateTime universalTime = h.GetItem().LastModified.ToUniversalTime();
                         long num5 = universalTime.Ticks / 10000000L;
                         long num6 = PairStates[i].FileIndex.Entries[k].ServerModifiedUtc.Ticks / 10000000L;
                         flag = (num5 > num6);
@@ -751,9 +751,9 @@ public class SyncManager
             {
                 num = 1;
                 PairStates[i].FileIndex.Entries[j].Action = FolderState.EntryState.Skipped;
-                if (!h.IsFile())
+                if (!h.IsFolder())
                 {
-                    long num3 = h.D().Ticks / 10000000L;
+                    long num3 = h.GetModifiedTime().Ticks / 10000000L;
                     long num4 = PairStates[i].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                     flag = (num3 > num4);
                 }
@@ -765,7 +765,7 @@ public class SyncManager
         {
             if (text == PairStates[i].CloudItems[k].StoragePath)
             {
-                if (h.IsFile())
+                if (h.IsFolder())
                 {
                     num2 = 4;
                     break;
@@ -830,8 +830,8 @@ public class SyncManager
             parts[2] = PairStates[h].SystemFolder;
             parts[3] = Messages.W();
             parts[4] = PairStates[h].CloudFolder;
-            StorageFile file = storage.DP(string.Concat(parts), true);
-            PairStates[h].LastCloudTime = file.Df();
+            StorageFile file = storage.GetFile(string.Concat(parts), true);
+            PairStates[h].LastCloudTime = file.GetStamp();
             if (PairStates[h].LastCloudTime == DateTime.MinValue)
             {
                 PairStates[h].LastCloudTime = DateTime.MaxValue;
@@ -901,9 +901,9 @@ public class SyncManager
                 {
                     if (PairStates[h].LocalItems[i].StoragePath == PairStates[h].FileIndex.Entries[j].Path)
                     {
-                        if (PairStates[h].LocalItems[i].IsFolder())
+                        if (PairStates[h].LocalItems[i].IsFile())
                         {
-                            long num2 = PairStates[h].LocalItems[i].D().Ticks / 10000000L;
+                            long num2 = PairStates[h].LocalItems[i].GetModifiedTime().Ticks / 10000000L;
                             long num3 = PairStates[h].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                             if (num2 == num3)
                             {
@@ -939,7 +939,7 @@ public class SyncManager
 
     public StorageFolder GetPairRoot(int h)
     {
-        return PairStates[h].Storage.Do(PairStates[h].BucketName + Messages.O() + PairStates[h].SystemFolder + Messages.W(), true);
+        return PairStates[h].Storage.GetFolder(PairStates[h].BucketName + Messages.O() + PairStates[h].SystemFolder + Messages.W(), true);
     }
 
     public DateTime ProbeRemoteTime(SyncOperation h, int i)
@@ -949,10 +949,10 @@ public class SyncManager
         FileInfo fileInfo = new FileInfo(text);
         fileInfo.Create().Close();
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        StorageFile file = localClient.DP(text, true);
+        StorageFile file = localClient.GetFile(text, true);
         SyncRequest request = new SyncRequest(file, i);
         request.StoragePath = PairStates[i].CloudFolder;
-        DateTime result = request.D();
+        DateTime result = request.GetModifiedTime();
         StorageFolder root = GetPairRoot(i);
         try
         {
@@ -1057,12 +1057,12 @@ public class SyncManager
         SyncRequest request;
         if (h.Etag == Messages.O())
         {
-            StorageFolder folder = PairStates[i].Storage.Do(path, true);
+            StorageFolder folder = PairStates[i].Storage.GetFolder(path, true);
             request = new SyncRequest(folder, i);
         }
         else
         {
-            StorageFile file = PairStates[i].Storage.DP(path, true);
+            StorageFile file = PairStates[i].Storage.GetFile(path, true);
             request = new SyncRequest(file, i);
         }
         request.StoragePath = text;
@@ -1637,81 +1637,81 @@ public class SyncManager
     private void OnQueueItemCompleted(object h, QueueItemEventArgs i)
     {
         Interlocked.Decrement(ref PendingOperations);
-        SyncOperation operation = i.GetItem().Do;
-        int level = i.GetItem().DO.Level;
+        SyncOperation operation = i.GetItem().Operation;
+        int level = i.GetItem().Item.Level;
         switch (operation)
         {
             case SyncOperation.Download:
                 {
                     Interlocked.Increment(ref DownloadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().DP == CommandQueue.QueueItemStatus.Done)
+                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request = RefreshItemFromCloud(i.GetItem().DO, level);
-                        StateStore.SaveRecord(request, i.GetItem().DO, PairStates[level].StateKey);
+                        SyncRequest request = RefreshItemFromCloud(i.GetItem().Item, level);
+                        StateStore.SaveRecord(request, i.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DownloadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().DO, SyncOperation.Downloaded);
+                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Downloaded);
                     break;
                 }
             case SyncOperation.Doubleload:
                 {
                     Interlocked.Increment(ref DownloadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().DP == CommandQueue.QueueItemStatus.Done)
+                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request2 = RefreshItemFromCloud(i.GetItem().DO, level);
-                        StateStore.SaveRecord(request2, i.GetItem().DO, PairStates[level].StateKey);
+                        SyncRequest request2 = RefreshItemFromCloud(i.GetItem().Item, level);
+                        StateStore.SaveRecord(request2, i.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DownloadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().DO, SyncOperation.Downloaded);
+                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Downloaded);
                     break;
                 }
             case SyncOperation.Upload:
                 {
                     Interlocked.Increment(ref UploadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().DP == CommandQueue.QueueItemStatus.Done)
+                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        DateTime remoteTime = GetRemoteTimestamp(i.GetItem().DO, level);
-                        StateStore.SaveRecordAt(i.GetItem().DO, remoteTime, PairStates[level].StateKey);
+                        DateTime remoteTime = GetRemoteTimestamp(i.GetItem().Item, level);
+                        StateStore.SaveRecordAt(i.GetItem().Item, remoteTime, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref UploadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().DO, SyncOperation.Uploaded);
+                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Uploaded);
                     break;
                 }
             case SyncOperation.DeleteFromCloud:
                 {
                     Interlocked.Increment(ref DeletedCloudCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().DP == CommandQueue.QueueItemStatus.Done)
+                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        StateStore.DeleteRecord(i.GetItem().DO, PairStates[level].StateKey);
+                        StateStore.DeleteRecord(i.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DeletedCloudCount);
                     }
-                    NotifyItemProcessed(i.GetItem().DO, SyncOperation.DeletedFromCloud);
+                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.DeletedFromCloud);
                     break;
                 }
             case SyncOperation.DeleteFromLocal:
                 Interlocked.Increment(ref DeletedLocalCount);
                 Interlocked.Increment(ref CompletedCount);
-                if (i.GetItem().DP == CommandQueue.QueueItemStatus.Done)
+                if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                 {
-                    StateStore.DeleteRecord(i.GetItem().DO, PairStates[level].StateKey);
+                    StateStore.DeleteRecord(i.GetItem().Item, PairStates[level].StateKey);
                 }
-                NotifyItemProcessed(i.GetItem().DO, SyncOperation.DeletedFromLocal);
+                NotifyItemProcessed(i.GetItem().Item, SyncOperation.DeletedFromLocal);
                 break;
         }
     }
@@ -1725,19 +1725,19 @@ public class SyncManager
         string str = i.BucketName + Messages.ak() + StringCodec.DecodeBase64(h);
         try
         {
-            StorageFile file = storage.DP(text, true);
-            if (!file.Cr())
+            StorageFile file = storage.GetFile(text, true);
+            if (!file.Exists())
             {
                 string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User);
                 string text2 = environmentVariable + Messages.o() + h;
                 FileInfo fileInfo = new FileInfo(text2);
                 fileInfo.Create().Close();
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-                StorageFile localFile = localClient.DP(text2, true);
+                StorageFile localFile = localClient.GetFile(text2, true);
                 SyncRequest request = new SyncRequest(localFile, 0);
                 request.StoragePath = h;
                 request.SetAccessTime(DateTime.Now);
-                StorageFolder folder = storage.Do(i.BucketName + Messages.aK(), true);
+                StorageFolder folder = storage.GetFolder(i.BucketName + Messages.aK(), true);
                 try
                 {
                     markerScheduler.Enqueue(request, folder, SyncOperation.UploadMarker);
@@ -1771,8 +1771,8 @@ public class SyncManager
         string str = i.BucketName + Messages.ak() + StringCodec.DecodeBase64(h);
         try
         {
-            StorageFolder folder = storage.Do(text, true);
-            if (!folder.Cr())
+            StorageFolder folder = storage.GetFolder(text, true);
+            if (!folder.Exists())
             {
                 string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User);
                 string text2 = environmentVariable + Messages.o() + h;
@@ -1782,10 +1782,10 @@ public class SyncManager
                     directoryInfo.Create();
                 }
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-                StorageFolder localFolder = localClient.Do(text2, false);
+                StorageFolder localFolder = localClient.GetFolder(text2, false);
                 SyncRequest request = new SyncRequest(localFolder, 0);
                 request.StoragePath = h;
-                StorageFolder targetFolder = storage.Do(i.BucketName + Messages.ak(), true);
+                StorageFolder targetFolder = storage.GetFolder(i.BucketName + Messages.ak(), true);
                 try
                 {
                     markerScheduler.Enqueue(request, targetFolder, SyncOperation.Upload);
@@ -1814,22 +1814,22 @@ public class SyncManager
     {
         StorageClient storage = StoreFactory.CreateStore(h.Settings);
         List<string> list = new List<string>();
-        StorageFolder root = storage.a();
-        StorageFolder folder = root.cJ(h.BucketName + Messages.aN(), true);
+        StorageFolder root = storage.GetRoot();
+        StorageFolder folder = root.GetFolder(h.BucketName + Messages.aN(), true);
         StorageListOptions options = null;
-        StorageEntry[] array = folder.cG(Messages.P(), options);
+        StorageEntry[] array = folder.List(Messages.P(), options);
         foreach (StorageEntry entry in array)
         {
-            if (!(entry.CS() == Messages.an()))
+            if (!(entry.Name == Messages.an()))
             {
                 try
                 {
-                    string item = StringCodec.DecodeBase64(entry.CS());
+                    string item = StringCodec.DecodeBase64(entry.Name);
                     list.Add(item);
                 }
                 catch (Exception ex)
                 {
-                    Log.ErrorFormat(Messages.aO(), entry.CS(), ex.Message);
+                    Log.ErrorFormat(Messages.aO(), entry.Name, ex.Message);
                 }
             }
         }
