@@ -185,7 +185,7 @@ public class SyncManager
         else
         {
             IsConfigured = 1;
-            if (h.CommonOptions.DeleteToTrash == 0)
+            if (h.CommonOptions.DeleteToTrash == YesNo.no)
             {
                 DeleteToTrash = false;
             }
@@ -224,7 +224,7 @@ public class SyncManager
                     }
                     PairStates[k].Storage = StoreFactory.CreateStore(byId.Settings);
                     PairStates[k].DisplayName = h.PairSettings[k].Name;
-                    PairStates[k].SystemFolder = h.CommonOptions.SystemFolder;
+                    PairStates[k].SystemFolder = Messages.t();
                     PairStates[k].IsActive = h.PairSettings[k].Active;
                     if (PairStates[k].IsActive)
                     {
@@ -293,7 +293,7 @@ public class SyncManager
         else
         {
             IsConfigured = 1;
-            if (h.CommonOptions.DeleteToTrash == 0)
+            if (h.CommonOptions.DeleteToTrash == YesNo.no)
             {
                 DeleteToTrash = false;
             }
@@ -381,7 +381,7 @@ public class SyncManager
                 SyncTimer.Stop();
                 SyncTimer.Start(0L, SyncPeriod);
             }
-            if (loadedSettings.CommonOptions.DeleteToTrash == 0)
+            if (loadedSettings.CommonOptions.DeleteToTrash == YesNo.no)
             {
                 DeleteToTrash = false;
             }
@@ -867,7 +867,7 @@ public class SyncManager
             result = SyncOperation.OnlyUpload;
         }
         bool flag = HasLocalChanges(h);
-        if (flag)
+        if (flag && result != SyncOperation.OnlyDownload)
         {
             result = SyncOperation.OnlyUpload;
         }
@@ -944,7 +944,7 @@ public class SyncManager
 
     public DateTime ProbeRemoteTime(SyncOperation h, int i)
     {
-        string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User);
+        string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
         string text = environmentVariable + Messages.o() + PairStates[i].FolderHash;
         FileInfo fileInfo = new FileInfo(text);
         fileInfo.Create().Close();
@@ -1016,14 +1016,6 @@ public class SyncManager
             {
                 case SyncOperation.Nothing:
                     break;
-                case SyncOperation.Upload:
-                    {
-                        int revision = PairStates[h].FileIndex.Entries[i].Revision;
-                        SyncRequest request = PairStates[h].LocalItems[revision];
-                        StorageFolder folder = ResolveCloudFolder(request, h);
-                        QueueTransfer(request, folder, SyncOperation.Upload, h);
-                        break;
-                    }
                 case SyncOperation.Delete:
                     {
                         SyncRequest request2 = CreateRequestFromEntry(PairStates[h].FileIndex.Entries[i], h);
@@ -1155,7 +1147,7 @@ public class SyncManager
         {
             for (int j = i + 1; j < count; j++)
             {
-                if (PairStates[h].TrashItems[i].StoragePath.Contains(PairStates[h].TrashItems[j].StoragePath))
+                if (PairStates[h].TrashItems[i].StoragePath.StartsWith(PairStates[h].TrashItems[j].StoragePath + Messages.o()))
                 {
                     PairStates[h].TrashItems[i].IsIncluded = false;
                     break;
@@ -1287,7 +1279,7 @@ public class SyncManager
     {
         if (SyncPhase == 0)
         {
-            if (SyncMode == ManualAuto.auto)
+            if (SyncMode == ManualAuto.manual)
             {
                 if (IsSyncPaused())
                 {
@@ -1367,7 +1359,7 @@ public class SyncManager
                             RecordPairResult(SyncOperation.Nothing, i);
                         }
                     }
-                    if (SyncMode == ManualAuto.auto && QueuedCount > 0)
+                    if (SyncMode == ManualAuto.manual && QueuedCount > 0)
                     {
                         QueuedCount = 0;
                         SyncPhase = 0;
@@ -1376,7 +1368,7 @@ public class SyncManager
                         CompletedCount = 0;
                         ReportSyncResult(CompletedCount);
                     }
-                    if (SyncMode == ManualAuto.auto)
+                    if (SyncMode == ManualAuto.manual)
                     {
                         i = PairStates.Count - 1;
                     }
@@ -1711,6 +1703,10 @@ public class SyncManager
                 {
                     StateStore.DeleteRecord(i.GetItem().Item, PairStates[level].StateKey);
                 }
+                else
+                {
+                    Interlocked.Decrement(ref DeletedLocalCount);
+                }
                 NotifyItemProcessed(i.GetItem().Item, SyncOperation.DeletedFromLocal);
                 break;
         }
@@ -1728,7 +1724,7 @@ public class SyncManager
             StorageFile file = storage.GetFile(text, true);
             if (!file.Exists())
             {
-                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User);
+                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
                 string text2 = environmentVariable + Messages.o() + h;
                 FileInfo fileInfo = new FileInfo(text2);
                 fileInfo.Create().Close();
@@ -1774,7 +1770,7 @@ public class SyncManager
             StorageFolder folder = storage.GetFolder(text, true);
             if (!folder.Exists())
             {
-                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User);
+                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
                 string text2 = environmentVariable + Messages.o() + h;
                 DirectoryInfo directoryInfo = new DirectoryInfo(text2);
                 if (!directoryInfo.Exists)
