@@ -4,6 +4,9 @@ using TorbeRo.Box.Engine;
 
 namespace TorbeRo.Client.Command
 {
+    /// <summary>
+    /// The results a queue item can have (the engine takes every one but Done as a failure).
+    /// </summary>
     public static class CommandQueue
     {
         public enum QueueItemStatus
