@@ -13,7 +13,7 @@ namespace TorbeRo.Box.TrayApp
     public class TestForm : Form
     {
         
-        public SyncController State;
+        public SyncManager State;
         private System.ComponentModel.IContainer components;
         private Button globalQueryButton;
         private ListView queryListView;
@@ -58,13 +58,13 @@ namespace TorbeRo.Box.TrayApp
             syncWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(Worker_RunWorkerCompleted);
         }
 
-        public void ApplyState(SyncController state)
+        public void ApplyState(SyncManager state)
         {
             State = state;
-            if (State.cO.Count > 0)
+            if (State.PairStates.Count > 0)
             {
                 Text = Application.StartupPath;
-                accountLabel.Text = StringTable.GetString34() + State.cO[State.Cy].cy + StringTable.GetString35() + State.cO[State.Cy].cZ + StringTable.GetString36() + State.cO[State.Cy].cz + StringTable.GetString37();
+                accountLabel.Text = StringTable.GetString34() + State.PairStates[State.FirstActivePair].DisplayName + StringTable.GetString35() + State.PairStates[State.FirstActivePair].LocalFolder + StringTable.GetString36() + State.PairStates[State.FirstActivePair].RemotePrefix + StringTable.GetString37();
                 
             }
         }
@@ -77,37 +77,37 @@ namespace TorbeRo.Box.TrayApp
             localQuery1Button.Enabled = true;
             globalQueryButton.Enabled = true;
 
-            summaryLabel.Text = State.cE.A();
+            summaryLabel.Text = State.StateStore.GetTotalElapsed();
             if (e.Error != null)
             {
                 resultLabel.Text = e.Error.Message;
             }
             else
             {
-                resultLabel.Text = State.ci.ToString();
+                resultLabel.Text = State.OperationCount.ToString();
             }
-            timer1Label.Text = State.ca.Elapsed.ToString();
-            timer2Label.Text = State.cB.Elapsed.ToString();
-            timer3Label.Text = State.cb.Elapsed.ToString();
-            timer4Label.Text = State.cC.Elapsed.ToString();
-            countersLabel.Text = StringTable.GetString38() + State.cM.ToString() + StringTable.GetString39() + State.cm.ToString() + StringTable.GetString40() + State.cL.ToString() + StringTable.GetString41() + State.cl.ToString() + StringTable.GetString42();
+            timer1Label.Text = State.ComparisonStopwatch.Elapsed.ToString();
+            timer2Label.Text = State.LocalScanStopwatch.Elapsed.ToString();
+            timer3Label.Text = State.RemoteScanStopwatch.Elapsed.ToString();
+            timer4Label.Text = State.StateStopwatch.Elapsed.ToString();
+            countersLabel.Text = StringTable.GetString38() + State.UploadedCount.ToString() + StringTable.GetString39() + State.DownloadedCount.ToString() + StringTable.GetString40() + State.DeletedLocalCount.ToString() + StringTable.GetString41() + State.DeletedCloudCount.ToString() + StringTable.GetString42();
 
         }
 
         private void Worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            State.a();
+            State.ExecuteSyncCycle();
         }
 
         private void GlobalQuery_Click(object sender, EventArgs e)
         {
-            State.A(State.Cy);
+            State.RefreshLocalItems(State.FirstActivePair);
             queryListView.Items.Clear();
-            for (int i = 0 ; i < State.cO[State.Cy].Da.Count ; i++)
+            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].LocalItems.Count ; i++)
             {
-                queryListView.Items.Add(State.cO[State.Cy].Da[i].a());
-                queryListView.Items[i].SubItems.Add(State.cO[State.Cy].Da[i].c().ToLocalTime().ToString());
-                queryListView.Items[i].SubItems.Add(State.cO[State.Cy].Da[i].D().ToLocalTime().ToString());
+                queryListView.Items.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetFullPath());
+                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetModifiedTime().ToLocalTime().ToString());
             }
         }
 
@@ -118,15 +118,15 @@ namespace TorbeRo.Box.TrayApp
             localQuery3Button.Enabled = false;
             globalQueryButton.Enabled = false;
 
-            State.b(State.Cy);
+            State.RefreshCloudItems(State.FirstActivePair);
             queryListView.Items.Clear();
-            for (int i = 0 ; i < State.cO[State.Cy].DB.Count ; i++)
+            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].CloudItems.Count ; i++)
             {
                
-                queryListView.Items.Add(State.cO[State.Cy].DB[i].a());
+                queryListView.Items.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetFullPath());
                 queryListView.Items[i].SubItems.Add(StringTable.GetString43());
-                queryListView.Items[i].SubItems.Add(State.cO[State.Cy].DB[i].c().ToLocalTime().ToString());
-                queryListView.Items[i].SubItems.Add(State.cO[State.Cy].DB[i].D().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetModifiedTime().ToLocalTime().ToString());
             }
             
             localQuery2Button.Enabled = true;
@@ -138,15 +138,15 @@ namespace TorbeRo.Box.TrayApp
         private void localQuery2_Click(object sender, EventArgs e)
         {
             localListView.Items.Clear();
-            State.c(State.Cy);
+            State.SaveState(State.FirstActivePair);
 
-            for (int i = 0 ; i < State.cO[State.Cy].Db.Cm.Count ; i++)
+            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].FileIndex.Entries.Count ; i++)
             {
-                localListView.Items.Add(State.cO[State.Cy].Db.Cm[i].CO);
-                localListView.Items[i].SubItems.Add(State.cO[State.Cy].Db.Cm[i].Co.ToLocalTime().ToString());
-                localListView.Items[i].SubItems.Add(State.cO[State.Cy].Db.Cm[i].CP.ToLocalTime().ToString());
-                localListView.Items[i].SubItems.Add(State.cO[State.Cy].Db.Cm[i].Cp.ToLocalTime().ToString()); 
-                localListView.Items[i].SubItems.Add(State.cO[State.Cy].Db.Cm[i].CQ);                
+                localListView.Items.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].Path);
+                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].CreatedUtc.ToLocalTime().ToString());
+                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].ModifiedUtc.ToLocalTime().ToString());
+                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].ServerModifiedUtc.ToLocalTime().ToString()); 
+                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].Etag);                
             }
         }
 
@@ -162,7 +162,7 @@ namespace TorbeRo.Box.TrayApp
 
         private void cleanQuery_Click(object sender, EventArgs e)
         {
-            State.ce.A(30L, 30L);
+            State.SyncTimer.Start(30L, 30L);
         }
 
         
