@@ -141,7 +141,7 @@ namespace TorbeRo.Box.TrayApp.Controls
 		{
 			BeginUpdate();
 
-			ImageList = CloudStorageHelper.ImageList16;
+			SetImageList(CloudStorageHelper.ImageList16);
 
 			ClearItems();
 
@@ -178,7 +178,7 @@ namespace TorbeRo.Box.TrayApp.Controls
 		protected override void OnDropDown(EventArgs e)
 		{
 			if ((this.Items.Count > 0) && (this.Items[0] == SelectStringItem))
-				RemoveItem(0);
+				RemoveItemAt(0);
 
 			base.OnDropDown(e);
 		}

@@ -11,8 +11,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using TorbeRo.Box.Engine;
+using TorbeRo.Client;
 
 
 namespace TorbeRo.Box.TrayApp.Controls
@@ -385,11 +387,11 @@ namespace TorbeRo.Box.TrayApp.Controls
             try
             {
                 List<string> directories = new List<string>();
-                CloudInstance provider = SessionFactory.Create(m_accountSettings.Settings);
+                StorageClient provider = StoreFactory.CreateStore(m_accountSettings.Settings);
 
-                foreach (CloudFolder item in provider.GetRoot().GetFolders())
+                foreach (StorageFolder item in provider.GetRoot().List("", null).OfType<StorageFolder>())
                 {
-                    directories.Add(((CloudFolderNode)item).Name);
+                    directories.Add(((StorageEntry)item).Name);
                 }
                 // Sorted with the default string comparer, so the list is alphabetical whatever
                 // order the provider returns.

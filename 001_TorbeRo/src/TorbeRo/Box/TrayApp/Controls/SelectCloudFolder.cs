@@ -357,7 +357,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             ImageHelpers.Initialize();
             try
             {
-                e.Result = SyncController.GetCloudFolders(m_accountSettings).ToArray();
+                e.Result = SyncManager.ListBucketFolders(m_accountSettings).ToArray();
 
             }
             catch (Exception ex)

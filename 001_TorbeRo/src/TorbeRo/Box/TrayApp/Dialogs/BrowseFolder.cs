@@ -7,9 +7,12 @@ using TorbeRo.Base;
 using TorbeRo.Box.Engine;
 using TorbeRo.Box.TrayApp.Properties;
 using TorbeRo.Shared.Controls;
+using TorbeRo.Client;
 
 namespace TorbeRo.Box.TrayApp.Dialogs
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [Obfuscation]
     public class BrowseFolder : BaseDialog
     {
@@ -28,27 +31,27 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             btnOK.Enabled = browserTree.Valid;
         }
 
-        public void SetCloudInstance( CloudInstance instance, string path )
+        public void SetCloudInstance( StorageClient instance, string path )
         {
-            browserTree.Fill( instance.Client(), path );
+            browserTree.Fill( instance, path );
         }
 
-        public void SetCloudInstance( CloudInstance instance, CloudFolder folder )
+        public void SetCloudInstance( StorageClient instance, StorageFolder folder )
         {  
             var path = folder == null ? string.Empty : folder.Path;
-            browserTree.Fill( instance.Client(), path );
+            browserTree.Fill( instance, path );
         }
 
-        public void SetCloudInstance( CloudInstance instance, CloudFolder root, string path )
+        public void SetCloudInstance( StorageClient instance, StorageFolder root, string path )
         {
             path = path ?? string.Empty;
             browserTree.Fill( root, path );
         }
 
-        public void SetCloudInstance(CloudInstance instance, FolderLocator folder)
+        public void SetCloudInstance(StorageClient instance, FolderLocator folder)
         {
             var path = folder == null ? string.Empty : folder.strFolder;
-            browserTree.Fill(instance.Client(), path);
+            browserTree.Fill(instance, path);
         }
 
         public string SelectedPath
@@ -59,7 +62,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             }
         }
 
-        public new CloudFolder SelectedFolder
+        public new StorageFolder SelectedFolder
         {
             get
             {
@@ -131,7 +134,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             // BrowseFolder
             // 
             resources.ApplyResources(this, "$this");
-            this.CancelButton = this.btnOK;
+            this.CancelButton = this.btnCancel;
             this.Controls.Add(this.browserTree);
             this.Controls.Add(this.lblDescription);
             this.Controls.Add(this.line);

@@ -53,10 +53,11 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			if (pairOptions.NeedCreateNewSyncFolder)
 			{
 				var accountSettings = ProductSettings.RegisteredAccounts.GetById(m_pairSettings.AccountID.ToString());
-				SyncController.CreateFolder(m_pairSettings.CloudFolder, accountSettings);
-				SyncController.SetMetadata(m_pairSettings.CloudFolder, accountSettings);
+				SyncManager.CreateFolderMarker(m_pairSettings.CloudFolder, accountSettings);
+				SyncManager.CreateUploadMarker(m_pairSettings.CloudFolder, accountSettings);
 			}
 			ProductSettings.Save();
+			DialogResult = DialogResult.OK;
 		}
 
 		private void PairSettingsDialog_Load(object sender, EventArgs e)
@@ -106,6 +107,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			// 
 			resources.ApplyResources(this.btnOK, "btnOK");
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+			// Mono closes a modal form as soon as DialogResult is set, before the Click handler could refuse: OK is set by the handler.
+			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
 			// 
 			// bottomLine
 			// 

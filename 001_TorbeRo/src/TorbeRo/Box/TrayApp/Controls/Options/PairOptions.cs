@@ -8,6 +8,8 @@ using TorbeRo.Box.Engine;
 using System.Reflection;
 namespace TorbeRo.Box.TrayApp.Controls.Options
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [Obfuscation]
     public class PairOptions : BaseOptions
     {
@@ -43,11 +45,11 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
         private string CloudFolder
         {
-            get { return CloudFolderPaths.GetCloudFolderName(DisplayName); }
+            get { return StringCodec.EncodeBase64(DisplayName); }
             set
             {
                 string name = value ?? string.Empty;
-                m_setExistingCloudFolder = CloudFolderPaths.UnescapeCloudFolder(name);
+                m_setExistingCloudFolder = StringCodec.DecodeBase64(name);
             }
         }
 
@@ -203,7 +205,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
         void FillAccounts()
         {
-            cmbAccounts.AccountType = CloudType.Undefined;
+            cmbAccounts.AccountType = CloudType.Any;
             cmbAccounts.Init();
             cmbAccounts_SelectedIndexChanged(this, EventArgs.Empty);
         }
@@ -270,7 +272,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             BackgroundWorker backgroundWorker = (BackgroundWorker)sender;
             try
             {                
-                e.Result = SyncController.GetSyncronizationList((SolleToAccountSettings) e.Argument).ToArray();
+                e.Result = SyncManager.ListBucketFolders((SolleToAccountSettings) e.Argument).ToArray();
             }
             catch (Exception ex)
             {
@@ -420,7 +422,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             // 
             // pictureCloudFolder
             // 
-            pictureCloudFolder.Image = Resources.cloudberry_icon32;
+            pictureCloudFolder.Image = Resources.tordafen_icon32;
             resources.ApplyResources(pictureCloudFolder, "pictureCloudFolder");
             pictureCloudFolder.Name = "pictureCloudFolder";
             pictureCloudFolder.TabStop = false;

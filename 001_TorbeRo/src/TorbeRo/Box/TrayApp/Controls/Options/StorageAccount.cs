@@ -22,6 +22,8 @@ using TorbeRo.Box.TrayApp.Properties;
 
 namespace TorbeRo.Box.TrayApp.Controls.Options
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [System.Reflection.Obfuscation]
     public partial class StorageAccount : BaseOptions
     {
@@ -117,13 +119,14 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 SolleToAccountSettings accountSettings = ((object[]) e.Argument)[0] as SolleToAccountSettings;
                 PairSettings pairSettings = ((object[]) e.Argument)[1] as PairSettings;
 
-                List<string> existingSynchrinizations = SyncController.GetExistingSynchronizations(accountSettings);
+                List<string> existingSynchrinizations = SyncManager.ListBucketFolders(accountSettings);
                 // Folders are created only when no existing synchronization already has the pair's
                 // Name; if the name is found, nothing is created and the run counts as a success.
                 if (!existingSynchrinizations.Contains(pairSettings.Name))
                 {
-                    SyncController.CreateFolder(pairSettings.CloudFolder, accountSettings);
-                    SyncController.CreateSystemFolders(pairSettings.CloudFolder, accountSettings);
+                    if (SyncManager.CreateFolderMarker(pairSettings.CloudFolder, accountSettings) == 0
+                        || SyncManager.CreateUploadMarker(pairSettings.CloudFolder, accountSettings) == 0)
+                        throw new Exception("Could not create the cloud folder " + pairSettings.Name);
                 }
 
                 if (backgroundWorker1.CancellationPending)

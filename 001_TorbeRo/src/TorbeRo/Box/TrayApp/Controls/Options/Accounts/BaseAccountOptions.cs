@@ -12,10 +12,12 @@ using TorbeRo.Client.Options;
 using System.ComponentModel;
 namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [System.Reflection.Obfuscation]
     public class BaseAccountOptions : BaseOptions
     {
-        protected CloudType m_cloudType = CloudType.Amazon;
+        protected CloudType m_cloudType = CloudType.AmazonS3;
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Localizable(false), Browsable(false)]
@@ -197,8 +199,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
                     throw new Exception("Settings not defined.");
                 }
 
-                CloudInstance cloudInstance = SessionFactory.CreateInstance(settings);
-                cloudInstance.GetClient().TestConnection(sync);
+                StorageClient cloudInstance = StoreFactory.CreateStore(settings);
+                cloudInstance.TestConnection(sync);
             }
             catch (Exception ex)
             {
@@ -263,7 +265,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
         protected virtual void Init(SolleToAccountSettings settings)
         {
             m_skipOnChanged = true;
-            selectBucket.Init(settings);
+            selectBucket.Init((SolleToAccountSettings)settings.Clone());
             
             lnkTestCertificate.Enabled = IsAccountSpecified;
             btnTest.Enabled = IsAccountSpecified;

@@ -47,6 +47,9 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			InitializeComponent();
 			txtAccessKey.TextChanged += textBox_TextChanged;
 			txtSecurityKey.TextChanged += textBox_TextChanged;
+			txtServicePoint.TextChanged += textBox_TextChanged;
+			chkUseSSL.CheckedChanged += textBox_TextChanged;
+			chkGovCloud.CheckedChanged += textBox_TextChanged;
 		}
 
 		protected override SolleToAccountSettings CreateNewSettings()
@@ -63,6 +66,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			txtName.Text = setting.Name;
 			txtAccessKey.Text = setting.AWSKey;
 			txtSecurityKey.Text = setting.AWSSecret;
+			txtServicePoint.Text = setting.ServicePoint;
 
 			chkUseSSL.Checked = setting.UseSSL;
 			chkGovCloud.Checked = setting.IsGovCloudAccount;
@@ -77,6 +81,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			setting.Name = txtName.Text.Trim();
 			setting.AWSKey = txtAccessKey.Text;
 			setting.AWSSecret = txtSecurityKey.Text;
+			setting.ServicePoint = txtServicePoint.Text.Trim();
 			setting.UseSSL = chkUseSSL.Checked;
 			setting.IsGovCloudAccount = chkGovCloud.Checked;
 			
@@ -94,6 +99,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 		protected System.Windows.Forms.TextBox txtAccessKey;
 		protected System.Windows.Forms.Label lblSecurityKey;
 		protected System.Windows.Forms.Label lblAccessKey;
+		protected System.Windows.Forms.Label lblServicePoint;
+		protected System.Windows.Forms.TextBox txtServicePoint;
 
 		/// <summary>
 		/// Clean up any resources being used.
@@ -119,6 +126,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			this.lblSecurityKey = new System.Windows.Forms.Label();
 			this.txtAccessKey = new System.Windows.Forms.TextBox();
 			this.lblAccessKey = new System.Windows.Forms.Label();
+			this.lblServicePoint = new System.Windows.Forms.Label();
+			this.txtServicePoint = new System.Windows.Forms.TextBox();
 			((System.ComponentModel.ISupportInitialize)(this.pictureBox)).BeginInit();
 			this.panel.SuspendLayout();
 			this.topPanel.SuspendLayout();
@@ -155,6 +164,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			this.panel.Controls.Add(this.lblSecurityKey);
 			this.panel.Controls.Add(this.txtAccessKey);
 			this.panel.Controls.Add(this.lblAccessKey);
+			this.panel.Controls.Add(this.lblServicePoint);
+			this.panel.Controls.Add(this.txtServicePoint);
 			resources.ApplyResources(this.panel, "panel");
 			this.panel.Controls.SetChildIndex(this.selectBucket, 0);
 			this.panel.Controls.SetChildIndex(this.lnkTestCertificate, 0);
@@ -199,6 +210,16 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			// 
 			resources.ApplyResources(this.lblAccessKey, "lblAccessKey");
 			this.lblAccessKey.Name = "lblAccessKey";
+			// 
+			// lblServicePoint
+			// 
+			resources.ApplyResources(this.lblServicePoint, "lblServicePoint");
+			this.lblServicePoint.Name = "lblServicePoint";
+			// 
+			// txtServicePoint
+			// 
+			resources.ApplyResources(this.txtServicePoint, "txtServicePoint");
+			this.txtServicePoint.Name = "txtServicePoint";
 			// 
 			// S3Options
 			// 
