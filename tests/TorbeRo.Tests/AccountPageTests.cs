@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using TorbeRo.Box.Engine;
+using TorbeRo.Box.TrayApp.Controls;
+using TorbeRo.Box.TrayApp.Controls.Options;
+using TorbeRo.Box.TrayApp.Controls.Options.Accounts;
+using TorbeRo.Box.TrayApp.Dialogs;
+using TorbeRo.Client;
+using TorbeRo.Client.Options;
+using Xunit;
+using UiText = TorbeRo.Box.TrayApp.Properties.Resources;
+
+namespace TorbeRo.Tests
+{
+    public class AccountPageTests
+    {
+        internal static void Pump(Func<bool> done)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(30); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(10))
+                Application.DoEvents();
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// Fills an S3 account page for the server and picks the bucket from the list the page loads.
+        /// </summary>
+        internal static void FillAccount(S3Options page, MotoServer moto, string name, string bucketName)
+        {
+            UiScript.Field<TextBox>(page, "txtName").Text = name;
+            UiScript.Field<TextBox>(page, "txtAccessKey").Text = "test-key";
+            UiScript.Field<TextBox>(page, "txtSecurityKey").Text = "test-secret";
+            UiScript.Field<TextBox>(page, "txtServicePoint").Text = moto.ServicePoint;
+            UiScript.Field<CheckBox>(page, "chkUseSSL").Checked = false;
+            PickBucket(page, bucketName);
+        }
+
+        internal static void PickBucket(BaseAccountOptions page, string bucketName)
+        {
+            var bucket = UiScript.Field<SelectBucket>(page, "selectBucket");
+            var list = UiScript.Field<ComboBox>(bucket, "cmbBuckets");
+            typeof(SelectBucket).GetMethod("cmbBuckets_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bucket, new object[] { list, EventArgs.Empty });
+            Pump(() => !UiScript.Field<bool>(bucket, "m_loading"));
+            list.DroppedDown = false;
+            Assert.Contains(bucketName, list.Items.Cast<string>());
+            list.SelectedItem = bucketName;
+        }
+
+        private static S3Options AccountPage(OptionsDialog dialog)
+        {
+            return (S3Options)UiScript.Field<BaseAccountOptions>(UiScript.Field<StorageAccount>(dialog, "storageAccount"), "m_accountOptionsControl");
+        }
+
+        private static string ErrorText(ErrorForm form)
+        {
+            Pump(() => !UiScript.Field<ProgressBar>(form, "progressBar").Visible);
+            string text = UiScript.Field<Label>(form, "lblDescr").Text + UiScript.Field<RichTextBox>(form, "tbDetails").Text;
+            UiScript.Field<Button>(form, "bOk").PerformClick();
+            return text;
+        }
+
+        [Fact]
+        public void OptionsDialogTestsAndSavesTheAccountWithThePairsCloudFolderAndRefusesAWrongKey()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                moto.CreateBucket("box");
+                moto.CreateBucket("other");
+                string shown = null;
+                using (var dialog = new OptionsDialog())
+                {
+                    dialog.Show();
+                    Application.DoEvents();
+                    S3Options page = AccountPage(dialog);
+                    FillAccount(page, moto, "moto", "box");
+                    using (var script = new UiScript().On<ErrorForm>(f => shown = ErrorText(f)))
+                    {
+                        UiScript.Field<Button>(page, "btnTest").PerformClick();
+                        Assert.True(script.Done);
+                    }
+                    Assert.Equal(UiText.strConnectionSuccess, shown);
+                    using (new UiScript())
+                        UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                    Assert.True(dialog.IsDisposed);
+                }
+                TestProfile.Reset();
+                var account = ProductSettings.RegisteredAccounts.CBSettingsCollection.Single();
+                var s3 = (S3Settings)account.Settings;
+                Assert.Equal(new object[] { "moto", "box", "test-secret", moto.ServicePoint, false },
+                    new object[] { s3.Name, account.BucketName, s3.AWSSecret, s3.ServicePoint, s3.UseSSL });
+                PairSettings pair = ProductSettings.Instance.PairSettings.Single();
+                Assert.Equal(new Guid(s3.ID), pair.AccountID);
+                StorageClient client = StoreFactory.CreateStore(s3);
+                Assert.True(client.GetFolder("box/.CloudBerryBoxSync/" + pair.CloudFolder, false).Exists());
+                Assert.True(client.GetFile("box/.CloudBerryBoxSync/.markers/" + pair.CloudFolder, false).Exists());
+                Assert.Equal(new[] { pair.Name }, SyncManager.ListBucketFolders(account));
+
+                string saved = File.ReadAllText(ProductSettings.AccountsSettingsFullPath);
+                using (var dialog = new OptionsDialog())
+                {
+                    dialog.Show();
+                    Application.DoEvents();
+                    S3Options page = AccountPage(dialog);
+                    Assert.Equal("moto", UiScript.Field<TextBox>(page, "txtName").Text);
+                    moto.RefuseKeys();
+                    string file = Path.Combine(profile.Root, "export.cb_cfg");
+                    File.WriteAllText(file, "<ExportProfile><Data><SettingsCollection xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Settings xsi:type=\"S3Settings\">"
+                        + "<Name>Work</Name><ID>2</ID><AWSKey>AKIDWORK</AWSKey><UseSSL>false</UseSSL><AWSSecret>" + Settings.Encrypt("s3cr3t") + "</AWSSecret></Settings></SettingsCollection></Data></ExportProfile>");
+                    using (var script = new UiScript().On<ImportSettings>(d =>
+                    {
+                        UiScript.Field<TextBox>(d, "txtImportFile").Text = file;
+                        typeof(ImportSettings).GetMethod("cbxSelectAccount_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { d, EventArgs.Empty });
+                        UiScript.Field<ComboBox>(d, "cbxSelectAccount").SelectedIndex = 0;
+                        UiScript.Field<Button>(d, "btnOK").PerformClick();
+                    }))
+                    {
+                        typeof(BaseAccountOptions).GetMethod("lnkImport_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, null });
+                        Assert.True(script.Done);
+                    }
+                    Assert.Equal(new[] { "Work", "AKIDWORK", "s3cr3t" }, new[] { "txtName", "txtAccessKey", "txtSecurityKey" }.Select(n => UiScript.Field<TextBox>(page, n).Text));
+                    UiScript.Field<TextBox>(page, "txtServicePoint").Text = moto.ServicePoint;
+                    using (var script = new UiScript().On<ErrorForm>(f => shown = ErrorText(f)))
+                    {
+                        UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                        Assert.True(script.Done);
+                    }
+                    Assert.Contains("Access Key Id", shown);
+                    Assert.False(dialog.IsDisposed);
+                    Assert.Equal(saved, File.ReadAllText(ProductSettings.AccountsSettingsFullPath));
+                }
+            }
+        }
+    }
+}
