@@ -408,7 +408,8 @@ namespace TorbeRo.Box.Engine
 				{
 					for (int i = 0; i < n; i++)
 					{
-						if (ps[i].AccountID.ToString() == _accid)
+						// The pair being edited (its old local folder) does not collide with itself.
+						if (ps[i].AccountID.ToString() == _accid && ps[i].LocalFolder + Path.DirectorySeparatorChar != _localfolder)
 						{
 							string el = ps[i].LocalFolder + Path.DirectorySeparatorChar;
 

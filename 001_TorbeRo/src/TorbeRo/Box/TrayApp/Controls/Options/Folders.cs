@@ -111,7 +111,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 			Settings settings;
 			foreach (PairSettings pairSettings in ProductSettings.Instance.PairSettings)
 			{
-				settings = ProductSettings.RegisteredAccounts.GetById(pairSettings.AccountID.ToString()).Settings;
+				settings = ProductSettings.RegisteredAccounts.GetById(pairSettings.AccountID.ToString())?.Settings;
 
 				if (settings == null)
 				{
@@ -141,6 +141,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             PairSettings pairSettings = (PairSettings)dataRow.Cells["Settings"].Value;
 
 			pairSettings.Active = enable;
+			ProductSettings.Save();
 
             Settings settings;
             Image image = ImageHelpers.GetAccountIcon(pairSettings, out settings);

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using TorbeRo.Box.Engine;
+using TorbeRo.Box.TrayApp.Controls;
+using TorbeRo.Box.TrayApp.Controls.Options;
+using TorbeRo.Box.TrayApp.Controls.Options.Accounts;
+using TorbeRo.Box.TrayApp.Dialogs;
+using TorbeRo.Client;
+using Xunit;
+
+namespace TorbeRo.Tests
+{
+    public class FoldersPageTests
+    {
+        private static PairSettings SavedPair()
+        {
+            return ProductSettings.Load(ProductSettings.ProductSettingsFullPath).PairSettings.SingleOrDefault(p => p.Name != "orphan");
+        }
+
+        [Fact]
+        public void FoldersPageAddsAPairOnANewAccountThenEditsDisablesAndRemovesIt()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                moto.CreateBucket("box");
+                moto.CreateBucket("other");
+                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = moto.Account(), BucketName = "other" });
+                ProductSettings.Instance.PairSettings.Add(new PairSettings { Name = "orphan", AccountID = Guid.NewGuid() });
+                string photos = Directory.CreateDirectory(Path.Combine(profile.Root, "Photos")).FullName;
+                string pictures = Directory.CreateDirectory(Path.Combine(profile.Root, "Pictures")).FullName;
+                using (var page = new Folders())
+                using (UiScript.Host(page))
+                {
+                    Func<string, Button> button = name => UiScript.Field<Button>(page, name);
+                    var grid = UiScript.Field<DataGridView>(page, "dataGridView");
+                    Action<PairSettingsDialog> waitForCloudFolders = d =>
+                        AccountPageTests.Pump(() => !UiScript.Field<System.ComponentModel.BackgroundWorker>(UiScript.Field<PairOptions>(d, "pairOptions"), "loadSyncWorker").IsBusy);
+                    using (var script = new UiScript()
+                        .On<PairSettingsDialog>(d =>
+                        {
+                            var options = UiScript.Field<PairOptions>(d, "pairOptions");
+                            var accounts = UiScript.Field<SelectAccountComboBox>(options, "cmbAccounts");
+                            Assert.Equal(new[] { "Create new account...", "moto" }, accounts.Items.Cast<object>().Select(i => i.ToString()));
+                            waitForCloudFolders(d);
+                            accounts.SelectedIndex = 0;
+                            waitForCloudFolders(d);
+                            Assert.Equal("second", accounts.Text);
+                            UiScript.Field<TextBox>(options, "txtNewCloudFolder").Text = "Photos";
+                            UiScript.Field<TextBox>(options, "txtLocalFolder").Text = photos;
+                            UiScript.Field<Button>(d, "btnOK").PerformClick();
+                        })
+                        .On<AddStorageAccount>(d =>
+                        {
+                            AccountPageTests.FillAccount((S3Options)UiScript.Field<BaseAccountOptions>(d, "m_accountOptionsControl"), moto, "second", "box");
+                            UiScript.Field<Button>(d, "btnOK").PerformClick();
+                        }))
+                    {
+                        button("btnAdd").PerformClick();
+                        Assert.True(script.Done);
+                    }
+                    SolleToAccountSettings second = Accounts.Load(ProductSettings.AccountsSettingsFullPath).CBSettingsCollection[1];
+                    PairSettings pair = SavedPair();
+                    Assert.Equal(new object[] { "second", "box", "Photos", photos, true, new Guid(second.Settings.ID) },
+                        new object[] { second.Settings.Name, second.BucketName, pair.Name, pair.LocalFolder, pair.Active, pair.AccountID });
+                    StorageClient client = StoreFactory.CreateStore(second.Settings);
+                    Assert.True(client.GetFolder("box/.CloudBerryBoxSync/" + pair.CloudFolder, false).Exists());
+                    Assert.True(client.GetFile("box/.CloudBerryBoxSync/.markers/" + pair.CloudFolder, false).Exists());
+                    Assert.Equal(1, grid.Rows.Count);
+                    Assert.Contains("second", grid.Rows[0].Cells["clmPath"].Value.ToString());
+
+                    grid.Rows[0].Selected = true;
+                    using (var script = new UiScript().On<PairSettingsDialog>(d =>
+                    {
+                        UiScript.Field<TextBox>(UiScript.Field<PairOptions>(d, "pairOptions"), "txtLocalFolder").Text = pictures;
+                        UiScript.Field<Button>(d, "btnOK").PerformClick();
+                    }))
+                    {
+                        button("btnEdit").PerformClick();
+                        Assert.True(script.Done);
+                    }
+                    Assert.Equal(pictures, SavedPair().LocalFolder);
+
+                    button("btnDisable").PerformClick();
+                    Assert.False(SavedPair().Active);
+                    Assert.True(button("btnEnable").Enabled);
+
+                    button("btnRemove").PerformClick();
+                    Assert.Null(SavedPair());
+                    Assert.Equal(0, grid.Rows.Count);
+                }
+            }
+        }
+    }
+}
