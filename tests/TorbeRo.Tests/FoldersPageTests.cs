@@ -93,5 +93,30 @@ namespace TorbeRo.Tests
                 }
             }
         }
+        [Fact]
+        public void BrowseFolderListsTheBucketsAndOpensTheFoldersDownToTheGivenPath()
+        {
+            using (var moto = new MotoServer())
+            using (new TestProfile())
+            using (var dialog = new BrowseFolder())
+            {
+                moto.CreateBucket("box");
+                moto.CreateBucket("other");
+                StorageClient client = StoreFactory.CreateStore(moto.Account());
+                client.GetFolder("box/photos", true).CreateFolder("2020");
+                client.GetFolder("box", true).CreateFolder("docs");
+                dialog.SetCloudInstance(client, "box/photos/2020");
+                dialog.Show();
+                AccountPageTests.Pump(() => dialog.SelectedFolder != null);
+                Assert.Equal("box/photos/2020", dialog.SelectedFolder.Path);
+                Assert.True(UiScript.Field<Button>(dialog, "btnOK").Enabled);
+                var tree = (TreeView)UiScript.Field<TorbeRo.Shared.Controls.BrowserTree>(dialog, "browserTree").Controls[0];
+                Func<TreeNodeCollection, string> names = nodes => string.Join(",", nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "box,other", "docs,photos", "2020" }, new[] { names(tree.Nodes), names(tree.Nodes[0].Nodes), names(tree.Nodes[0].Nodes[1].Nodes) });
+
+                typeof(Form).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dialog, new object[] { Keys.Escape });
+                Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
+            }
+        }
     }
 }

@@ -30,7 +30,8 @@ namespace TorbeRo.Shared.Controls
             m_tree.Dock = DockStyle.Fill;
             m_tree.HideSelection = false;
             m_tree.BeforeExpand += (s, e) => Load(e.Node);
-            m_tree.AfterSelect += (s, e) => SelectedFolder = e.Node.Tag as StorageFolder;
+            // A "retrieving data" item selected by the tree keeps the path still to be selected.
+            m_tree.AfterSelect += (s, e) => SelectedPath = e.Node.Tag is StorageFolder ? ((StorageFolder)e.Node.Tag).Path : m_selectedPath;
             Controls.Add(m_tree);
         }
 
