@@ -72,11 +72,13 @@ namespace TorbeRo.Tests
                     Assert.Contains("second", grid.Rows[0].Cells["clmPath"].Value.ToString());
 
                     grid.Rows[0].Selected = true;
-                    using (var script = new UiScript().On<PairSettingsDialog>(d =>
+                    Action<PairSettingsDialog, string> submit = (d, local) =>
                     {
-                        UiScript.Field<TextBox>(UiScript.Field<PairOptions>(d, "pairOptions"), "txtLocalFolder").Text = pictures;
+                        UiScript.Field<TextBox>(UiScript.Field<PairOptions>(d, "pairOptions"), "txtLocalFolder").Text = local;
                         UiScript.Field<Button>(d, "btnOK").PerformClick();
-                    }))
+                    };
+                    using (var script = new UiScript().On<PairSettingsDialog>(d => submit(d, Path.Combine(profile.Root, "Missing")))
+                        .CloseMessageBox().On<PairSettingsDialog>(d => submit(d, pictures)))
                     {
                         button("btnEdit").PerformClick();
                         Assert.True(script.Done);
@@ -116,6 +118,42 @@ namespace TorbeRo.Tests
 
                 typeof(Form).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dialog, new object[] { Keys.Escape });
                 Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
+            }
+        }
+        [Fact]
+        public void ImportOfSyncFoldersAddsTheCheckedFoldersAsPairsWithTheirImportedAccount()
+        {
+            using (var profile = new TestProfile())
+            {
+                string dir = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TordaFen S3 Explorer PRO")).FullName;
+                File.WriteAllText(Path.Combine(dir, "settings.list"), "<Serializer><GeneralOptions><UseMasterPassword>true</UseMasterPassword><HashCode>" + PasswordCipher.Encrypt("check", "master-1")
+                    + "</HashCode></GeneralOptions><SettingsCollection xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Settings xsi:type=\"S3Settings\"><Name>Work</Name><ID>1</ID><AWSKey>AKIDWORK</AWSKey>"
+                    + "<UseSSL>true</UseSSL><AWSSecret>" + PasswordCipher.Encrypt(TorbeRo.Client.Options.Settings.Encrypt("s3cr3t"), "master-1") + "</AWSSecret></Settings></SettingsCollection></Serializer>");
+                Func<string, string> folder = name => "<SyncSettings><Name>" + name + "</Name><Instance1>My Computer</Instance1><Path1>" + Path.Combine(profile.Root, name)
+                    + "</Path1><Instance2>AKIDWORK</Instance2><Path2>work-bucket/" + name + "</Path2></SyncSettings>";
+                File.WriteAllText(Path.Combine(dir, "sync.list"), "<SyncFolders><SettingsCollection>" + folder("Docs") + folder("Music") + "</SettingsCollection></SyncFolders>");
+                using (var page = new Folders())
+                using (UiScript.Host(page))
+                using (var script = new UiScript().On<ImportSyncFolders>(d =>
+                {
+                    foreach (ListViewItem item in UiScript.Field<ListView>(d, "listView").Items)
+                        item.Checked = true;
+                    UiScript.Field<Button>(d, "btnOK").PerformClick();
+                }).On<MasterPassword>(m => UiScript.Field<Button>(m, "btnCancel").PerformClick())
+                .On<ImportSyncFolders>(d => UiScript.Field<Button>(d, "btnOK").PerformClick())
+                .On<MasterPassword>(m => { UiScript.Field<TextBox>(m, "txtMasterPassword").Text = "master-1"; UiScript.Field<Button>(m, "btnOK").PerformClick(); }))
+                {
+                    typeof(Folders).GetMethod("lnkImportSyncFolders_LinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { page, null });
+                    Assert.True(script.Done);
+                    Assert.Equal(2, UiScript.Field<DataGridView>(page, "dataGridView").Rows.Count);
+                }
+                var account = Accounts.Load(ProductSettings.AccountsSettingsFullPath).CBSettingsCollection.Single();
+                var s3 = (TorbeRo.Client.Options.S3Settings)account.Settings;
+                Assert.Equal(new object[] { "Work", "AKIDWORK", "s3cr3t", "work-bucket" }, new object[] { s3.Name, s3.AWSKey, s3.AWSSecret, account.BucketName });
+                var pairs = ProductSettings.Load(ProductSettings.ProductSettingsFullPath).PairSettings;
+                Assert.Equal(new[] { "Docs", "Music" }, pairs.Select(p => StringCodec.DecodeBase64(p.CloudFolder)));
+                Assert.Equal(new[] { Path.Combine(profile.Root, "Docs"), Path.Combine(profile.Root, "Music") }, pairs.Select(p => p.LocalFolder));
+                Assert.All(pairs, p => Assert.Equal(new Guid(s3.ID), p.AccountID));
             }
         }
     }

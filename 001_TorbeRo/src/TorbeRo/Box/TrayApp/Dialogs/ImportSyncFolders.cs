@@ -211,6 +211,28 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 				}
 				password = masterPassword.Password;
 			}
+			foreach (ListViewItem item in listView.CheckedItems)
+			{
+				var pairSettings = (PairSettings)((object[])item.Tag)[0];
+				var accountXmlNode = (XmlNode)((object[])item.Tag)[2];
+				var accountSettings = ProductSettings.RegisteredAccounts.CBSettingsCollection.Find(a => a.Settings is TorbeRo.Client.Options.S3Settings && ((TorbeRo.Client.Options.S3Settings)a.Settings).AWSKey == accountXmlNode["AWSKey"].InnerText);
+				if (accountSettings == null)
+				{
+					if (!chkImportAccounts.Checked)
+						continue;
+					ImportedSettings = CloudStorageHelper.StoragesResources[CloudType.AmazonS3].ImportAccountSettings(accountXmlNode, password);
+					// The other program's cloud path starts with the bucket.
+					accountSettings = new SolleToAccountSettings { Settings = ImportedSettings, BucketName = pairSettings.CloudFolder.Split('/')[0] };
+					ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(accountSettings);
+				}
+				pairSettings.AccountID = new Guid(accountSettings.Settings.ID);
+				pairSettings.CloudFolder = StringCodec.EncodeBase64(pairSettings.Name);
+				pairSettings.Active = true;
+				ProductSettings.Instance.PairSettings.Add(pairSettings);
+			}
+			ProductSettings.Save();
+			ProductSettings.Instance.OnPairSettingsCollectionChanged();
+			DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>
@@ -256,6 +278,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			// 
 			resources.ApplyResources(this.btnOK, "btnOK");
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+			// Mono closes a modal form as soon as DialogResult is set, before the Click handler could refuse: OK is set by the handler.
+			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
 			// 
 			// bottomLine
 			// 
