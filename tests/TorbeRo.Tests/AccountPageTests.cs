@@ -133,5 +133,38 @@ namespace TorbeRo.Tests
                 }
             }
         }
+        [Fact]
+        public void TestingTheCertificateAsksAboutAnUntrustedOneAndConnectsOnceItIsTrusted()
+        {
+            int port;
+            using (new TestProfile())
+            using (System.Diagnostics.Process moto = CertificateTests.StartSslMoto(out port))
+            using (var page = new S3Options())
+            using (UiScript.Host(page))
+            {
+                try
+                {
+                    CertificateWatcher.GetInstance().SetEnabled(true);
+                    CertificateWatcher.IgnoreListLoader = () => TorbeRo.Base.Options.Certificates.SslIgnoreListInOptions.Load(ProductSettings.CertificateExceptionsFullPath);
+                    UiScript.Field<TextBox>(page, "txtAccessKey").Text = "test-key";
+                    UiScript.Field<TextBox>(page, "txtSecurityKey").Text = "test-secret";
+                    UiScript.Field<TextBox>(page, "txtServicePoint").Text = "https://127.0.0.1:" + port;
+                    Assert.True(UiScript.Field<LinkLabel>(page, "lnkTestCertificate").Visible);
+                    string shown = null;
+                    using (var script = new UiScript().On<SSLCertificateActionDialog>(d => UiScript.Field<Button>(d, "btnOK").PerformClick()).On<ErrorForm>(f => shown = ErrorText(f)))
+                    {
+                        typeof(BaseAccountOptions).GetMethod("lnkTestCertificate_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, null });
+                        Assert.True(script.Done);
+                    }
+                    Assert.Equal(UiText.strConnectionSuccess, shown);
+                }
+                finally
+                {
+                    CertificateWatcher.GetInstance().SetEnabled(false);
+                    CertificateWatcher.IgnoreListLoader = null;
+                    moto.Kill();
+                }
+            }
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace TorbeRo.Tests
 {
     public class CertificateTests
     {
-        private static Process StartSslMoto(out int port)
+        internal static Process StartSslMoto(out int port)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
