@@ -7,6 +7,8 @@ using TorbeRo.Shared.Dialogs;
 
 namespace TorbeRo.Box.TrayApp.Dialogs
 {
+    using Resources = TorbeRo.Box.TrayApp.Properties.Resources;
+
     [System.Reflection.Obfuscation]
     public class Diagnostic : Shared.Dialogs.Diagnostic
     {
