@@ -48,7 +48,7 @@ public class TrayApplicationContext : ApplicationContext
         m_state = m_startState;
         TrayIcon.MouseClick += delegate(object sender, MouseEventArgs e) { m_state.OnTrayClick(sender, e); };
 
-        if (DateTime.Now > LicenseInfo.GetExpireDate())
+        if (DateTime.Now > LicenseInfo.GetBetaDeadline())
         {
             MessageBox.Show(Strings.strBetaExpiredMessage, ProductSettings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
             Tag = Resources.StringTable.GetString90();
@@ -133,12 +133,15 @@ public class TrayApplicationContext : ApplicationContext
     }
 
     /// <summary>
-    /// A click on the icon pauses or resumes syncing.
+    /// A click on the icon pauses or resumes syncing (the sync type of the common options).
     /// </summary>
     public void ApplyInputSettings(object sender, EventArgs e)
     {
-        if (m_syncManager == null) return;
-        m_syncManager.ToggleSyncMode();
+        CommonOptions options = ProductSettings.Instance.CommonOptions;
+        options.SyncType = options.SyncType == ManualAuto.auto ? ManualAuto.manual : ManualAuto.auto;
+        ProductSettings.Save();
+        if (m_syncManager != null && m_syncManager.SyncMode != options.SyncType)
+            m_syncManager.ToggleSyncMode();
         m_state.UpdateIcon();
         m_state.SetTooltip(null);
     }
@@ -218,6 +221,7 @@ public class TrayApplicationContext : ApplicationContext
     /// </summary>
     private void OnRelease(object sender, EventArgs e)
     {
+        TrayIconBase previous = m_state;
         LicenseReleaseCancelled = false;
         if (!SetState(m_disabledState)) return;
         ActivationResult result;
@@ -227,7 +231,7 @@ public class TrayApplicationContext : ApplicationContext
         }
         catch (Exception ex)
         {
-            Log.Error("Release license failed", ex);
+            Log.Error(ex.Message, ex);
             result = ActivationResult.Refused;
         }
         if (result == ActivationResult.Success || result == ActivationResult.NotActivated)
@@ -238,7 +242,7 @@ public class TrayApplicationContext : ApplicationContext
         }
         MessageBox.Show(Strings.strErrorReleaseLicense, ProductSettings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
         LicenseReleaseCancelled = true;
-        EnterLicenseState();
+        SetState(previous);
     }
 
     private void OnSyncStarted(object sender, EventArgs e)
