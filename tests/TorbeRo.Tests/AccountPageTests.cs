@@ -94,8 +94,8 @@ namespace TorbeRo.Tests
                 PairSettings pair = ProductSettings.Instance.PairSettings.Single();
                 Assert.Equal(new Guid(s3.ID), pair.AccountID);
                 StorageClient client = StoreFactory.CreateStore(s3);
-                Assert.True(client.GetFolder("box/.CloudBerryBoxSync/" + pair.CloudFolder, false).Exists());
-                Assert.True(client.GetFile("box/.CloudBerryBoxSync/.markers/" + pair.CloudFolder, false).Exists());
+                Assert.True(client.GetFolder("box/" + Localization.Messages.t() + "/" + pair.CloudFolder, false).Exists());
+                Assert.True(client.GetFile("box/" + Localization.Messages.t() + Localization.Messages.W() + pair.CloudFolder, false).Exists());
                 Assert.Equal(new[] { pair.Name }, SyncManager.ListBucketFolders(account));
 
                 string saved = File.ReadAllText(ProductSettings.AccountsSettingsFullPath);

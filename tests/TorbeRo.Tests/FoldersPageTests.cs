@@ -66,8 +66,8 @@ namespace TorbeRo.Tests
                     Assert.Equal(new object[] { "second", "box", "Photos", photos, true, new Guid(second.Settings.ID) },
                         new object[] { second.Settings.Name, second.BucketName, pair.Name, pair.LocalFolder, pair.Active, pair.AccountID });
                     StorageClient client = StoreFactory.CreateStore(second.Settings);
-                    Assert.True(client.GetFolder("box/.CloudBerryBoxSync/" + pair.CloudFolder, false).Exists());
-                    Assert.True(client.GetFile("box/.CloudBerryBoxSync/.markers/" + pair.CloudFolder, false).Exists());
+                    Assert.True(client.GetFolder("box/" + Localization.Messages.t() + "/" + pair.CloudFolder, false).Exists());
+                    Assert.True(client.GetFile("box/" + Localization.Messages.t() + Localization.Messages.W() + pair.CloudFolder, false).Exists());
                     Assert.Equal(1, grid.Rows.Count);
                     Assert.Contains("second", grid.Rows[0].Cells["clmPath"].Value.ToString());
 

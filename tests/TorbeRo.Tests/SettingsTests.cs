@@ -42,7 +42,7 @@ namespace TorbeRo.Tests
                 Assert.Equal(new object[] { true, false, "proxy.local", 3128, true, "bob", "proxy-pass", "corp" },
                     new object[] { proxy.UseProxy, proxy.UseDefault, proxy.Address, proxy.Port, proxy.UseAuthentication, proxy.User, proxy.Password, proxy.Domain });
                 var settings = ProductSettings.Instance;
-                Assert.Equal(new[] { "CloudBerryBox", "Photos" }, settings.PairSettings.Select(p => StringCodec.DecodeBase64(p.CloudFolder)));
+                Assert.Equal(new[] { ProductSettings.DefaultSyncFolderName, "Photos" }, settings.PairSettings.Select(p => StringCodec.DecodeBase64(p.CloudFolder)));
                 Assert.Equal(new[] { pair.LocalFolder, Path.Combine(profile.Root, "Photos") }, settings.PairSettings.Select(p => p.LocalFolder));
                 Assert.All(settings.PairSettings, p => Assert.Equal(pair.AccountID, p.AccountID));
                 Assert.Equal(LoggingLevel.Debug, settings.LoggingOptions.LoggingLevel);
