@@ -66,7 +66,8 @@ namespace TorbeRo.Client.Command
         /// is created there); UploadMarker: an empty object stamped with item.GetAccessTime(), named after the last
         /// segment of item.StoragePath like every copy; DeleteFromCloud / DeleteFromLocal (target null): the item,
         /// locally to the Recycle Bin when SyncManager.DeleteToTrash; Nothing: only reported. A failure is logged
-        /// and reported as the item's status.
+        /// and reported as the item's status, or thrown when nobody listens for the items' results (the engine's
+        /// marker helpers).
         /// </summary>
         public void Enqueue(SyncRequest item, StorageFolder target, SyncOperation operation)
         {
@@ -81,6 +82,8 @@ namespace TorbeRo.Client.Command
             catch (Exception ex)
             {
                 Log.ErrorFormat("{0} of {1} failed: {2}", operation, item == null ? "" : item.GetFullPath(), ex);
+                if (m_itemCompleted == null)
+                    throw;
             }
             finally
             {
