@@ -22,6 +22,7 @@ namespace TorbeRo.Tests
             {
                 moto.CreateBucket("box");
                 moto.CreateBucket("other");
+                new TorbeRo.Box.Engine.ProxySettings().Apply(); // as the program does at start: the system's proxy
                 StorageClient client = StoreFactory.CreateStore(moto.Account());
                 Assert.Equal(new[] { "box/", "other/" }, Paths(client.GetRoot().List("", null)));
 

@@ -46,7 +46,7 @@ namespace TorbeRo.S3Client
             }
             config.UseHttp = !settings.UseSSL;
             WebProxy proxy = AppContext.GetInstance().GetSettings().Proxy.GetWebProxy() as WebProxy;
-            if (proxy != null)
+            if (proxy != null && proxy.Address != null)
                 config.SetWebProxy(proxy);
             return new AmazonS3Client(new BasicAWSCredentials(settings.AWSKey ?? "", settings.AWSSecret ?? ""), config);
         }
