@@ -48,11 +48,6 @@ public static class Diagnostics2
         }
     }
 
-    public static LoggingLevel GetLogLevel()
-    {
-        return s_level;
-    }
-
     public static string GetLogFilePath()
     {
         return Path.Combine(string.IsNullOrEmpty(s_folder) ? new LoggingOptions().Path : s_folder, ProductSettings.ProductName + ".log");

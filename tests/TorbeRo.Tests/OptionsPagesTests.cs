@@ -60,7 +60,6 @@ namespace TorbeRo.Tests
                     path.Text = folder;
 
                     Assert.True(page.Apply());
-                    Assert.Equal(LoggingLevel.Info, Diagnostics2.GetLogLevel());
                     Assert.Contains("Save product settings", File.ReadAllText(Diagnostics2.GetLogFilePath()));
                     Assert.StartsWith(folder, Diagnostics2.GetLogFilePath());
                     TestProfile.Reset();
