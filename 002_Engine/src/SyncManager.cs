@@ -1205,6 +1205,11 @@ public class SyncManager
                 catch (Exception ex)
                 {
                     Log.Error(Messages.P(), ex);
+                    if (transaction != null && transaction.Connection != null)
+                    {
+                        transaction.Rollback();
+                    }
+                    ReportSyncResult(CompletedCount);
                 }
             }
         }

@@ -133,6 +133,82 @@ namespace TorbeRo.Tests
             }
         }
 
+        /// <summary>
+        /// An active pair of the account with a local folder under the profile; the caller saves the settings.
+        /// </summary>
+        private static string AddPair(TestProfile profile, S3Settings account, string name)
+        {
+            string root = Path.Combine(profile.Root, name);
+            Directory.CreateDirectory(root);
+            ProductSettings.Instance.PairSettings.Add(new PairSettings { Active = true, Name = name, LocalFolder = root, CloudFolder = StringCodec.EncodeBase64(name), AccountID = new Guid(account.ID) });
+            return root;
+        }
+
+        [Fact]
+        public void ARoundThatFailsOnAMissingFolderLetsTheNextRoundsRun()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                moto.CreateBucket(Bucket);
+                S3Settings account = moto.Account();
+                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+                string docs = AddPair(profile, account, "Docs");
+                string pics = AddPair(profile, account, "Pics");
+                ProductSettings.Save();
+                File.WriteAllText(Path.Combine(docs, "a.txt"), "a");
+                File.WriteAllText(Path.Combine(pics, "p.txt"), "p");
+                StorageFolder cloud = StoreFactory.CreateStore(account).GetFolder(Bucket + "/" + Messages.t(), true);
+                var engine = new Engine();
+                Assert.Equal("SyncComplete 2 0 0 0", engine.Result());
+
+                Directory.Move(pics, pics + ".away");
+                Assert.Equal("SyncSkipped 0 0 0 0", engine.Round());
+                File.WriteAllText(Path.Combine(docs, "b.txt"), "b");
+                engine.Round();
+                for (int i = 0; i < 100 && !Cloud(cloud).Contains(StringCodec.EncodeBase64("Docs") + "/b.txt"); i++)
+                    Thread.Sleep(100);
+                Assert.Contains(StringCodec.EncodeBase64("Docs") + "/b.txt", Cloud(cloud));
+
+                Directory.Move(pics + ".away", pics);
+                File.WriteAllText(Path.Combine(pics, "q.txt"), "q");
+                Assert.Equal("SyncComplete 1 0 0 0", engine.Round());
+                Assert.Contains(StringCodec.EncodeBase64("Pics") + "/q.txt", Cloud(cloud));
+                engine.Manager.SyncTimer.Stop();
+            }
+        }
+
+        [Fact]
+        public void ADownloadedFileKeepsTheModificationTimeItHadInTheCloud()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                moto.CreateBucket(Bucket);
+                S3Settings account = moto.Account();
+                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+                string root = AddPair(profile, account, "Docs");
+                ProductSettings.Save();
+                File.WriteAllText(Path.Combine(root, "a.txt"), "a1");
+                File.SetLastWriteTimeUtc(Path.Combine(root, "a.txt"), DateTime.UtcNow.AddHours(-2));
+                StorageClient client = StoreFactory.CreateStore(account);
+                string pairName = StringCodec.EncodeBase64("Docs");
+                StorageFolder cloud = client.GetFolder(Bucket + "/" + Messages.t() + "/" + pairName, true);
+                var engine = new Engine();
+                Assert.Equal("SyncComplete 1 0 0 0", engine.Result());
+
+                Thread.Sleep(1100);
+                DateTime changed = new DateTime(DateTime.UtcNow.AddHours(-1).Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond, DateTimeKind.Utc);
+                cloud.CreateFile("a.txt", new MemoryStream(Encoding.UTF8.GetBytes("a2")), changed, DateTime.MinValue);
+                client.GetFolder(Bucket + "/" + Messages.t() + Messages.W(), true).CreateFile(pairName, new MemoryStream(), DateTime.MinValue, DateTime.UtcNow);
+                Assert.Equal("SyncComplete 0 1 0 0", engine.Round());
+                Assert.Equal("a2", File.ReadAllText(Path.Combine(root, "a.txt")));
+                Assert.Equal(changed, File.GetLastWriteTimeUtc(Path.Combine(root, "a.txt")));
+                Assert.Equal("SyncSkipped 0 0 0 0", engine.Round());
+                engine.Manager.SyncTimer.Stop();
+            }
+        }
+
         [Fact]
         public void FolderAndUploadMarkersCreateAndListAPairsFolder()
         {

@@ -207,6 +207,7 @@ namespace TorbeRo.Client
         private Dictionary<string, StorageHeader> m_headers = new Dictionary<string, StorageHeader>(StringComparer.OrdinalIgnoreCase);
         private DateTime m_originalModified;
         private DateTime m_stamp;
+        private bool m_fileLoaded;
 
         protected internal StorageFile(StorageClient client, string path) : base(client, path)
         {
@@ -217,7 +218,7 @@ namespace TorbeRo.Client
         /// </summary>
         public Dictionary<string, StorageHeader> Headers
         {
-            get { EnsureLoaded(); return m_headers; }
+            get { EnsureFileLoaded(); return m_headers; }
         }
 
         /// <summary>
@@ -226,7 +227,7 @@ namespace TorbeRo.Client
         /// </summary>
         public DateTime GetStamp()
         {
-            EnsureLoaded();
+            EnsureFileLoaded();
             return m_stamp;
         }
 
@@ -235,7 +236,7 @@ namespace TorbeRo.Client
         /// </summary>
         public DateTime GetOriginalModifiedTime()
         {
-            EnsureLoaded();
+            EnsureFileLoaded();
             return m_originalModified == DateTime.MinValue ? LastModified : m_originalModified;
         }
 
@@ -249,6 +250,17 @@ namespace TorbeRo.Client
             m_headers = headers;
             m_originalModified = originalModifiedUtc;
             m_stamp = stampUtc;
+            m_fileLoaded = true;
+        }
+
+        /// <summary>
+        /// A listing may give the state without what is kept with the file (S3's metadata): that is read when first asked.
+        /// </summary>
+        private void EnsureFileLoaded()
+        {
+            EnsureLoaded();
+            if (!m_fileLoaded)
+                Client.Load(this);
         }
     }
 
