@@ -216,7 +216,7 @@ public class StatusTrayIcon : TrayIconBase
 
         if (LicenseInfo.GetBetaDeadline() < DateTime.MaxValue)
         {
-            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strBetaVersionTooltip, LicenseInfo.GetBetaDeadline().ToShortDateString());
+            text = string.Format(TorbeRo.Box.TrayApp.Properties.Resources.strBetaVersionTooltip, Math.Max(0, (int)Math.Ceiling((LicenseInfo.GetBetaDeadline() - DateTime.Now).TotalDays)));
         }
         else
         {

@@ -112,13 +112,14 @@ public class TrayApplicationContext : ApplicationContext
 
     /// <summary>
     /// Creates the sync engine on the first call (it syncs at once and then every sync period) and shows its
-    /// progress in the icon and its tooltip; later calls make it re-read the settings when <paramref name="restart"/>.
+    /// progress in the icon and its tooltip; later calls make it re-read the settings when <paramref name="restart"/>,
+    /// or when its timer was stopped (a released licence).
     /// </summary>
     public void StartSync(bool restart)
     {
         if (m_syncManager != null)
         {
-            if (restart) m_syncManager.StartSync();
+            if (restart || !m_syncManager.SyncTimer.IsRunning) m_syncManager.StartSync();
             return;
         }
         m_syncManager = new SyncManager(ProductSettings.Instance, ProductSettings.RegisteredAccounts);
@@ -200,11 +201,19 @@ public class TrayApplicationContext : ApplicationContext
             ShowUnregisteredWindow();
     }
 
+    /// <summary>
+    /// Shows the licence window modally, as it closes itself by setting DialogResult, from the message loop
+    /// (which does not run yet when the program starts in this state).
+    /// </summary>
     private void ShowUnregisteredWindow()
     {
-        UnregisteredWindow = new UnregisteredForm();
-        UnregisteredWindow.FormClosed += OnUnregisteredWindowClosed;
-        UnregisteredWindow.Show();
+        UnregisteredForm window = UnregisteredWindow = new UnregisteredForm();
+        window.FormClosed += OnUnregisteredWindowClosed;
+        m_invoker.BeginInvoke((MethodInvoker)delegate
+        {
+            using (window)
+                window.ShowDialog();
+        });
     }
 
     private void OnUnregisteredWindowClosed(object sender, FormClosedEventArgs e)
@@ -217,7 +226,8 @@ public class TrayApplicationContext : ApplicationContext
     }
 
     /// <summary>
-    /// Gives the licence back to the vendor; the icon is disabled meanwhile. Refused, it says so and goes back.
+    /// Gives the licence back to the vendor; the icon is disabled meanwhile. Released, the program goes on to the
+    /// state the licence then allows (syncing stops without one); refused, it says so and goes back.
     /// </summary>
     private void OnRelease(object sender, EventArgs e)
     {
@@ -236,7 +246,10 @@ public class TrayApplicationContext : ApplicationContext
         }
         if (result == ActivationResult.Success || result == ActivationResult.NotActivated)
         {
-            if (m_syncManager != null)
+            // The release is over: the disabled icon gives way to the state the licence now allows.
+            LicenseReleaseCancelled = true;
+            EnterLicenseState();
+            if (m_state == m_windowState && m_syncManager != null)
                 m_syncManager.SyncTimer.Stop();
             return;
         }

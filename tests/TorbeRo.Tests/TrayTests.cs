@@ -15,9 +15,9 @@ namespace TorbeRo.Tests
 {
     public class TrayTests
     {
-        private static void Pump(Func<bool> done)
+        private static void Pump(Func<bool> done, int seconds = 60)
         {
-            DateTime deadline = DateTime.Now.AddSeconds(60);
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
             while (!done())
             {
                 Assert.True(DateTime.Now < deadline, "timed out");
@@ -115,7 +115,7 @@ namespace TorbeRo.Tests
                     Assert.Same(registered, context.State);
 
                     Assert.True(context.SetState(new StatusTrayIcon(context)));
-                    Assert.Equal(string.Format(Strings.strBetaVersionTooltip, LicenseInfo.GetBetaDeadline().ToShortDateString()), context.TrayIcon.Text);
+                    Assert.Equal(string.Format(Strings.strBetaVersionTooltip, 0), context.TrayIcon.Text);
                     Assert.False(context.ReleaseItem.Available);
                     Assert.True(context.ActivationItem.Available);
 
@@ -125,6 +125,48 @@ namespace TorbeRo.Tests
                     Assert.True(ended);
                     Assert.False(context.TrayIcon.Visible);
                     Assert.False(manager.SyncTimer.IsRunning);
+                }
+            });
+        }
+
+        /// <summary>
+        /// The licence of the test whose release the vendor accepts (the stand-in refuses every release).
+        /// </summary>
+        private sealed class ReleasedLicence : LicenseInfo
+        {
+            public override ActivationResult ReleaseActivation()
+            {
+                return ActivationResult.Success;
+            }
+        }
+
+        [Fact]
+        public void TheLicenceWindowClosesWithCloseAndAReleaseThatSucceedsGoesOnToIt()
+        {
+            LicensingTests.WithStandIn(reports =>
+            {
+                using (var ui = new UiScript().CloseMessageBox().CloseMessageBox().On<UnregisteredForm>(f => f.CancelButton.PerformClick())
+                    .On<UnregisteredForm>(f => f.CancelButton.PerformClick()))
+                {
+                    ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = new S3Settings { Name = "none" }, BucketName = "box" });
+                    var trial = new TrayApplicationContext();
+                    var registered = new TrayApplicationContext();
+                    bool ended = false, released = false;
+                    trial.ThreadExit += (s, e) => ended = true;
+                    registered.ThreadExit += (s, e) => released = true;
+                    Assert.True(trial.SetState(new StatusTrayIcon(trial)));
+                    trial.ActivationItem.PerformClick();
+                    Assert.IsType<WindowTrayIcon>(trial.State);
+                    Pump(() => ended, 20);
+                    Assert.False(trial.TrayIcon.Visible);
+
+                    typeof(Singleton<LicenseInfo>).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new ReleasedLicence());
+                    Assert.True(registered.SetState(new TrayIconContext(registered)));
+                    registered.ReleaseItem.PerformClick();
+                    Assert.IsType<WindowTrayIcon>(registered.State);
+                    Assert.False(registered.SyncManager.SyncTimer.IsRunning);
+                    Pump(() => released, 20);
+                    Assert.True(ui.Done);
                 }
             });
         }
