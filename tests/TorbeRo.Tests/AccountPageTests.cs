@@ -61,6 +61,103 @@ namespace TorbeRo.Tests
             return text;
         }
 
+        /// <summary>
+        /// Imports the account "Work" from an export file through the page's import link, on the server's address.
+        /// </summary>
+        private static void Import(S3Options page, TestProfile profile, MotoServer moto)
+        {
+            string file = Path.Combine(profile.Root, "export.cb_cfg");
+            File.WriteAllText(file, "<ExportProfile><Data><SettingsCollection xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Settings xsi:type=\"S3Settings\">"
+                + "<Name>Work</Name><ID>2</ID><AWSKey>AKIDWORK</AWSKey><UseSSL>false</UseSSL><AWSSecret>" + Settings.Encrypt("s3cr3t") + "</AWSSecret></Settings></SettingsCollection></Data></ExportProfile>");
+            using (var script = new UiScript().On<ImportSettings>(d =>
+            {
+                UiScript.Field<TextBox>(d, "txtImportFile").Text = file;
+                typeof(ImportSettings).GetMethod("cbxSelectAccount_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { d, EventArgs.Empty });
+                UiScript.Field<ComboBox>(d, "cbxSelectAccount").SelectedIndex = 0;
+                UiScript.Field<Button>(d, "btnOK").PerformClick();
+            }))
+            {
+                typeof(BaseAccountOptions).GetMethod("lnkImport_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, null });
+                Assert.True(script.Done);
+            }
+            Assert.Equal(new[] { "Work", "AKIDWORK", "s3cr3t" }, new[] { "txtName", "txtAccessKey", "txtSecurityKey" }.Select(n => UiScript.Field<TextBox>(page, n).Text));
+            UiScript.Field<TextBox>(page, "txtServicePoint").Text = moto.ServicePoint;
+        }
+
+        /// <summary>
+        /// A saved account "moto" with the bucket "box"; the text of Accounts.xml.
+        /// </summary>
+        private static string SaveAccount(MotoServer moto)
+        {
+            moto.CreateBucket("box");
+            ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = moto.Account(), BucketName = "box" });
+            ProductSettings.Save();
+            return File.ReadAllText(ProductSettings.AccountsSettingsFullPath);
+        }
+
+        private static OptionsDialog Open(OptionsDialog.OptionsPage page)
+        {
+            var dialog = new OptionsDialog();
+            dialog.SelectPage(page);
+            dialog.Show();
+            Application.DoEvents();
+            return dialog;
+        }
+
+        [Fact]
+        public void AnImportedAccountIsSavedWithOkAndDroppedWithCancel()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                SaveAccount(moto);
+                using (OptionsDialog dialog = Open(OptionsDialog.OptionsPage.Accounts))
+                {
+                    Import(AccountPage(dialog), profile, moto);
+                    UiScript.Field<Button>(dialog, "btnCancel").PerformClick();
+                    Assert.True(dialog.IsDisposed);
+                }
+                using (OptionsDialog dialog = Open(OptionsDialog.OptionsPage.Proxy))
+                {
+                    Assert.Equal("moto", UiScript.Field<TextBox>(AccountPage(dialog), "txtName").Text);
+                    UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                }
+                TestProfile.Reset();
+                Assert.Equal("moto", ProductSettings.RegisteredAccounts.CBSettingsCollection.Single().Settings.Name);
+
+                using (OptionsDialog dialog = Open(OptionsDialog.OptionsPage.Accounts))
+                {
+                    Import(AccountPage(dialog), profile, moto);
+                    using (new UiScript())
+                        UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                    Assert.True(dialog.IsDisposed);
+                }
+                TestProfile.Reset();
+                Assert.Equal("Work", ProductSettings.RegisteredAccounts.CBSettingsCollection.Single().Settings.Name);
+            }
+        }
+
+        [Fact]
+        public void OkOnAnotherPageSavesItWithoutCheckingTheUntouchedAccount()
+        {
+            using (var moto = new MotoServer())
+            using (new TestProfile())
+            {
+                string saved = SaveAccount(moto);
+                moto.RefuseKeys();
+                using (OptionsDialog dialog = Open(OptionsDialog.OptionsPage.SyncOptions))
+                {
+                    UiScript.Field<ComboBox>(UiScript.Field<SyncOptions>(dialog, "syncOptions"), "cmbPeriod").Text = "120";
+                    using (new UiScript())
+                        UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                    Assert.True(dialog.IsDisposed);
+                }
+                TestProfile.Reset();
+                Assert.Equal(120, ProductSettings.Instance.CommonOptions.SyncPeriod);
+                Assert.Equal(saved, File.ReadAllText(ProductSettings.AccountsSettingsFullPath));
+            }
+        }
+
         [Fact]
         public void OptionsDialogTestsAndSavesTheAccountWithThePairsCloudFolderAndRefusesAWrongKey()
         {
@@ -106,22 +203,7 @@ namespace TorbeRo.Tests
                     S3Options page = AccountPage(dialog);
                     Assert.Equal("moto", UiScript.Field<TextBox>(page, "txtName").Text);
                     moto.RefuseKeys();
-                    string file = Path.Combine(profile.Root, "export.cb_cfg");
-                    File.WriteAllText(file, "<ExportProfile><Data><SettingsCollection xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Settings xsi:type=\"S3Settings\">"
-                        + "<Name>Work</Name><ID>2</ID><AWSKey>AKIDWORK</AWSKey><UseSSL>false</UseSSL><AWSSecret>" + Settings.Encrypt("s3cr3t") + "</AWSSecret></Settings></SettingsCollection></Data></ExportProfile>");
-                    using (var script = new UiScript().On<ImportSettings>(d =>
-                    {
-                        UiScript.Field<TextBox>(d, "txtImportFile").Text = file;
-                        typeof(ImportSettings).GetMethod("cbxSelectAccount_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { d, EventArgs.Empty });
-                        UiScript.Field<ComboBox>(d, "cbxSelectAccount").SelectedIndex = 0;
-                        UiScript.Field<Button>(d, "btnOK").PerformClick();
-                    }))
-                    {
-                        typeof(BaseAccountOptions).GetMethod("lnkImport_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, null });
-                        Assert.True(script.Done);
-                    }
-                    Assert.Equal(new[] { "Work", "AKIDWORK", "s3cr3t" }, new[] { "txtName", "txtAccessKey", "txtSecurityKey" }.Select(n => UiScript.Field<TextBox>(page, n).Text));
-                    UiScript.Field<TextBox>(page, "txtServicePoint").Text = moto.ServicePoint;
+                    Import(page, profile, moto);
                     using (var script = new UiScript().On<ErrorForm>(f => shown = ErrorText(f)))
                     {
                         UiScript.Field<Button>(dialog, "btnOK").PerformClick();

@@ -33,9 +33,13 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 				Changed(this, EventArgs.Empty);
 		}
 
+		/// <summary>
+		/// Sets the page up with the saved values: what is loaded here is no change, only a later edit is.
+		/// </summary>
 		public virtual void Init()
 		{
 			IsInit = true;
+			IsChanged = false;
 		}
 
 		public virtual bool Apply()

@@ -87,13 +87,13 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         public override void Init()
         {
             // m_skipOnChanged stays set while saved values are loaded and is cleared only at the
-            // end. Only the first registered account is loaded; with none, the control chosen by
-            // FillCloudTypes stays.
+            // end. Only the first registered account is loaded, as a copy that Apply saves and Cancel
+            // drops; with none, the control chosen by FillCloudTypes stays.
             m_skipOnChanged = true;
             base.Init();
 
             if(ProductSettings.RegisteredAccounts.CBSettingsCollection.Count > 0)
-                AccountSettings = ProductSettings.RegisteredAccounts.CBSettingsCollection[0];
+                AccountSettings = (SolleToAccountSettings)ProductSettings.RegisteredAccounts.CBSettingsCollection[0].Clone();
 
             m_skipOnChanged = false;
         }
