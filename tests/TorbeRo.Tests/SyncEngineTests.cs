@@ -76,9 +76,7 @@ namespace TorbeRo.Tests
             using (var moto = new MotoServer())
             using (var profile = new TestProfile())
             {
-                moto.CreateBucket(Bucket);
-                S3Settings account = moto.Account();
-                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+                S3Settings account = RegisterAccount(moto);
                 string root = Path.Combine(profile.Root, "Docs");
                 string pairName = StringCodec.EncodeBase64("Docs");
                 ProductSettings.Instance.PairSettings.Add(new PairSettings { Active = true, Name = "Docs", LocalFolder = root, CloudFolder = pairName, AccountID = new Guid(account.ID) });
@@ -134,6 +132,17 @@ namespace TorbeRo.Tests
         }
 
         /// <summary>
+        /// A registered account of the server with its bucket; the caller saves the settings.
+        /// </summary>
+        private static S3Settings RegisterAccount(MotoServer moto)
+        {
+            moto.CreateBucket(Bucket);
+            S3Settings account = moto.Account();
+            ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+            return account;
+        }
+
+        /// <summary>
         /// An active pair of the account with a local folder under the profile; the caller saves the settings.
         /// </summary>
         private static string AddPair(TestProfile profile, S3Settings account, string name)
@@ -150,9 +159,7 @@ namespace TorbeRo.Tests
             using (var moto = new MotoServer())
             using (var profile = new TestProfile())
             {
-                moto.CreateBucket(Bucket);
-                S3Settings account = moto.Account();
-                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+                S3Settings account = RegisterAccount(moto);
                 string docs = AddPair(profile, account, "Docs");
                 string pics = AddPair(profile, account, "Pics");
                 ProductSettings.Save();
@@ -184,9 +191,7 @@ namespace TorbeRo.Tests
             using (var moto = new MotoServer())
             using (var profile = new TestProfile())
             {
-                moto.CreateBucket(Bucket);
-                S3Settings account = moto.Account();
-                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings { Settings = account, BucketName = Bucket });
+                S3Settings account = RegisterAccount(moto);
                 string root = AddPair(profile, account, "Docs");
                 ProductSettings.Save();
                 File.WriteAllText(Path.Combine(root, "a.txt"), "a1");
