@@ -66,6 +66,7 @@ public class MetadataDatabase
         String sql;
 
         sql = Localization.Messages.SQLInit001();
+        command.Dispose();
         command = new SQLiteCommand(sql, m_Sqlcon);
 
         if (command.ExecuteNonQuery() == 0)
@@ -75,23 +76,28 @@ public class MetadataDatabase
         }
 
         sql = Localization.Messages.SQLInit002();
+        command.Dispose();
         command = new SQLiteCommand(sql, m_Sqlcon);
 
         command.ExecuteNonQuery();
 
         sql = Localization.Messages.SQLInit003();
+        command.Dispose();
         command = new SQLiteCommand(sql, m_Sqlcon);
 
         command.ExecuteNonQuery();
 
 
         string sqlCreateScanFolderIndex = Localization.Messages.SQLInit004();
+        command.Dispose();
         command = new SQLiteCommand(sqlCreateScanFolderIndex, m_Sqlcon);
         command.ExecuteNonQuery();
 
         sqlCreateScanFolderIndex = Localization.Messages.SQLInit005();
+        command.Dispose();
         command = new SQLiteCommand(sqlCreateScanFolderIndex, m_Sqlcon);
         command.ExecuteNonQuery();
+        command.Dispose();
     }
 
     public void ClearDateRange()

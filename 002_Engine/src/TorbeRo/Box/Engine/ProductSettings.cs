@@ -355,7 +355,7 @@ namespace TorbeRo.Box.Engine
 
 					Log.Warn("File ProductSettings.xml has been saved as ProductSettings.xml.OLD.CurrentDate because an error was detected", ex);
 					
-					return new ProductSettings();
+					m_instance = new ProductSettings();
 				}
 				return m_instance;
 			}
