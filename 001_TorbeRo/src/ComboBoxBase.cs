@@ -93,7 +93,6 @@ public class ComboBoxBase : ComboBox
 		int imageIndex = 0;
 		
 		e.DrawBackground();
-		e.DrawFocusRectangle();
 		System.Drawing.SolidBrush objBrushForegroundColor;
 		System.Drawing.SolidBrush objBrushBackgroundColor;
 
@@ -141,6 +140,8 @@ public class ComboBoxBase : ComboBox
 						e.Graphics.DrawString(Items[e.Index].ToString(), e.Font, objBrushForegroundColor, e.Bounds.Left + m_imageList.ImageSize.Width + 1, e.Bounds.Top + 1);
 					}
 				}
+				// The focus cue goes over the filled background and text.
+				e.DrawFocusRectangle();
 				// Raises the DrawItem event after the built-in drawing.
 				base.OnDrawItem(e);
 			}

@@ -64,6 +64,7 @@ public static class ImageHelpers
 		ImageAttributes imageAttributes = new ImageAttributes();
 		imageAttributes.SetColorMatrix(colorMatrix);
 		graphics.DrawImage(original, new Rectangle(0, 0, original.Width, original.Height), 0, 0, original.Width, original.Height, GraphicsUnit.Pixel, imageAttributes);
+		imageAttributes.Dispose();
 		graphics.Dispose();
 		return bitmap;
 	}

@@ -81,13 +81,15 @@ public abstract class TrayIconBase
             }
             else
             {
-                int lenSecondLine = baseText[1].Length;
+                // The message is the last line; the lines before it (one more in manual mode) stay whole.
+                int last = baseText.Length - 1;
+                int lenSecondLine = baseText[last].Length;
                 int lenIntro = textLength1 - lenSecondLine;
 
                 // 126 = 128 -1 -1
                 // 126 - text length before message - 3 symbols for ellipsis
                 lenSecondLine = 126 - lenIntro - 3;
-                baseText[1] = baseText[1].Substring(0, lenSecondLine) + Resources.StringTable.GetString29();
+                baseText[last] = baseText[last].Substring(0, lenSecondLine) + Resources.StringTable.GetString29();
 
                 text = string.Join(Environment.NewLine, baseText);
             }

@@ -67,16 +67,16 @@ public static class NativeMethods
     public const uint KeyExtendedKey = 1u;
     public const uint KeyUp = 2u;
 
-    public const uint KeyScanCode = 1u;
-    public const uint KeyUnicode = 2u;
-    public const uint MouseRightUp = 4u;
-    public const uint MouseMiddleDown = 8u;
-    public const uint MouseMiddleUp = 16u;
-    public const uint MouseXDown = 32u;
-    public const uint MouseXUp = 64u;
-    public const uint MouseWheel = 128u;
-    public const uint MouseHorizontalWheel = 256u;
-    public const uint MouseAbsoluteMove = 2048u;
+    public const uint KeyScanCode = 8u;
+    public const uint KeyUnicode = 4u;
+    public const uint MouseRightUp = 16u;
+    public const uint MouseMiddleDown = 32u;
+    public const uint MouseMiddleUp = 64u;
+    public const uint MouseXDown = 128u;
+    public const uint MouseXUp = 256u;
+    public const uint MouseWheel = 2048u;
+    public const uint MouseHorizontalWheel = 4096u;
+    public const uint MouseAbsoluteMove = 8192u;
     public const uint MouseVirtualDesk = 16384u;
     public const uint MouseAbsolute = 32768u;
 

@@ -39,11 +39,7 @@ namespace TorbeRo.Tests
 
         internal static void PickBucket(BaseAccountOptions page, string bucketName)
         {
-            var bucket = UiScript.Field<SelectBucket>(page, "selectBucket");
-            var list = UiScript.Field<ComboBox>(bucket, "cmbBuckets");
-            typeof(SelectBucket).GetMethod("cmbBuckets_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bucket, new object[] { list, EventArgs.Empty });
-            Pump(() => !UiScript.Field<bool>(bucket, "m_loading"));
-            list.DroppedDown = false;
+            ComboBox list = Load(UiScript.Field<SelectBucket>(page, "selectBucket"), "cmbBuckets", "cmbBuckets_DropDown");
             Assert.Contains(bucketName, list.Items.Cast<string>());
             list.SelectedItem = bucketName;
         }
@@ -171,6 +167,7 @@ namespace TorbeRo.Tests
                 {
                     dialog.Show();
                     Application.DoEvents();
+                    Assert.Equal(2, TorbeRo.Box.TrayApp.Utils.CloudStorageHelper.ImageList32.Images.Count);
                     S3Options page = AccountPage(dialog);
                     FillAccount(page, moto, "moto", "box");
                     using (var script = new UiScript().On<ErrorForm>(f => shown = ErrorText(f)))
@@ -212,9 +209,65 @@ namespace TorbeRo.Tests
                     Assert.Contains("Access Key Id", shown);
                     Assert.False(dialog.IsDisposed);
                     Assert.Equal(saved, File.ReadAllText(ProductSettings.AccountsSettingsFullPath));
+
+                    using (var script = new UiScript().On<ErrorForm>(f =>
+                    {
+                        Pump(() => !UiScript.Field<ProgressBar>(f, "progressBar").Visible);
+                        f.Close();
+                    }))
+                    {
+                        UiScript.Field<Button>(dialog, "btnOK").PerformClick();
+                        Assert.True(script.Done);
+                    }
+                    Assert.False(dialog.IsDisposed);
+                    Assert.Equal(saved, File.ReadAllText(ProductSettings.AccountsSettingsFullPath));
                 }
             }
         }
+        /// <summary>
+        /// Opens the list of a bucket or sync folder drop-down as the user does and waits for its load to end.
+        /// </summary>
+        private static ComboBox Load(UserControl select, string list, string handler)
+        {
+            var combo = UiScript.Field<ComboBox>(select, list);
+            select.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(select, new object[] { combo, EventArgs.Empty });
+            Pump(() => !UiScript.Field<bool>(select, "m_loading"));
+            combo.DroppedDown = false;
+            return combo;
+        }
+
+        [Fact]
+        public void TheFolderListsKeepTheirEntriesWhenClearedAndLoadAgainAfterAFailedLoad()
+        {
+            using (var moto = new MotoServer())
+            using (new TestProfile())
+            using (var bucket = new SelectBucket())
+            using (var folder = new SelectCloudFolder())
+            {
+                moto.CreateBucket("box");
+                moto.CreateBucket("other");
+                var account = new SolleToAccountSettings { Settings = moto.Account(), BucketName = "box" };
+                foreach (string name in new[] { "Docs", "Photos" })
+                    Assert.Equal(1, SyncManager.CreateFolderMarker(StringCodec.EncodeBase64(name), account) & SyncManager.CreateUploadMarker(StringCodec.EncodeBase64(name), account));
+
+                bucket.Init(account);
+                ComboBox buckets = Load(bucket, "cmbBuckets", "cmbBuckets_DropDown");
+                bucket.ClearBucket();
+                Assert.Equal(new[] { UiText.strSpecifyBucket, "box", "other" }, buckets.Items.Cast<string>());
+                Assert.Equal("", bucket.BucketName);
+
+                folder.Init(account);
+                ComboBox folders = Load(folder, "comboBox", "comboBox_DropDown");
+                folder.ClearItem();
+                Assert.Equal(new[] { UiText.strSelectSync, "Docs", "Photos" }, folders.Items.Cast<string>());
+
+                moto.RefuseKeys();
+                bucket.OnConnectionChanged();
+                Load(bucket, "cmbBuckets", "cmbBuckets_DropDown");
+                Assert.Equal(new[] { UiText.strSpecifyBucket }, buckets.Items.Cast<string>());
+            }
+        }
+
         [Fact]
         public void TestingTheCertificateAsksAboutAnUntrustedOneAndConnectsOnceItIsTrusted()
         {

@@ -92,6 +92,7 @@ namespace TorbeRo.Tests
                     button("btnRemove").PerformClick();
                     Assert.Null(SavedPair());
                     Assert.Equal(0, grid.Rows.Count);
+                    Assert.Equal(new[] { false, false, false }, new[] { "btnExplore", "btnEnable", "btnDisable" }.Select(n => button(n).Enabled));
                 }
             }
         }

@@ -102,6 +102,10 @@ namespace TorbeRo.Tests
                     context.State.OnTrayClick(null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                     Assert.Equal(ManualAuto.manual, ProductSettings.Load(ProductSettings.ProductSettingsFullPath).CommonOptions.SyncType);
                     Assert.Equal(tooltip + Environment.NewLine + Resources.StringTable.GetString28(), context.TrayIcon.Text);
+                    context.State.SetTooltip(new string('p', 150));
+                    Assert.Equal(126, context.TrayIcon.Text.Length);
+                    Assert.EndsWith("p" + Resources.StringTable.GetString29(), context.TrayIcon.Text);
+                    Assert.StartsWith(tooltip + Environment.NewLine + Resources.StringTable.GetString28() + Environment.NewLine + "ppp", context.TrayIcon.Text);
                     context.State.OnTrayClick(null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                     Assert.Equal(ManualAuto.auto, ProductSettings.Instance.CommonOptions.SyncType);
 

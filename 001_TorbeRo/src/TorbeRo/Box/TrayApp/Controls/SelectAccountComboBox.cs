@@ -244,6 +244,7 @@ namespace TorbeRo.Box.TrayApp.Controls
 
 					EndUpdate();
 				}
+				dlg.Dispose();
 
 				m_prevSelectedIndex = SelectedIndex;
 

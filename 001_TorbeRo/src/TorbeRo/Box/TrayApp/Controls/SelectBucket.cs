@@ -115,10 +115,10 @@ namespace TorbeRo.Box.TrayApp.Controls
                         cmbBuckets.Items.Add(value);
                     }
 
-                    // Items must be non-empty here; outside the designer the constructor's
-                    // ClearBuckets provides one entry. With a loaded list the first entry is
-                    // overwritten by value.
-                    cmbBuckets.Items[0] = value;
+                    // A loaded list keeps its entries: a value it does not hold, such as the
+                    // prompt, is put first, as selection handling does.
+                    if (!cmbBuckets.Items.Contains(value))
+                        cmbBuckets.Items.Insert(0, value);
                     cmbBuckets.Text = value;
                 }
             }
@@ -176,7 +176,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             m_specifyBucketString = Properties.Resources.strSpecifyBucket;
             m_createBucketString = Properties.Resources.strCreateNewBucket;
             // Skipped in the designer; at run time this creates the single prompt entry that the
-            // BucketName setter indexes.
+            // selection handling indexes.
             if(System.ComponentModel.LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
                 ClearBuckets();
         }
@@ -427,6 +427,8 @@ namespace TorbeRo.Box.TrayApp.Controls
             {
                 //this will clear items - no lock is needed
                 ClearBuckets();
+                // Cleared before the returns below, so a hidden control loads again too.
+                m_loading = false;
                 // ClearBuckets resets m_init so the next drop-down retries; the message box
                 // appears only while the control sits on a visible form.
                 if (this.FindForm() == null)

@@ -35,6 +35,7 @@ namespace TorbeRo.Box.TrayApp.Controls
         private bool m_init = false; //selection list is populated
 
         private bool m_loading = false; //request to Item Directory service is sent
+        private SolleToAccountSettings m_loadingAccountSettings; //account whose folders are being loaded
 
         private string m_specifyItemString;
         private string m_createItemString;
@@ -101,8 +102,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             {
                 // An unloaded list holds only the prompt, and a real name replaces it so the
                 // DropDownList can select it. Example: items [prompt] with value "Work" becomes
-                // items [Work], text Work. The index below needs a non-empty list, which the
-                // constructor's ClearItems provides outside the designer.
+                // items [Work], text Work.
                 lock (m_comboLock)
                 {
 
@@ -114,7 +114,10 @@ namespace TorbeRo.Box.TrayApp.Controls
                         comboBox.Items.Add(value);
                     }
 
-                    comboBox.Items[0] = value;
+                    // A loaded list keeps its entries: a value it does not hold, such as the
+                    // prompt, is put first, as selection handling does.
+                    if (!comboBox.Items.Contains(value))
+                        comboBox.Items.Insert(0, value);
                     comboBox.Text = value;
                 }
             }
@@ -162,7 +165,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             m_specifyItemString = Properties.Resources.strSelectSync;
             m_createItemString = Properties.Resources.strCreateNewSync;
             // Skipped at design time; at run time this creates the single prompt entry the
-            // SyncName setter indexes.
+            // selection handling indexes.
             if (System.ComponentModel.LicenseManager.CurrentContext.UsageMode != LicenseUsageMode.Designtime)
                 ClearItems();
         }
@@ -328,6 +331,7 @@ namespace TorbeRo.Box.TrayApp.Controls
                 // Set under the lock before the worker starts, so repeat drop-downs do not start a
                 // second load.
                 m_loading = true;
+                m_loadingAccountSettings = m_accountSettings;
                 m_prevSelectedItem = string.Empty;
 
                 if (comboBox.Items.Count > 0)
@@ -357,7 +361,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             ImageHelpers.Initialize();
             try
             {
-                e.Result = SyncManager.ListBucketFolders(m_accountSettings).ToArray();
+                e.Result = SyncManager.ListBucketFolders(m_loadingAccountSettings).ToArray();
 
             }
             catch (Exception ex)
@@ -377,12 +381,20 @@ namespace TorbeRo.Box.TrayApp.Controls
                 // Resets to the prompt and clears m_init so the next drop-down retries; the error
                 // is shown only while the control is on a visible form.
                 ClearItems();
+                // Cleared before the returns below, so a hidden control loads again too.
+                m_loading = false;
                 if (this.FindForm() == null)
                     return;
                 if (!this.Visible)
                     return;
                 //hint to check account
                 MessageBox.Show(this, ((Exception)e.Result).Message, ProductSettings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);                
+            }
+            else if (m_loadingAccountSettings != m_accountSettings)
+            {
+                // Init switched the account during the load: its folders are dropped and the next
+                // drop-down loads the new account's.
+                ClearItems();
             }
             else
             {

@@ -26,8 +26,8 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
         public static void ShowDiagnostic(IWin32Window owner)
         {
-            var form = new Diagnostic();
-            form.ShowDialog(owner);
+            using (var form = new Diagnostic())
+                form.ShowDialog(owner);
         }
 
         protected override void worker_DoWork( object sender, DoWorkEventArgs e )

@@ -44,6 +44,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
             if (m_accountOptionsControl != null)
             {
                 m_accountOptionsControl.Changed -= m_accountOptionsControl_Changed;
+                m_accountOptionsControl.Dispose();
             }
             m_accountOptionsControl = (BaseAccountOptions) Activator.CreateInstance(newOptionsControlType);
             m_accountOptionsControl.AccountCloudType = cloudType;

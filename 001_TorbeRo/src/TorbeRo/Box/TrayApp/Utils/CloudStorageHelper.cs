@@ -31,6 +31,7 @@ namespace TorbeRo.Box.TrayApp.Utils
 						DisplayName = "Amazon S3",
 						Image16 = Properties.Resources.amazon16,
 						Image32 = Properties.Resources.amazon32,
+						ImageAdd32 = new Bitmap(32, 32), // blank: no add picture of its own ships
 						ImportAccountSettings = delegate(XmlNode xmlNode, string masterPassword)
 						{
 							return CloudStorageHelper.ImportS3Settings(xmlNode, masterPassword, typeof(S3Settings));

@@ -134,6 +134,10 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 		{
 			btnEdit.Enabled = enabled;
 			btnRemove.Enabled = enabled;
+			btnEnable.Enabled = enabled;
+			btnDisable.Enabled = enabled;
+			btnExplore.Enabled = enabled;
+			btnSync.Enabled = enabled;
 		}
 
 		private void EnablePair(DataGridViewRow dataRow, Boolean enable)
@@ -245,6 +249,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
             btnEdit.Enabled = true;
 		    btnRemove.Enabled = true;
+		    btnExplore.Enabled = true;
 
 			PairSettings pairSettings = (PairSettings)dataGridViewRow.Cells["Settings"].Value;
 
@@ -285,6 +290,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 			{
 				components.Dispose();
 			}
+			if (disposing)
+				ProductSettings.Instance.PairSettingsCollectionChanged -= Instance_PairSettingsCollectionChanged;
 			base.Dispose(disposing);
 		}
 

@@ -99,6 +99,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             var diagnosticDlg = new Diagnostic();
             diagnosticDlg.ShowLinkToLog = false;
             diagnosticDlg.ShowDialog(this);
+            diagnosticDlg.Dispose();
         }
 
         #region Component Designer generated code

@@ -157,9 +157,13 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 timer.Tick += timer_Tick;
                 timer.Start();
                 DialogResult dialogResult = m_progressForm.ShowDialog(this);
-                if (dialogResult == DialogResult.OK)
+                timer.Stop();
+                timer.Dispose();
+                m_progressForm.Dispose();
+                // Only Yes, from the timer once the list has loaded, goes on; Cancel and the
+                // window's close box stop here.
+                if (dialogResult != DialogResult.Yes)
                 {
-                    timer.Stop();                                                                        
                     return false;
                 }
             }

@@ -74,6 +74,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             this.cmbCloudTypes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbCloudTypes.FormattingEnabled = true;
             this.cmbCloudTypes.Name = "cmbCloudTypes";
+            this.cmbCloudTypes.SelectedIndexChanged += new System.EventHandler(this.cmbCloudTypes_SelectedIndexChanged);
             // 
             // optionsPanel
             // 

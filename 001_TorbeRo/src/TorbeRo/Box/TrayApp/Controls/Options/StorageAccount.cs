@@ -49,11 +49,16 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         public SolleToAccountSettings AccountSettings
         {
             get { return m_accountSettings; }
-            // value must not be null, because its Settings are read. SetCloudType runs first
-            // because it creates a new control for the stored cloud type, so the settings go to
-            // that new control and not to the one being discarded.
+            // value must not be null, because its Settings are read. The combo box and picture
+            // show the stored cloud type without building a control through their handler.
+            // SetCloudType runs first because it creates a new control for the stored cloud type,
+            // so the settings go to that new control and not to the one being discarded.
             set {
                 m_accountSettings = value;
+                m_isSkipCloudTypeChanged = true;
+                cmbCloudTypes.SelectedItem = CloudStorageHelper.StoragesResources[value.Settings.CloudType];
+                pictureCloudType.Image = ((StorageResources)cmbCloudTypes.SelectedItem).Image32;
+                m_isSkipCloudTypeChanged = false;
                 SetCloudType(value.Settings.CloudType); 
                 m_accountOptionsControl.AccountSettings = m_accountSettings;
             }
@@ -153,8 +158,9 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         private void m_worker_RunWorkerCompleted(object sender,RunWorkerCompletedEventArgs e)
         {
             // Cancelled is tested first: reading e.Result of a cancelled run throws, and Apply has
-            // already returned false by then.
-            if (e.Cancelled)
+            // already returned false by then. A run asked to stop after its work ended is dropped
+            // too, since its dialog is closed.
+            if (e.Cancelled || ((BackgroundWorker)sender).CancellationPending)
                 return;
             if (e.Result is Exception)
             {
@@ -205,16 +211,17 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
             // Blocks here until the completion handler or the user closes the dialog.
             DialogResult p = m_progressForm.ShowDialog(this);
-            if (p == DialogResult.OK)
+            m_progressForm.Dispose();
+            if (p != DialogResult.Yes)
             {
-                // The worker is only asked to stop; nothing is saved and Apply reports failure.
+                // Cancel, Close after an error or the window's close box: the worker is only asked
+                // to stop; nothing is saved and Apply reports failure.
                 m_worker.CancelAsync();
                 return false;
             }
 
-            // Any other dialog result, including Yes from the completion handler, falls through to
-            // saving. Only slot 0 of each collection is used: it is added when the collection is
-            // empty and replaced otherwise.
+            // Only Yes from the completion handler falls through to saving. Only slot 0 of each
+            // collection is used: it is added when the collection is empty and replaced otherwise.
             if(ProductSettings.RegisteredAccounts.CBSettingsCollection.Count < 1)
                 ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(settings);
             else
@@ -237,9 +244,12 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             SuspendLayout();
             
             // The old control is unhooked so it cannot raise Changed for this page after it is
-            // removed.
+            // removed, and disposed with its handles.
             if (m_accountOptionsControl != null)
+            {
                 m_accountOptionsControl.Changed -= m_accountOptionsControl_Changed;
+                m_accountOptionsControl.Dispose();
+            }
             m_accountOptionsControl = (BaseAccountOptions)Activator.CreateInstance(accountOption);
             m_accountOptionsControl.AccountCloudType = cloudType;
             m_accountOptionsControl.IsTopPanelVisible = showTopPanel;

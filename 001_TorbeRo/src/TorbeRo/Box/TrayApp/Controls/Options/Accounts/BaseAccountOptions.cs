@@ -169,7 +169,10 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
             m_worker.RunWorkerCompleted += m_worker_RunWorkerCompleted;
             m_worker.RunWorkerAsync(new object[] { GetSettings().Settings, m_sync });
             m_progressForm.ShowDialog(this);
+            // Cancel, or Close once the result is shown: a test still running is dropped.
+            m_worker.CancelAsync();
             CertificateWatcher.GetInstance().RemoveCertificateErrorHandler(new EventHandler<CertificateErrorEventArgs>(Instance_CertificateError));
+            m_progressForm.Dispose();
         }
 
         void Instance_CertificateError(object sender, CertificateErrorEventArgs e)
@@ -216,7 +219,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 
         void m_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || ((BackgroundWorker)sender).CancellationPending)
             {
                 return;
             }

@@ -79,8 +79,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 			var setting = (S3Settings) settings.Settings;
 
 			setting.Name = txtName.Text.Trim();
-			setting.AWSKey = txtAccessKey.Text;
-			setting.AWSSecret = txtSecurityKey.Text;
+			setting.AWSKey = txtAccessKey.Text.Trim();
+			setting.AWSSecret = txtSecurityKey.Text.Trim();
 			setting.ServicePoint = txtServicePoint.Text.Trim();
 			setting.UseSSL = chkUseSSL.Checked;
 			setting.IsGovCloudAccount = chkGovCloud.Checked;
