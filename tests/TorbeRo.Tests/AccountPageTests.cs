@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using TorbeRo.Box.Engine;
 using TorbeRo.Box.TrayApp.Controls;
@@ -265,6 +269,80 @@ namespace TorbeRo.Tests
                 bucket.OnConnectionChanged();
                 Load(bucket, "cmbBuckets", "cmbBuckets_DropDown");
                 Assert.Equal(new[] { UiText.strSpecifyBucket }, buckets.Items.Cast<string>());
+            }
+        }
+
+        /// <summary>
+        /// An HTTP server on a free local port that hands its first <paramref name="hold"/> requests to the test
+        /// unanswered and refuses the others at once.
+        /// </summary>
+        internal static HttpListener HoldingServer(int hold, BlockingCollection<HttpListenerContext> held, out string url)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(url + "/");
+            server.Start();
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    for (int i = 0; ; i++)
+                    {
+                        HttpListenerContext context = server.GetContext();
+                        if (i < hold)
+                            held.Add(context);
+                        else
+                        {
+                            context.Response.StatusCode = 403;
+                            context.Response.Close();
+                        }
+                    }
+                }
+                catch (Exception) { }
+            });
+            return server;
+        }
+
+        [Fact]
+        public void AConnectionTestThatIsCancelledDoesNotAnswerTheNextOne()
+        {
+            var held = new BlockingCollection<HttpListenerContext>();
+            string url;
+            using (new TestProfile())
+            using (HttpListener server = HoldingServer(2, held, out url))
+            using (var page = new S3Options())
+            using (UiScript.Host(page))
+            {
+                UiScript.Field<TextBox>(page, "txtAccessKey").Text = "test-key";
+                UiScript.Field<TextBox>(page, "txtSecurityKey").Text = "test-secret";
+                UiScript.Field<TextBox>(page, "txtServicePoint").Text = url;
+                UiScript.Field<CheckBox>(page, "chkUseSSL").Checked = false;
+                HttpListenerContext first = null;
+                bool connecting = false;
+                using (var script = new UiScript().On<ErrorForm>(f =>
+                {
+                    Assert.True(held.TryTake(out first, 30000));
+                    UiScript.Field<Button>(f, "bOk").PerformClick();
+                }).On<ErrorForm>(f =>
+                {
+                    HttpListenerContext second;
+                    Assert.True(held.TryTake(out second, 30000));
+                    first.Response.Abort();
+                    for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; Thread.Sleep(10))
+                        Application.DoEvents();
+                    connecting = UiScript.Field<ProgressBar>(f, "progressBar").Visible;
+                    second.Response.Abort();
+                    ErrorText(f);
+                }))
+                {
+                    UiScript.Field<Button>(page, "btnTest").PerformClick();
+                    UiScript.Field<Button>(page, "btnTest").PerformClick();
+                    Assert.True(script.Done);
+                }
+                Assert.True(connecting);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using TorbeRo.Box.Engine;
 using TorbeRo.Box.TrayApp.Controls;
@@ -8,6 +10,7 @@ using TorbeRo.Box.TrayApp.Controls.Options;
 using TorbeRo.Box.TrayApp.Controls.Options.Accounts;
 using TorbeRo.Box.TrayApp.Dialogs;
 using TorbeRo.Client;
+using TorbeRo.Client.Options;
 using Xunit;
 
 namespace TorbeRo.Tests
@@ -96,6 +99,38 @@ namespace TorbeRo.Tests
                 }
             }
         }
+        [Fact]
+        public void ClosingTheWaitForTheCloudFoldersAddsNoPair()
+        {
+            var held = new BlockingCollection<HttpListenerContext>();
+            string url;
+            using (var profile = new TestProfile())
+            using (HttpListener server = AccountPageTests.HoldingServer(2, held, out url))
+            using (var dialog = new PairSettingsDialog())
+            {
+                ProductSettings.RegisteredAccounts.CBSettingsCollection.Add(new SolleToAccountSettings
+                    { Settings = new S3Settings { Name = "slow", AWSKey = "key", AWSSecret = "secret", ServicePoint = url, UseSSL = false }, BucketName = "box" });
+                string photos = Directory.CreateDirectory(Path.Combine(profile.Root, "Photos")).FullName;
+                var options = UiScript.Field<PairOptions>(dialog, "pairOptions");
+                using (var script = new UiScript().On<PairSettingsDialog>(d =>
+                {
+                    AccountPageTests.Pump(() => held.Count == 2);
+                    UiScript.Field<TextBox>(options, "txtNewCloudFolder").Text = "Photos";
+                    UiScript.Field<TextBox>(options, "txtLocalFolder").Text = photos;
+                    UiScript.Field<Button>(d, "btnOK").PerformClick();
+                    d.Close();
+                }).On<ErrorForm>(f => f.Close()))
+                {
+                    dialog.ShowDialog();
+                    Assert.True(script.Done);
+                }
+                Assert.Empty(ProductSettings.Instance.PairSettings);
+                foreach (HttpListenerContext request in held)
+                    request.Response.Abort();
+                AccountPageTests.Pump(() => !UiScript.Field<System.ComponentModel.BackgroundWorker>(options, "loadSyncWorker").IsBusy);
+            }
+        }
+
         [Fact]
         public void BrowseFolderListsTheBucketsAndOpensTheFoldersDownToTheGivenPath()
         {
