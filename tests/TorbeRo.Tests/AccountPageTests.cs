@@ -214,6 +214,7 @@ namespace TorbeRo.Tests
                     Assert.False(dialog.IsDisposed);
                     Assert.Equal(saved, File.ReadAllText(ProductSettings.AccountsSettingsFullPath));
 
+                    UiScript.Field<TabControl>(dialog, "tabControl").SelectedTab = UiScript.Field<TabPage>(dialog, "tabPageSyncOptions");
                     using (var script = new UiScript().On<ErrorForm>(f =>
                     {
                         Pump(() => !UiScript.Field<ProgressBar>(f, "progressBar").Visible);

@@ -32,13 +32,19 @@ namespace TorbeRo.Tests
                     PasswordCipher.Encrypt(Settings.Encrypt("s3cr3t"), "master-1")));
                 dialog.CloudType = CloudType.AmazonS3;
 
+                string other = Path.Combine(profile.Root, "other.cb_cfg");
+                File.Copy(file, other);
                 Action<ImportSettings> pickAccountAndOk = d =>
                 {
-                    UiScript.Field<TextBox>(d, "txtImportFile").Text = file;
-                    typeof(ImportSettings).GetMethod("cbxSelectAccount_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { d, EventArgs.Empty });
-                    var accounts = UiScript.Field<ComboBox>(d, "cbxSelectAccount");
-                    Assert.Equal(new[] { "Work" }, new[] { accounts.Items[0].ToString() });
-                    accounts.SelectedIndex = 0;
+                    foreach (string path in new[] { other, file })
+                    {
+                        UiScript.Field<TextBox>(d, "txtImportFile").Text = path;
+                        Assert.False(UiScript.Field<Button>(d, "btnOK").Enabled);
+                        typeof(ImportSettings).GetMethod("cbxSelectAccount_DropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { d, EventArgs.Empty });
+                        var accounts = UiScript.Field<ComboBox>(d, "cbxSelectAccount");
+                        Assert.Equal(new[] { "Work" }, new[] { accounts.Items[0].ToString() });
+                        accounts.SelectedIndex = 0;
+                    }
                     UiScript.Field<Button>(d, "btnOK").PerformClick();
                 };
                 using (var script = new UiScript()

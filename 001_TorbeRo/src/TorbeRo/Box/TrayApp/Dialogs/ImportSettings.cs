@@ -288,6 +288,9 @@ namespace TorbeRo.Box.TrayApp.Dialogs
         {
             m_refreshAccounts = true;
 
+            // An account picked from the file named before is not imported from this one.
+            cbxSelectAccount.Items.Clear();
+
             cbxSelectAccount.Enabled = lblSelectAccount.Enabled = !rbFromFile.Checked || !string.IsNullOrEmpty(txtImportFile.Text);
             OnChanged();
         }

@@ -164,11 +164,11 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 return;
             if (e.Result is Exception)
             {
-                // If the page is no longer on a form or is hidden, the error is not passed to the
-                // dialog.
+                // If the page is no longer on a form or the dialog is not shown, the error is not
+                // passed to the dialog. The page itself may sit on a tab that is not selected.
                 if (FindForm() == null)
                     return;
-                if (!Visible)
+                if (!m_progressForm.Visible)
                     return;
                 m_progressForm.ApplyErrorSource(e.Result);
             }
