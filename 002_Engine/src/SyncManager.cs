@@ -715,6 +715,11 @@ public class SyncManager
                 {
                     result = SyncOperation.Delete;
                 }
+                else
+                {
+                    // Deleted here but changed in the cloud since: the cloud's version comes back.
+                    result = SyncOperation.Download;
+                }
                 break;
             case 2:
                 result = SyncOperation.Update;
@@ -1364,7 +1369,8 @@ public class SyncManager
                             RecordPairResult(SyncOperation.Nothing, i);
                         }
                     }
-                    if (SyncMode == ManualAuto.manual && QueuedCount > 0)
+                    // Paused during the round: it ends here, also when nothing was queued yet.
+                    if (SyncMode == ManualAuto.manual && (QueuedCount > 0 || SyncPhase == 1))
                     {
                         QueuedCount = 0;
                         SyncPhase = 0;

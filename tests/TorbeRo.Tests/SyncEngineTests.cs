@@ -123,6 +123,14 @@ namespace TorbeRo.Tests
                 Assert.Equal("SyncComplete 1 1 0 0", engine.Round());
                 Assert.Equal(new[] { "a.txt", "e.txt", "f.txt", "sub/", "sub/d.txt" }, Local(root));
                 Assert.Equal(Local(root), Cloud(cloud));
+
+                File.Delete(Path.Combine(root, "e.txt"));
+                Thread.Sleep(1100);
+                Put(cloud, "e.txt", "e2");
+                markers.CreateFile(pairName, new MemoryStream(), DateTime.MinValue, DateTime.UtcNow);
+                Assert.Equal("SyncComplete 0 1 0 0", engine.Round());
+                Assert.Equal("e2", File.ReadAllText(Path.Combine(root, "e.txt")));
+                Assert.Equal(Local(root), Cloud(cloud));
                 engine.Manager.SyncTimer.Stop();
 
                 var restarted = new Engine();
@@ -181,6 +189,48 @@ namespace TorbeRo.Tests
                 File.WriteAllText(Path.Combine(pics, "q.txt"), "q");
                 Assert.Equal("SyncComplete 1 0 0 0", engine.Round());
                 Assert.Contains(StringCodec.EncodeBase64("Pics") + "/q.txt", Cloud(cloud));
+                engine.Manager.SyncTimer.Stop();
+            }
+        }
+
+        [Fact]
+        public void APauseDuringARoundLetsTheRoundsRunAgainOnResume()
+        {
+            using (var moto = new MotoServer())
+            using (var profile = new TestProfile())
+            {
+                S3Settings account = RegisterAccount(moto);
+                string docs = AddPair(profile, account, "Docs");
+                AddPair(profile, account, "Pics");
+                ProductSettings.Save();
+                var engine = new Engine();
+                engine.Result();
+
+                Action<ManualAuto> pressTrayIcon = mode =>
+                {
+                    ProductSettings.Instance.CommonOptions.SyncType = mode;
+                    engine.Manager.ToggleSyncMode();
+                };
+                var paused = new ManualResetEventSlim();
+                engine.Manager.AddPairsChanged(new EventHandler<EventArgs>((sender, e) =>
+                {
+                    if (!paused.IsSet)
+                        pressTrayIcon(ManualAuto.manual);
+                    paused.Set();
+                }));
+                engine.Round();
+                Assert.True(paused.Wait(60000));
+                for (int i = 0; i < 600 && engine.Manager.SyncPhase != 0; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(0, engine.Manager.SyncPhase);
+
+                pressTrayIcon(ManualAuto.auto);
+                File.WriteAllText(Path.Combine(docs, "a.txt"), "a");
+                engine.Round();
+                StorageFolder cloud = StoreFactory.CreateStore(account).GetFolder(Bucket + "/" + Messages.t(), true);
+                for (int i = 0; i < 100 && !Cloud(cloud).Contains(StringCodec.EncodeBase64("Docs") + "/a.txt"); i++)
+                    Thread.Sleep(100);
+                Assert.Contains(StringCodec.EncodeBase64("Docs") + "/a.txt", Cloud(cloud));
                 engine.Manager.SyncTimer.Stop();
             }
         }
