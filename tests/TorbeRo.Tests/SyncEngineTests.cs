@@ -226,10 +226,9 @@ namespace TorbeRo.Tests
 
                 pressTrayIcon(ManualAuto.auto);
                 File.WriteAllText(Path.Combine(docs, "a.txt"), "a");
-                engine.Round();
                 StorageFolder cloud = StoreFactory.CreateStore(account).GetFolder(Bucket + "/" + Messages.t(), true);
-                for (int i = 0; i < 100 && !Cloud(cloud).Contains(StringCodec.EncodeBase64("Docs") + "/a.txt"); i++)
-                    Thread.Sleep(100);
+                for (int i = 0; i < 10 && !Cloud(cloud).Contains(StringCodec.EncodeBase64("Docs") + "/a.txt"); i++)
+                    engine.Round();
                 Assert.Contains(StringCodec.EncodeBase64("Docs") + "/a.txt", Cloud(cloud));
                 engine.Manager.SyncTimer.Stop();
             }
