@@ -148,9 +148,9 @@ public class SyncManager
 
     private EventHandler<EventArgs> statusChanged;
 
-    public static void SetSyncPaused(bool h)
+    public static void SetSyncPaused(bool paused)
     {
-        syncPaused = h;
+        syncPaused = paused;
     }
 
     public bool IsSyncPaused()
@@ -158,9 +158,9 @@ public class SyncManager
         return syncPaused;
     }
 
-    public void Configure(ProductSettings h, Accounts i)
+    public void Configure(ProductSettings settings, Accounts accounts)
     {
-        if (h.PairSettings == null || h.PairSettings.Count <= 0 || i.CBSettingsCollection == null || i.CBSettingsCollection.Count <= 0)
+        if (settings.PairSettings == null || settings.PairSettings.Count <= 0 || accounts.CBSettingsCollection == null || accounts.CBSettingsCollection.Count <= 0)
         {
             IsConfigured = 0;
             SyncTimer.Stop();
@@ -169,14 +169,14 @@ public class SyncManager
         else
         {
             IsConfigured = 1;
-            this.ApplySettings(h, i);
+            this.ApplySettings(settings, accounts);
         }
     }
 
-    public void ApplySettings(ProductSettings h, Accounts i)
+    public void ApplySettings(ProductSettings settings, Accounts accounts)
     {
         PairStates.Clear();
-        if (h.PairSettings == null || h.PairSettings.Count <= 0 || i.CBSettingsCollection == null || i.CBSettingsCollection.Count <= 0)
+        if (settings.PairSettings == null || settings.PairSettings.Count <= 0 || accounts.CBSettingsCollection == null || accounts.CBSettingsCollection.Count <= 0)
         {
             IsConfigured = 0;
             SyncTimer.Stop();
@@ -185,7 +185,7 @@ public class SyncManager
         else
         {
             IsConfigured = 1;
-            if (h.CommonOptions.DeleteToTrash == YesNo.no)
+            if (settings.CommonOptions.DeleteToTrash == YesNo.no)
             {
                 DeleteToTrash = false;
             }
@@ -194,9 +194,9 @@ public class SyncManager
                 DeleteToTrash = true;
             }
             FirstActivePair = 0;
-            for (int j = 0; j < h.PairSettings.Count; j++)
+            for (int j = 0; j < settings.PairSettings.Count; j++)
             {
-                if (h.PairSettings[j].Active)
+                if (settings.PairSettings[j].Active)
                 {
                     ActivePairIndex = j;
                     FirstActivePair = ActivePairIndex;
@@ -204,54 +204,54 @@ public class SyncManager
                 }
             }
             SyncPriority = DateProirity.cloud;
-            SyncMode = h.CommonOptions.SyncType;
-            SyncPeriod = h.CommonOptions.SyncPeriod;
-            if (h.PairSettings.Count != 0)
+            SyncMode = settings.CommonOptions.SyncType;
+            SyncPeriod = settings.CommonOptions.SyncPeriod;
+            if (settings.PairSettings.Count != 0)
             {
                 LastActivePair = -1;
-                for (int k = 0; k < h.PairSettings.Count; k++)
+                for (int k = 0; k < settings.PairSettings.Count; k++)
                 {
                     PairState item = new PairState();
                     PairStates.Add(item);
-                    SolleToAccountSettings byId = ProductSettings.RegisteredAccounts.GetById(h.PairSettings[k].AccountID.ToString());
+                    SolleToAccountSettings byId = ProductSettings.RegisteredAccounts.GetById(settings.PairSettings[k].AccountID.ToString());
                     if (byId == null)
                     {
                         IsConfigured = 0;
-                        Log.ErrorFormat(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
+                        Log.ErrorFormat(Messages.s(), settings.PairSettings[k].AccountID.ToString(), settings.PairSettings[k].ID);
                         SyncTimer.Stop();
                         SyncTimer.Start(30L, 30L);
                         return;
                     }
                     PairStates[k].Storage = StoreFactory.CreateStore(byId.Settings);
-                    PairStates[k].DisplayName = h.PairSettings[k].Name;
+                    PairStates[k].DisplayName = settings.PairSettings[k].Name;
                     PairStates[k].SystemFolder = Messages.t();
-                    PairStates[k].IsActive = h.PairSettings[k].Active;
+                    PairStates[k].IsActive = settings.PairSettings[k].Active;
                     if (PairStates[k].IsActive)
                     {
                         LastActivePair = k;
                     }
-                    PairStates[k].LocalFolder = h.PairSettings[k].LocalFolder;
+                    PairStates[k].LocalFolder = settings.PairSettings[k].LocalFolder;
                     PairStates[k].BucketName = byId.BucketName;
-                    PairStates[k].CloudFolder = h.PairSettings[k].CloudFolder;
+                    PairStates[k].CloudFolder = settings.PairSettings[k].CloudFolder;
                     PairStates[k].RemotePrefix = PairStates[k].BucketName + Messages.O() + PairStates[k].SystemFolder + Messages.O() + PairStates[k].CloudFolder;
                     PairStates[k].LocalItems = new List<SyncRequest>();
                     PairStates[k].FileIndex = new FolderState();
                     PairStates[k].CloudItems = new List<SyncRequest>();
                     PairStates[k].TrashItems = new List<SyncRequest>();
                     PairStates[k].FolderHash = StringCodec.GetMd5Hash(PairStates[k].LocalFolder + PairStates[k].RemotePrefix);
-                    if ((int)h.PairSettings[k].Settings == 0)
+                    if ((int)settings.PairSettings[k].Settings == 0)
                     {
-                        PairStates[k].DeleteToTrashOverride = h.CommonOptions.DeleteToTrash;
+                        PairStates[k].DeleteToTrashOverride = settings.CommonOptions.DeleteToTrash;
                     }
                     else
                     {
-                        PairStates[k].DeleteToTrashOverride = h.PairSettings[k].DeleteToTrash;
+                        PairStates[k].DeleteToTrashOverride = settings.PairSettings[k].DeleteToTrash;
                     }
                 }
             }
-            BasePath = h.BaseSettings.Path;
-            BaseName = h.BaseSettings.Name;
-            VersionString = h.BaseSettings.VersionString;
+            BasePath = settings.BaseSettings.Path;
+            BaseName = settings.BaseSettings.Name;
+            VersionString = settings.BaseSettings.VersionString;
             if (StateStore == null)
             {
                 StateStore = new MetadataDatabase(this);
@@ -263,7 +263,7 @@ public class SyncManager
         }
     }
 
-    public SyncManager(ProductSettings h, Accounts i)
+    public SyncManager(ProductSettings settings, Accounts accounts)
     {
         loadedSettings = new ProductSettings();
         MinTimestamp = DateTime.MinValue.Ticks / 10000000L;
@@ -283,7 +283,7 @@ public class SyncManager
         ProductSettings.Instance.Saved += new EventHandler<EventArgs>(OnSettingsSaved);
         SyncTimer = new ScheduledTimer(new TimerCallback(OnTimer));
         guard = new ReentryGuard(this, false);
-        if (h.PairSettings == null || h.PairSettings.Count <= 0 || i.CBSettingsCollection == null || i.CBSettingsCollection.Count <= 0)
+        if (settings.PairSettings == null || settings.PairSettings.Count <= 0 || accounts.CBSettingsCollection == null || accounts.CBSettingsCollection.Count <= 0)
         {
             IsConfigured = 0;
             Log.ErrorFormat(Messages.T());
@@ -293,7 +293,7 @@ public class SyncManager
         else
         {
             IsConfigured = 1;
-            if (h.CommonOptions.DeleteToTrash == YesNo.no)
+            if (settings.CommonOptions.DeleteToTrash == YesNo.no)
             {
                 DeleteToTrash = false;
             }
@@ -302,9 +302,9 @@ public class SyncManager
                 DeleteToTrash = true;
             }
             FirstActivePair = 0;
-            for (int j = 0; j < h.PairSettings.Count; j++)
+            for (int j = 0; j < settings.PairSettings.Count; j++)
             {
-                if (h.PairSettings[j].Active)
+                if (settings.PairSettings[j].Active)
                 {
                     ActivePairIndex = j;
                     FirstActivePair = ActivePairIndex;
@@ -312,54 +312,54 @@ public class SyncManager
                 }
             }
             SyncPriority = DateProirity.cloud;
-            SyncMode = h.CommonOptions.SyncType;
-            SyncPeriod = h.CommonOptions.SyncPeriod;
-            if (h.PairSettings.Count != 0)
+            SyncMode = settings.CommonOptions.SyncType;
+            SyncPeriod = settings.CommonOptions.SyncPeriod;
+            if (settings.PairSettings.Count != 0)
             {
                 LastActivePair = -1;
-                for (int k = 0; k < h.PairSettings.Count; k++)
+                for (int k = 0; k < settings.PairSettings.Count; k++)
                 {
                     PairState item = new PairState();
                     PairStates.Add(item);
-                    SolleToAccountSettings byId = ProductSettings.RegisteredAccounts.GetById(h.PairSettings[k].AccountID.ToString());
+                    SolleToAccountSettings byId = ProductSettings.RegisteredAccounts.GetById(settings.PairSettings[k].AccountID.ToString());
                     if (byId == null)
                     {
                         IsConfigured = 0;
-                        Log.ErrorFormat(Messages.s(), h.PairSettings[k].AccountID.ToString(), h.PairSettings[k].ID);
+                        Log.ErrorFormat(Messages.s(), settings.PairSettings[k].AccountID.ToString(), settings.PairSettings[k].ID);
                         SyncTimer.Stop();
                         SyncTimer.Start(30L, 30L);
                         return;
                     }
                     PairStates[k].Storage = StoreFactory.CreateStore(byId.Settings);
-                    PairStates[k].DisplayName = h.PairSettings[k].Name;
+                    PairStates[k].DisplayName = settings.PairSettings[k].Name;
                     PairStates[k].SystemFolder = Messages.t();
-                    PairStates[k].IsActive = h.PairSettings[k].Active;
+                    PairStates[k].IsActive = settings.PairSettings[k].Active;
                     if (PairStates[k].IsActive)
                     {
                         LastActivePair = k;
                     }
-                    PairStates[k].LocalFolder = h.PairSettings[k].LocalFolder;
+                    PairStates[k].LocalFolder = settings.PairSettings[k].LocalFolder;
                     PairStates[k].BucketName = byId.BucketName;
-                    PairStates[k].CloudFolder = h.PairSettings[k].CloudFolder;
+                    PairStates[k].CloudFolder = settings.PairSettings[k].CloudFolder;
                     PairStates[k].RemotePrefix = PairStates[k].BucketName + Messages.O() + PairStates[k].SystemFolder + Messages.O() + PairStates[k].CloudFolder;
                     PairStates[k].LocalItems = new List<SyncRequest>();
                     PairStates[k].FileIndex = new FolderState();
                     PairStates[k].CloudItems = new List<SyncRequest>();
                     PairStates[k].TrashItems = new List<SyncRequest>();
                     PairStates[k].FolderHash = StringCodec.GetMd5Hash(PairStates[k].LocalFolder + PairStates[k].RemotePrefix);
-                    if ((int)h.PairSettings[k].Settings == 0)
+                    if ((int)settings.PairSettings[k].Settings == 0)
                     {
-                        PairStates[k].DeleteToTrashOverride = h.CommonOptions.DeleteToTrash;
+                        PairStates[k].DeleteToTrashOverride = settings.CommonOptions.DeleteToTrash;
                     }
                     else
                     {
-                        PairStates[k].DeleteToTrashOverride = h.PairSettings[k].DeleteToTrash;
+                        PairStates[k].DeleteToTrashOverride = settings.PairSettings[k].DeleteToTrash;
                     }
                 }
             }
-            BasePath = h.BaseSettings.Path;
-            BaseName = h.BaseSettings.Name;
-            VersionString = h.BaseSettings.VersionString;
+            BasePath = settings.BaseSettings.Path;
+            BaseName = settings.BaseSettings.Name;
+            VersionString = settings.BaseSettings.VersionString;
             StateStore = new MetadataDatabase(this);
             SyncSession = new ToggleState();
             SetSyncPaused(false);
@@ -368,7 +368,7 @@ public class SyncManager
         }
     }
 
-    private void OnSettingsSaved(object h, EventArgs i)
+    private void OnSettingsSaved(object sender, EventArgs e)
     {
         try
         {
@@ -1172,7 +1172,7 @@ public class SyncManager
         }
     }
 
-    private void OnTimer(object h)
+    private void OnTimer(object state)
     {
         bool lockTaken = false;
         try
@@ -1401,7 +1401,7 @@ public class SyncManager
         OperationCount = 0;
     }
 
-    private void OnCommandStatusChanged(object h, EventArgs i)
+    private void OnCommandStatusChanged(object sender, EventArgs e)
     {
         if (PendingOperations < 0)
         {
@@ -1486,7 +1486,7 @@ public class SyncManager
         while (eventHandler != source);
     }
 
-    public void ReportSyncResult(int h)
+    public void ReportSyncResult(int completedCount)
     {
         SyncOperation operation;
         string elapsed = Messages.P();
@@ -1551,9 +1551,9 @@ public class SyncManager
         while (eventHandler != source);
     }
 
-    public void NotifyItemProcessed(SyncRequest h, SyncOperation i)
+    public void NotifyItemProcessed(SyncRequest item, SyncOperation operation)
     {
-        TransferProgress value = new TransferProgress(h, i, UploadedCount, DownloadedCount, DeletedLocalCount, DeletedCloudCount, OperationCount, Messages.P());
+        TransferProgress value = new TransferProgress(item, operation, UploadedCount, DownloadedCount, DeletedLocalCount, DeletedCloudCount, OperationCount, Messages.P());
         EventHandler<TransferProgressEventArgs> eventHandler = itemProcessed;
         if (eventHandler != null)
         {
@@ -1587,9 +1587,9 @@ public class SyncManager
         while (eventHandler != source);
     }
 
-    public void NotifyItemStateChanged(SyncRequest h, SyncOperation i)
+    public void NotifyItemStateChanged(SyncRequest item, SyncOperation operation)
     {
-        TransferProgress value = new TransferProgress(h, i, UploadedCount, DownloadedCount, DeletedLocalCount, DeletedCloudCount, OperationCount, Messages.P());
+        TransferProgress value = new TransferProgress(item, operation, UploadedCount, DownloadedCount, DeletedLocalCount, DeletedCloudCount, OperationCount, Messages.P());
         EventHandler<TransferProgressEventArgs> eventHandler = itemStateChanged;
         if (eventHandler != null)
         {
@@ -1632,119 +1632,119 @@ public class SyncManager
         }
     }
 
-    private void OnTransferProgress(object h, TransferProgressEventArgs i)
+    private void OnTransferProgress(object sender, TransferProgressEventArgs e)
     {
-        NotifyItemStateChanged(i.GetProgress().Item, i.GetProgress().Operation);
+        NotifyItemStateChanged(e.GetProgress().Item, e.GetProgress().Operation);
     }
 
-    private void OnQueueItemCompleted(object h, QueueItemEventArgs i)
+    private void OnQueueItemCompleted(object sender, QueueItemEventArgs e)
     {
         Interlocked.Decrement(ref PendingOperations);
-        SyncOperation operation = i.GetItem().Operation;
-        int level = i.GetItem().Item.Level;
+        SyncOperation operation = e.GetItem().Operation;
+        int level = e.GetItem().Item.Level;
         switch (operation)
         {
             case SyncOperation.Download:
                 {
                     Interlocked.Increment(ref DownloadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
+                    if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request = RefreshItemFromCloud(i.GetItem().Item, level);
-                        StateStore.SaveRecord(request, i.GetItem().Item, PairStates[level].StateKey);
+                        SyncRequest request = RefreshItemFromCloud(e.GetItem().Item, level);
+                        StateStore.SaveRecord(request, e.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DownloadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Downloaded);
+                    NotifyItemProcessed(e.GetItem().Item, SyncOperation.Downloaded);
                     break;
                 }
             case SyncOperation.Doubleload:
                 {
                     Interlocked.Increment(ref DownloadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
+                    if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request2 = RefreshItemFromCloud(i.GetItem().Item, level);
-                        StateStore.SaveRecord(request2, i.GetItem().Item, PairStates[level].StateKey);
+                        SyncRequest request2 = RefreshItemFromCloud(e.GetItem().Item, level);
+                        StateStore.SaveRecord(request2, e.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DownloadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Downloaded);
+                    NotifyItemProcessed(e.GetItem().Item, SyncOperation.Downloaded);
                     break;
                 }
             case SyncOperation.Upload:
                 {
                     Interlocked.Increment(ref UploadedCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
+                    if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        DateTime remoteTime = GetRemoteTimestamp(i.GetItem().Item, level);
-                        StateStore.SaveRecordAt(i.GetItem().Item, remoteTime, PairStates[level].StateKey);
+                        DateTime remoteTime = GetRemoteTimestamp(e.GetItem().Item, level);
+                        StateStore.SaveRecordAt(e.GetItem().Item, remoteTime, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref UploadedCount);
                     }
-                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.Uploaded);
+                    NotifyItemProcessed(e.GetItem().Item, SyncOperation.Uploaded);
                     break;
                 }
             case SyncOperation.DeleteFromCloud:
                 {
                     Interlocked.Increment(ref DeletedCloudCount);
                     Interlocked.Increment(ref CompletedCount);
-                    if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
+                    if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        StateStore.DeleteRecord(i.GetItem().Item, PairStates[level].StateKey);
+                        StateStore.DeleteRecord(e.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
                     {
                         Interlocked.Decrement(ref DeletedCloudCount);
                     }
-                    NotifyItemProcessed(i.GetItem().Item, SyncOperation.DeletedFromCloud);
+                    NotifyItemProcessed(e.GetItem().Item, SyncOperation.DeletedFromCloud);
                     break;
                 }
             case SyncOperation.DeleteFromLocal:
                 Interlocked.Increment(ref DeletedLocalCount);
                 Interlocked.Increment(ref CompletedCount);
-                if (i.GetItem().Status == CommandQueue.QueueItemStatus.Done)
+                if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                 {
-                    StateStore.DeleteRecord(i.GetItem().Item, PairStates[level].StateKey);
+                    StateStore.DeleteRecord(e.GetItem().Item, PairStates[level].StateKey);
                 }
                 else
                 {
                     Interlocked.Decrement(ref DeletedLocalCount);
                 }
-                NotifyItemProcessed(i.GetItem().Item, SyncOperation.DeletedFromLocal);
+                NotifyItemProcessed(e.GetItem().Item, SyncOperation.DeletedFromLocal);
                 break;
         }
     }
 
-    public static int CreateUploadMarker(string h, SolleToAccountSettings i)
+    public static int CreateUploadMarker(string cloudFolder, SolleToAccountSettings account)
     {
         CommandScheduler markerScheduler = new CommandScheduler();
         int result = 1;
-        StorageClient storage = StoreFactory.CreateStore(i.Settings);
-        string text = i.BucketName + Messages.aK() + h;
-        string str = i.BucketName + Messages.ak() + StringCodec.DecodeBase64(h);
+        StorageClient storage = StoreFactory.CreateStore(account.Settings);
+        string text = account.BucketName + Messages.aK() + cloudFolder;
+        string str = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
         try
         {
             StorageFile file = storage.GetFile(text, true);
             if (!file.Exists())
             {
                 string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-                string text2 = environmentVariable + Messages.o() + h;
+                string text2 = environmentVariable + Messages.o() + cloudFolder;
                 FileInfo fileInfo = new FileInfo(text2);
                 fileInfo.Create().Close();
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
                 StorageFile localFile = localClient.GetFile(text2, true);
                 SyncRequest request = new SyncRequest(localFile, 0);
-                request.StoragePath = h;
+                request.StoragePath = cloudFolder;
                 request.SetAccessTime(DateTime.Now);
-                StorageFolder folder = storage.GetFolder(i.BucketName + Messages.aK(), true);
+                StorageFolder folder = storage.GetFolder(account.BucketName + Messages.aK(), true);
                 try
                 {
                     markerScheduler.Enqueue(request, folder, SyncOperation.UploadMarker);
@@ -1769,20 +1769,20 @@ public class SyncManager
         return result;
     }
 
-    public static int CreateFolderMarker(string h, SolleToAccountSettings i)
+    public static int CreateFolderMarker(string cloudFolder, SolleToAccountSettings account)
     {
         CommandScheduler markerScheduler = new CommandScheduler();
         int result = 1;
-        StorageClient storage = StoreFactory.CreateStore(i.Settings);
-        string text = i.BucketName + Messages.ak() + h;
-        string str = i.BucketName + Messages.ak() + StringCodec.DecodeBase64(h);
+        StorageClient storage = StoreFactory.CreateStore(account.Settings);
+        string text = account.BucketName + Messages.ak() + cloudFolder;
+        string str = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
         try
         {
             StorageFolder folder = storage.GetFolder(text, true);
             if (!folder.Exists())
             {
                 string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-                string text2 = environmentVariable + Messages.o() + h;
+                string text2 = environmentVariable + Messages.o() + cloudFolder;
                 DirectoryInfo directoryInfo = new DirectoryInfo(text2);
                 if (!directoryInfo.Exists)
                 {
@@ -1791,8 +1791,8 @@ public class SyncManager
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
                 StorageFolder localFolder = localClient.GetFolder(text2, false);
                 SyncRequest request = new SyncRequest(localFolder, 0);
-                request.StoragePath = h;
-                StorageFolder targetFolder = storage.GetFolder(i.BucketName + Messages.ak(), true);
+                request.StoragePath = cloudFolder;
+                StorageFolder targetFolder = storage.GetFolder(account.BucketName + Messages.ak(), true);
                 try
                 {
                     markerScheduler.Enqueue(request, targetFolder, SyncOperation.Upload);
@@ -1817,12 +1817,12 @@ public class SyncManager
         return result;
     }
 
-    public static List<string> ListBucketFolders(SolleToAccountSettings h)
+    public static List<string> ListBucketFolders(SolleToAccountSettings account)
     {
-        StorageClient storage = StoreFactory.CreateStore(h.Settings);
+        StorageClient storage = StoreFactory.CreateStore(account.Settings);
         List<string> list = new List<string>();
         StorageFolder root = storage.GetRoot();
-        StorageFolder folder = root.GetFolder(h.BucketName + Messages.aN(), true);
+        StorageFolder folder = root.GetFolder(account.BucketName + Messages.aN(), true);
         StorageListOptions options = null;
         StorageEntry[] array = folder.List(Messages.P(), options);
         foreach (StorageEntry entry in array)
