@@ -396,155 +396,155 @@ public class SyncManager
         }
     }
 
-    public void RefreshLocalItems(int h)
+    public void RefreshLocalItems(int pairIndex)
     {
-        PairStates[h].LocalItems.Clear();
-        PairStates[h].LocalItems = ScanLocalItems(h);
+        PairStates[pairIndex].LocalItems.Clear();
+        PairStates[pairIndex].LocalItems = ScanLocalItems(pairIndex);
     }
 
-    private List<SyncRequest> ScanLocalItems(int h)
+    private List<SyncRequest> ScanLocalItems(int pairIndex)
     {
         PhysicalFileSettings settings = new PhysicalFileSettings();
         StorageClient localClient = new SettingsStorageClient(settings);
         StorageFolder root = localClient.GetRoot();
-        StorageFolder folder = root.GetFolder(PairStates[h].LocalFolder);
+        StorageFolder folder = root.GetFolder(PairStates[pairIndex].LocalFolder);
         folder.Refresh();
         StorageListOptions options = null;
         List<StorageEntry> entries = folder.ListRecursive(options);
         List<SyncRequest> requests = new List<SyncRequest>();
         foreach (StorageEntry entry in entries)
         {
-            requests.Add(new SyncRequest(entry, h));
+            requests.Add(new SyncRequest(entry, pairIndex));
         }
         for (int i = 0; i < requests.Count; i++)
         {
-            requests[i].StoragePath = requests[i].GetFullPath().Replace(PairStates[h].LocalFolder + Messages.o(), Messages.P());
+            requests[i].StoragePath = requests[i].GetFullPath().Replace(PairStates[pairIndex].LocalFolder + Messages.o(), Messages.P());
         }
         return requests;
     }
 
-    public void ClearTrashItems(int h)
+    public void ClearTrashItems(int pairIndex)
     {
-        PairStates[h].TrashItems.Clear();
+        PairStates[pairIndex].TrashItems.Clear();
     }
 
-    public void RefreshCloudItems(int h)
+    public void RefreshCloudItems(int pairIndex)
     {
-        PairStates[h].CloudItems.Clear();
-        List<StorageEntry> source = ListCloudEntries(h);
-        PairStates[h].CloudItems = ToSyncRequests(source, h);
+        PairStates[pairIndex].CloudItems.Clear();
+        List<StorageEntry> source = ListCloudEntries(pairIndex);
+        PairStates[pairIndex].CloudItems = ToSyncRequests(source, pairIndex);
         if (SyncPriority == DateProirity.local)
         {
-            CaptureModifiedTimes(PairStates[h].CloudItems);
+            CaptureModifiedTimes(PairStates[pairIndex].CloudItems);
         }
-        TrimCloudPaths(PairStates[h].CloudItems, h);
+        TrimCloudPaths(PairStates[pairIndex].CloudItems, pairIndex);
     }
 
-    private List<StorageEntry> ListCloudEntries(int h)
+    private List<StorageEntry> ListCloudEntries(int pairIndex)
     {
-        StorageFolder root = PairStates[h].Storage.GetRoot();
-        StorageFolder folder = root.GetFolder(PairStates[h].RemotePrefix);
+        StorageFolder root = PairStates[pairIndex].Storage.GetRoot();
+        StorageFolder folder = root.GetFolder(PairStates[pairIndex].RemotePrefix);
         StorageListOptions options = null;
         return folder.ListRecursive(options);
     }
 
-    private List<SyncRequest> ToSyncRequests(List<StorageEntry> h, int i)
+    private List<SyncRequest> ToSyncRequests(List<StorageEntry> entries, int pairIndex)
     {
         List<SyncRequest> list = new List<SyncRequest>();
-        foreach (StorageEntry entry in h)
+        foreach (StorageEntry entry in entries)
         {
-            list.Add(new SyncRequest(entry, i));
+            list.Add(new SyncRequest(entry, pairIndex));
         }
         return list;
     }
 
-    private void CaptureModifiedTimes(List<SyncRequest> h)
+    private void CaptureModifiedTimes(List<SyncRequest> items)
     {
         DateTime modifiedTime;
-        Parallel.ForEach<SyncRequest>(h, delegate(SyncRequest item)
+        Parallel.ForEach<SyncRequest>(items, delegate(SyncRequest item)
         {
             modifiedTime = item.GetOriginalModifiedTime();
         });
     }
 
-    private void TrimCloudPaths(List<SyncRequest> h, int i)
+    private void TrimCloudPaths(List<SyncRequest> items, int pairIndex)
     {
-        for (int j = 0; j < h.Count; j++)
+        for (int j = 0; j < items.Count; j++)
         {
-            h[j].StoragePath = h[j].GetFullPath().Replace(PairStates[i].RemotePrefix + Messages.O(), Messages.P());
+            items[j].StoragePath = items[j].GetFullPath().Replace(PairStates[pairIndex].RemotePrefix + Messages.O(), Messages.P());
         }
     }
 
-    public void SaveState(int h)
+    public void SaveState(int pairIndex)
     {
-        StateStore.LoadFolderState(PairStates[h]);
+        StateStore.LoadFolderState(PairStates[pairIndex]);
     }
 
-    public void RestoreState(int h)
+    public void RestoreState(int pairIndex)
     {
-        StateStore.DeleteEntries(PairStates[h]);
+        StateStore.DeleteEntries(PairStates[pairIndex]);
     }
 
-    public void QueueTransfer(SyncRequest h, StorageFolder i, SyncOperation j, int k)
+    public void QueueTransfer(SyncRequest request, StorageFolder folder, SyncOperation operation, int pairIndex)
     {
         Interlocked.Increment(ref QueuedCount);
-        switch (j)
+        switch (operation)
         {
             case SyncOperation.Download:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.Doubleload:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.Upload:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.UploadMarker:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.DeleteFromCloud:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.DeleteFromLocal:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(h, i, j);
+                scheduler.Enqueue(request, folder, operation);
                 break;
             case SyncOperation.Trash:
-                PairStates[k].TrashItems.Add(h);
+                PairStates[pairIndex].TrashItems.Add(request);
                 break;
             case SyncOperation.Nothing:
                 Interlocked.Increment(ref OperationCount);
                 Interlocked.Increment(ref PendingOperations);
-                scheduler.Enqueue(null, null, j);
+                scheduler.Enqueue(null, null, operation);
                 break;
         }
     }
 
-    public StorageFolder ResolveCloudFolder(SyncRequest h, int i)
+    public StorageFolder ResolveCloudFolder(SyncRequest request, int pairIndex)
     {
-        string str = h.GetParentPath().Replace(PairStates[i].LocalFolder, Messages.P()).Replace(Messages.o(), Messages.O());
-        return PairStates[i].Storage.GetFolder(PairStates[i].RemotePrefix + str, true);
+        string str = request.GetParentPath().Replace(PairStates[pairIndex].LocalFolder, Messages.P()).Replace(Messages.o(), Messages.O());
+        return PairStates[pairIndex].Storage.GetFolder(PairStates[pairIndex].RemotePrefix + str, true);
     }
 
-    public DateTime GetRemoteTimestamp(SyncRequest h, int i)
+    public DateTime GetRemoteTimestamp(SyncRequest request, int pairIndex)
     {
-        string text = PairStates[i].RemotePrefix + Messages.O() + h.StoragePath.Replace(Messages.o(), Messages.O());
+        string text = PairStates[pairIndex].RemotePrefix + Messages.O() + request.StoragePath.Replace(Messages.o(), Messages.O());
         try
         {
-            if (h.IsFile())
+            if (request.IsFile())
             {
-                StorageFile file = PairStates[i].Storage.GetFile(text, true);
+                StorageFile file = PairStates[pairIndex].Storage.GetFile(text, true);
                 string value = file.Headers[Messages.V()].Value;
                 return DateTime.Parse(value).ToUniversalTime();
             }
@@ -552,55 +552,55 @@ public class SyncManager
         }
         catch (Exception ex)
         {
-            Log.ErrorFormat(Messages.v(), text, h.StoragePath, ex);
+            Log.ErrorFormat(Messages.v(), text, request.StoragePath, ex);
             return DateTime.MinValue;
         }
     }
 
-    public StorageFolder GetLocalFolder(SyncRequest h, int i)
+    public StorageFolder GetLocalFolder(SyncRequest request, int pairIndex)
     {
-        string path = h.GetParentPath().Replace(PairStates[i].RemotePrefix, Messages.P());
+        string path = request.GetParentPath().Replace(PairStates[pairIndex].RemotePrefix, Messages.P());
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        return localClient.GetFolder(PairStates[i].LocalFolder + path, true);
+        return localClient.GetFolder(PairStates[pairIndex].LocalFolder + path, true);
     }
 
-    public SyncRequest RefreshItemFromCloud(SyncRequest h, int i)
+    public SyncRequest RefreshItemFromCloud(SyncRequest cloudItem, int pairIndex)
     {
-        if (!h.IsFile())
+        if (!cloudItem.IsFile())
         {
-            return h;
+            return cloudItem;
         }
-        string text = PairStates[i].LocalFolder + Messages.o() + h.StoragePath.Replace(Messages.O(), Messages.o());
+        string text = PairStates[pairIndex].LocalFolder + Messages.o() + cloudItem.StoragePath.Replace(Messages.O(), Messages.o());
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
         StorageFile file = localClient.GetFile(text, true);
-        SyncRequest request = new SyncRequest(file, i);
-        request.StoragePath = request.GetFullPath().Replace(PairStates[i].LocalFolder + Messages.o(), Messages.P());
+        SyncRequest request = new SyncRequest(file, pairIndex);
+        request.StoragePath = request.GetFullPath().Replace(PairStates[pairIndex].LocalFolder + Messages.o(), Messages.P());
         return request;
     }
 
-    public SyncOperation ResolveIndexedAction(FolderState.Entry h, int i)
+    public SyncOperation ResolveIndexedAction(FolderState.Entry entry, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
         bool flag = false;
         int num = 0;
-        string text = h.Path.Replace(Messages.O(), Messages.o());
-        for (int j = 0; j < PairStates[i].LocalItems.Count; j++)
+        string text = entry.Path.Replace(Messages.O(), Messages.o());
+        for (int j = 0; j < PairStates[pairIndex].LocalItems.Count; j++)
         {
-            if (text == PairStates[i].LocalItems[j].StoragePath)
+            if (text == PairStates[pairIndex].LocalItems[j].StoragePath)
             {
-                if (PairStates[i].LocalItems[j].IsFolder())
+                if (PairStates[pairIndex].LocalItems[j].IsFolder())
                 {
-                    h.Action = FolderState.EntryState.Skipped;
+                    entry.Action = FolderState.EntryState.Skipped;
                     num = 2;
-                    h.Revision = j;
+                    entry.Revision = j;
                     break;
                 }
-                h.Action = FolderState.EntryState.Skipped;
+                entry.Action = FolderState.EntryState.Skipped;
                 num = 1;
-                long num2 = h.ModifiedUtc.Ticks / 10000000L;
-                long num3 = PairStates[i].LocalItems[j].GetModifiedTime().Ticks / 10000000L;
+                long num2 = entry.ModifiedUtc.Ticks / 10000000L;
+                long num3 = PairStates[pairIndex].LocalItems[j].GetModifiedTime().Ticks / 10000000L;
                 flag = (num2 < num3);
-                h.Revision = j;
+                entry.Revision = j;
                 break;
             }
         }
@@ -619,24 +619,24 @@ public class SyncManager
         return result;
     }
 
-    public SyncOperation DecideCloudUpload(SyncRequest h, int i)
+    public SyncOperation DecideCloudUpload(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
         bool flag = false;
         int num = 0;
-        string storagePath = h.StoragePath;
-        for (int j = 0; j < PairStates[i].FileIndex.Entries.Count; j++)
+        string storagePath = request.StoragePath;
+        for (int j = 0; j < PairStates[pairIndex].FileIndex.Entries.Count; j++)
         {
-            if (storagePath == PairStates[i].FileIndex.Entries[j].Path)
+            if (storagePath == PairStates[pairIndex].FileIndex.Entries[j].Path)
             {
-                if (h.IsFolder())
+                if (request.IsFolder())
                 {
                     num = 2;
                     break;
                 }
                 num = 1;
-                long num2 = h.GetModifiedTime().Ticks / 10000000L;
-                long num3 = PairStates[i].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                long num2 = request.GetModifiedTime().Ticks / 10000000L;
+                long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                 flag = (num2 > num3);
                 break;
             }
@@ -656,19 +656,19 @@ public class SyncManager
         return result;
     }
 
-    public SyncOperation DecideSyncAction(SyncRequest h, int i)
+    public SyncOperation DecideSyncAction(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
         bool flag = false;
         int num = 0;
         int num2 = 0;
-        string text = h.StoragePath.Replace(Messages.O(), Messages.o());
+        string text = request.StoragePath.Replace(Messages.O(), Messages.o());
         ComparisonStopwatch.Start();
-        for (int j = 0; j < PairStates[i].LocalItems.Count; j++)
+        for (int j = 0; j < PairStates[pairIndex].LocalItems.Count; j++)
         {
-            if (text == PairStates[i].LocalItems[j].StoragePath)
+            if (text == PairStates[pairIndex].LocalItems[j].StoragePath)
             {
-                if (h.IsFolder())
+                if (request.IsFolder())
                 {
                     num = 2;
                 }
@@ -679,25 +679,25 @@ public class SyncManager
                 break;
             }
         }
-        for (int k = 0; k < PairStates[i].FileIndex.Entries.Count; k++)
+        for (int k = 0; k < PairStates[pairIndex].FileIndex.Entries.Count; k++)
         {
-            if (text == PairStates[i].FileIndex.Entries[k].Path)
+            if (text == PairStates[pairIndex].FileIndex.Entries[k].Path)
             {
                 num2 = 1;
-                if (!h.IsFolder() && PairStates[i].PairAction != SyncOperation.OnlyUpload)
+                if (!request.IsFolder() && PairStates[pairIndex].PairAction != SyncOperation.OnlyUpload)
                 {
                     if (SyncPriority == DateProirity.local)
                     {
-                        DateTime dateTime = h.GetOriginalModifiedTime();
+                        DateTime dateTime = request.GetOriginalModifiedTime();
                         long num3 = dateTime.Ticks / 10000000L;
-                        long num4 = PairStates[i].FileIndex.Entries[k].ModifiedUtc.Ticks / 10000000L;
+                        long num4 = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / 10000000L;
                         flag = (num3 > num4);
                     }
                     else
                     {
-                        DateTime universalTime = h.GetItem().LastModified.ToUniversalTime();
+                        DateTime universalTime = request.GetItem().LastModified.ToUniversalTime();
                         long num5 = universalTime.Ticks / 10000000L;
-                        long num6 = PairStates[i].FileIndex.Entries[k].ServerModifiedUtc.Ticks / 10000000L;
+                        long num6 = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / 10000000L;
                         flag = (num5 > num6);
                     }
                     break;
@@ -741,36 +741,36 @@ public class SyncManager
         return result;
     }
 
-    public SyncOperation DecideBothSidesAction(SyncRequest h, int i)
+    public SyncOperation DecideBothSidesAction(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
         int num = 0;
         int num2 = 0;
         bool flag = false;
         bool flag2 = false;
-        string text = h.StoragePath;
+        string text = request.StoragePath;
         ComparisonStopwatch.Start();
-        for (int j = 0; j < PairStates[i].FileIndex.Entries.Count; j++)
+        for (int j = 0; j < PairStates[pairIndex].FileIndex.Entries.Count; j++)
         {
-            if (text == PairStates[i].FileIndex.Entries[j].Path)
+            if (text == PairStates[pairIndex].FileIndex.Entries[j].Path)
             {
                 num = 1;
-                PairStates[i].FileIndex.Entries[j].Action = FolderState.EntryState.Skipped;
-                if (!h.IsFolder())
+                PairStates[pairIndex].FileIndex.Entries[j].Action = FolderState.EntryState.Skipped;
+                if (!request.IsFolder())
                 {
-                    long num3 = h.GetModifiedTime().Ticks / 10000000L;
-                    long num4 = PairStates[i].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                    long num3 = request.GetModifiedTime().Ticks / 10000000L;
+                    long num4 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                     flag = (num3 > num4);
                 }
                 break;
             }
         }
         text = text.Replace(Messages.o(), Messages.O());
-        for (int k = 0; k < PairStates[i].CloudItems.Count; k++)
+        for (int k = 0; k < PairStates[pairIndex].CloudItems.Count; k++)
         {
-            if (text == PairStates[i].CloudItems[k].StoragePath)
+            if (text == PairStates[pairIndex].CloudItems[k].StoragePath)
             {
-                if (h.IsFolder())
+                if (request.IsFolder())
                 {
                     num2 = 4;
                     break;
@@ -822,56 +822,56 @@ public class SyncManager
         return result;
     }
 
-    public SyncOperation DecidePairDirection(int h)
+    public SyncOperation DecidePairDirection(int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
-        PairStates[h].CloudCheckNeeded = YesNo.yes;
+        PairStates[pairIndex].CloudCheckNeeded = YesNo.yes;
         try
         {
-            StorageClient storage = PairStates[h].Storage;
+            StorageClient storage = PairStates[pairIndex].Storage;
             string[] parts = new string[5];
-            parts[0] = PairStates[h].BucketName;
+            parts[0] = PairStates[pairIndex].BucketName;
             parts[1] = Messages.O();
-            parts[2] = PairStates[h].SystemFolder;
+            parts[2] = PairStates[pairIndex].SystemFolder;
             parts[3] = Messages.W();
-            parts[4] = PairStates[h].CloudFolder;
+            parts[4] = PairStates[pairIndex].CloudFolder;
             StorageFile file = storage.GetFile(string.Concat(parts), true);
-            PairStates[h].LastCloudTime = file.GetStamp();
-            if (PairStates[h].LastCloudTime == DateTime.MinValue)
+            PairStates[pairIndex].LastCloudTime = file.GetStamp();
+            if (PairStates[pairIndex].LastCloudTime == DateTime.MinValue)
             {
-                PairStates[h].LastCloudTime = DateTime.MaxValue;
+                PairStates[pairIndex].LastCloudTime = DateTime.MaxValue;
             }
         }
         catch
         {
-            Log.ErrorFormat(Messages.w(), PairStates[h].StateKey, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
-            PairStates[h].LastCloudTime = DateTime.MinValue;
+            Log.ErrorFormat(Messages.w(), PairStates[pairIndex].StateKey, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
+            PairStates[pairIndex].LastCloudTime = DateTime.MinValue;
         }
-        if (PairStates[h].LastCloudTime == DateTime.MinValue || PairStates[h].LastCloudTime == DateTime.MaxValue)
+        if (PairStates[pairIndex].LastCloudTime == DateTime.MinValue || PairStates[pairIndex].LastCloudTime == DateTime.MaxValue)
         {
-            PairStates[h].CloudCheckNeeded = YesNo.no;
+            PairStates[pairIndex].CloudCheckNeeded = YesNo.no;
         }
         DateTime dateTime;
         try
         {
             StateStore.ClearDateRange();
-            dateTime = StateStore.GetTimestamp(PairStates[h].StateKey);
+            dateTime = StateStore.GetTimestamp(PairStates[pairIndex].StateKey);
         }
         catch
         {
-            Log.ErrorFormat(Messages.X(), PairStates[h].StateKey, PairStates[h].LocalFolder);
+            Log.ErrorFormat(Messages.X(), PairStates[pairIndex].StateKey, PairStates[pairIndex].LocalFolder);
             dateTime = DateTime.MinValue;
         }
-        if (PairStates[h].LastCloudTime > dateTime)
+        if (PairStates[pairIndex].LastCloudTime > dateTime)
         {
             result = SyncOperation.OnlyDownload;
         }
-        if (PairStates[h].LastCloudTime == dateTime)
+        if (PairStates[pairIndex].LastCloudTime == dateTime)
         {
-            Log.InfoFormat(Messages.x(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.x(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
             result = SyncOperation.OnlyUpload;
         }
-        bool flag = HasLocalChanges(h);
+        bool flag = HasLocalChanges(pairIndex);
         if (flag && result != SyncOperation.OnlyDownload)
         {
             result = SyncOperation.OnlyUpload;
@@ -887,29 +887,29 @@ public class SyncManager
         return result;
     }
 
-    private bool HasLocalChanges(int h)
+    private bool HasLocalChanges(int pairIndex)
     {
         bool flag = false;
-        Log.InfoFormat(Messages.Y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
-        RunIndexPhases(true, true, false, false, h);
+        Log.InfoFormat(Messages.Y(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
+        RunIndexPhases(true, true, false, false, pairIndex);
         int num = 0;
-        if (PairStates[h].LocalItems.Count != PairStates[h].FileIndex.Entries.Count)
+        if (PairStates[pairIndex].LocalItems.Count != PairStates[pairIndex].FileIndex.Entries.Count)
         {
             flag = true;
         }
-        int count = PairStates[h].LocalItems.Count;
+        int count = PairStates[pairIndex].LocalItems.Count;
         if (!flag)
         {
             for (int i = 0; i < count; i++)
             {
                 for (int j = 0; j < count; j++)
                 {
-                    if (PairStates[h].LocalItems[i].StoragePath == PairStates[h].FileIndex.Entries[j].Path)
+                    if (PairStates[pairIndex].LocalItems[i].StoragePath == PairStates[pairIndex].FileIndex.Entries[j].Path)
                     {
-                        if (PairStates[h].LocalItems[i].IsFile())
+                        if (PairStates[pairIndex].LocalItems[i].IsFile())
                         {
-                            long num2 = PairStates[h].LocalItems[i].GetModifiedTime().Ticks / 10000000L;
-                            long num3 = PairStates[h].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                            long num2 = PairStates[pairIndex].LocalItems[i].GetModifiedTime().Ticks / 10000000L;
+                            long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
                             if (num2 == num3)
                             {
                                 num++;
@@ -933,36 +933,36 @@ public class SyncManager
         }
         if (flag)
         {
-            Log.InfoFormat(Messages.y(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.y(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
         }
         else
         {
-            Log.InfoFormat(Messages.Z(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
+            Log.InfoFormat(Messages.Z(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
         }
         return flag;
     }
 
-    public StorageFolder GetPairRoot(int h)
+    public StorageFolder GetPairRoot(int pairIndex)
     {
-        return PairStates[h].Storage.GetFolder(PairStates[h].BucketName + Messages.O() + PairStates[h].SystemFolder + Messages.W(), true);
+        return PairStates[pairIndex].Storage.GetFolder(PairStates[pairIndex].BucketName + Messages.O() + PairStates[pairIndex].SystemFolder + Messages.W(), true);
     }
 
-    public DateTime ProbeRemoteTime(SyncOperation h, int i)
+    public DateTime ProbeRemoteTime(SyncOperation operation, int pairIndex)
     {
         string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-        string text = environmentVariable + Messages.o() + PairStates[i].FolderHash;
+        string text = environmentVariable + Messages.o() + PairStates[pairIndex].FolderHash;
         FileInfo fileInfo = new FileInfo(text);
         fileInfo.Create().Close();
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
         StorageFile file = localClient.GetFile(text, true);
-        SyncRequest request = new SyncRequest(file, i);
-        request.StoragePath = PairStates[i].CloudFolder;
+        SyncRequest request = new SyncRequest(file, pairIndex);
+        request.StoragePath = PairStates[pairIndex].CloudFolder;
         DateTime result = request.GetModifiedTime();
-        StorageFolder root = GetPairRoot(i);
+        StorageFolder root = GetPairRoot(pairIndex);
         try
         {
             Interlocked.Increment(ref PendingOperations);
-            scheduler.Enqueue(request, root, h);
+            scheduler.Enqueue(request, root, operation);
         }
         catch (Exception)
         {
@@ -972,107 +972,107 @@ public class SyncManager
         return result;
     }
 
-    public void RecordPairResult(SyncOperation h, int i)
+    public void RecordPairResult(SyncOperation operation, int pairIndex)
     {
-        if (h != SyncOperation.Nothing)
+        if (operation != SyncOperation.Nothing)
         {
-            DateTime probeTime = ProbeRemoteTime(h, i);
-            StateStore.SaveTimestamp(PairStates[i].StateKey, probeTime);
+            DateTime probeTime = ProbeRemoteTime(operation, pairIndex);
+            StateStore.SaveTimestamp(PairStates[pairIndex].StateKey, probeTime);
         }
         else
         {
-            ProbeRemoteTime(h, i);
-            StateStore.SaveTimestamp(PairStates[i].StateKey, PairStates[i].LastCloudTime);
+            ProbeRemoteTime(operation, pairIndex);
+            StateStore.SaveTimestamp(PairStates[pairIndex].StateKey, PairStates[pairIndex].LastCloudTime);
         }
     }
 
-    public void RunIndexPhases(bool h, bool i, bool j, bool k, int l)
+    public void RunIndexPhases(bool loadState, bool scanLocal, bool scanCloud, bool clearTrash, int pairIndex)
     {
-        if (h)
+        if (loadState)
         {
             StateStopwatch.Start();
-            SaveState(l);
+            SaveState(pairIndex);
             StateStopwatch.Stop();
         }
-        if (i)
+        if (scanLocal)
         {
             LocalScanStopwatch.Start();
-            RefreshLocalItems(l);
+            RefreshLocalItems(pairIndex);
             LocalScanStopwatch.Stop();
         }
-        if (j)
+        if (scanCloud)
         {
             RemoteScanStopwatch.Start();
-            RefreshCloudItems(l);
+            RefreshCloudItems(pairIndex);
             RemoteScanStopwatch.Stop();
         }
-        if (k)
+        if (clearTrash)
         {
-            ClearTrashItems(l);
+            ClearTrashItems(pairIndex);
         }
     }
 
-    public void PushLocalChanges(int h)
+    public void PushLocalChanges(int pairIndex)
     {
-        for (int i = 0; i < PairStates[h].FileIndex.Entries.Count; i++)
+        for (int i = 0; i < PairStates[pairIndex].FileIndex.Entries.Count; i++)
         {
-            SyncOperation action = ResolveIndexedAction(PairStates[h].FileIndex.Entries[i], h);
+            SyncOperation action = ResolveIndexedAction(PairStates[pairIndex].FileIndex.Entries[i], pairIndex);
             switch (action)
             {
                 case SyncOperation.Nothing:
                     break;
                 case SyncOperation.Delete:
                     {
-                        SyncRequest request2 = CreateRequestFromEntry(PairStates[h].FileIndex.Entries[i], h);
-                        QueueTransfer(request2, null, SyncOperation.DeleteFromCloud, h);
+                        SyncRequest request2 = CreateRequestFromEntry(PairStates[pairIndex].FileIndex.Entries[i], pairIndex);
+                        QueueTransfer(request2, null, SyncOperation.DeleteFromCloud, pairIndex);
                         break;
                     }
             }
         }
-        for (int j = 0; j < PairStates[h].LocalItems.Count; j++)
+        for (int j = 0; j < PairStates[pairIndex].LocalItems.Count; j++)
         {
-            SyncOperation action = DecideCloudUpload(PairStates[h].LocalItems[j], h);
+            SyncOperation action = DecideCloudUpload(PairStates[pairIndex].LocalItems[j], pairIndex);
             switch (action)
             {
                 case SyncOperation.Nothing:
                     break;
                 case SyncOperation.Upload:
                     {
-                        SyncRequest request3 = PairStates[h].LocalItems[j];
-                        StorageFolder folder = ResolveCloudFolder(request3, h);
-                        QueueTransfer(request3, folder, SyncOperation.Upload, h);
+                        SyncRequest request3 = PairStates[pairIndex].LocalItems[j];
+                        StorageFolder folder = ResolveCloudFolder(request3, pairIndex);
+                        QueueTransfer(request3, folder, SyncOperation.Upload, pairIndex);
                         break;
                     }
             }
         }
     }
 
-    private SyncRequest CreateRequestFromEntry(FolderState.Entry h, int i)
+    private SyncRequest CreateRequestFromEntry(FolderState.Entry entry, int pairIndex)
     {
-        string text = h.Path.Replace(Messages.o(), Messages.O());
-        string path = PairStates[i].RemotePrefix + Messages.O() + text;
+        string text = entry.Path.Replace(Messages.o(), Messages.O());
+        string path = PairStates[pairIndex].RemotePrefix + Messages.O() + text;
         SyncRequest request;
-        if (h.Etag == Messages.O())
+        if (entry.Etag == Messages.O())
         {
-            StorageFolder folder = PairStates[i].Storage.GetFolder(path, true);
-            request = new SyncRequest(folder, i);
+            StorageFolder folder = PairStates[pairIndex].Storage.GetFolder(path, true);
+            request = new SyncRequest(folder, pairIndex);
         }
         else
         {
-            StorageFile file = PairStates[i].Storage.GetFile(path, true);
-            request = new SyncRequest(file, i);
+            StorageFile file = PairStates[pairIndex].Storage.GetFile(path, true);
+            request = new SyncRequest(file, pairIndex);
         }
         request.StoragePath = text;
         return request;
     }
 
-    public void ApplyCloudChanges(int h)
+    public void ApplyCloudChanges(int pairIndex)
     {
-        Log.InfoFormat(Messages.aA(), h, StringCodec.DecodeBase64(PairStates[h].CloudFolder));
-        RunIndexPhases(false, false, true, true, h);
-        for (int i = 0; i < PairStates[h].CloudItems.Count; i++)
+        Log.InfoFormat(Messages.aA(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
+        RunIndexPhases(false, false, true, true, pairIndex);
+        for (int i = 0; i < PairStates[pairIndex].CloudItems.Count; i++)
         {
-            SyncOperation action = DecideSyncAction(PairStates[h].CloudItems[i], h);
+            SyncOperation action = DecideSyncAction(PairStates[pairIndex].CloudItems[i], pairIndex);
             switch (action)
             {
                 case SyncOperation.Nothing:
@@ -1083,91 +1083,91 @@ public class SyncManager
                     break;
                 case SyncOperation.Download:
                     {
-                        SyncRequest request = PairStates[h].CloudItems[i];
-                        StorageFolder folder = GetLocalFolder(request, h);
-                        QueueTransfer(request, folder, SyncOperation.Download, h);
+                        SyncRequest request = PairStates[pairIndex].CloudItems[i];
+                        StorageFolder folder = GetLocalFolder(request, pairIndex);
+                        QueueTransfer(request, folder, SyncOperation.Download, pairIndex);
                         break;
                     }
                 case SyncOperation.Delete:
                     {
-                        SyncRequest request2 = PairStates[h].CloudItems[i];
-                        QueueTransfer(request2, null, SyncOperation.DeleteFromCloud, h);
+                        SyncRequest request2 = PairStates[pairIndex].CloudItems[i];
+                        QueueTransfer(request2, null, SyncOperation.DeleteFromCloud, pairIndex);
                         break;
                     }
                 case SyncOperation.Update:
                     {
-                        SyncRequest request3 = PairStates[h].CloudItems[i];
-                        SyncRequest request4 = RefreshItemFromCloud(request3, h);
-                        StateStore.SaveRecord(request4, request3, PairStates[h].StateKey);
+                        SyncRequest request3 = PairStates[pairIndex].CloudItems[i];
+                        SyncRequest request4 = RefreshItemFromCloud(request3, pairIndex);
+                        StateStore.SaveRecord(request4, request3, PairStates[pairIndex].StateKey);
                         break;
                     }
                 case SyncOperation.Doubleload:
                     {
-                        SyncRequest request = PairStates[h].CloudItems[i];
-                        StorageFolder folder = GetLocalFolder(request, h);
-                        QueueTransfer(request, folder, SyncOperation.Doubleload, h);
+                        SyncRequest request = PairStates[pairIndex].CloudItems[i];
+                        StorageFolder folder = GetLocalFolder(request, pairIndex);
+                        QueueTransfer(request, folder, SyncOperation.Doubleload, pairIndex);
                         break;
                     }
             }
         }
     }
 
-    public void ReconcileLocalItems(int h)
+    public void ReconcileLocalItems(int pairIndex)
     {
-        for (int i = 0; i < PairStates[h].LocalItems.Count; i++)
+        for (int i = 0; i < PairStates[pairIndex].LocalItems.Count; i++)
         {
-            SyncOperation action = DecideBothSidesAction(PairStates[h].LocalItems[i], h);
+            SyncOperation action = DecideBothSidesAction(PairStates[pairIndex].LocalItems[i], pairIndex);
             switch (action)
             {
                 case SyncOperation.Nothing:
                     break;
                 case SyncOperation.Upload:
                     {
-                        SyncRequest request = PairStates[h].LocalItems[i];
-                        StorageFolder folder = ResolveCloudFolder(request, h);
-                        QueueTransfer(request, folder, SyncOperation.Upload, h);
+                        SyncRequest request = PairStates[pairIndex].LocalItems[i];
+                        StorageFolder folder = ResolveCloudFolder(request, pairIndex);
+                        QueueTransfer(request, folder, SyncOperation.Upload, pairIndex);
                         break;
                     }
                 case SyncOperation.Delete:
                     {
-                        SyncRequest request2 = PairStates[h].LocalItems[i];
-                        QueueTransfer(request2, null, SyncOperation.Trash, h);
+                        SyncRequest request2 = PairStates[pairIndex].LocalItems[i];
+                        QueueTransfer(request2, null, SyncOperation.Trash, pairIndex);
                         break;
                     }
                 case SyncOperation.Update:
                     {
-                        SyncRequest request3 = PairStates[h].LocalItems[i];
-                        DateTime remoteTime = GetRemoteTimestamp(request3, h);
-                        StateStore.SaveRecordAt(request3, remoteTime, PairStates[h].StateKey);
+                        SyncRequest request3 = PairStates[pairIndex].LocalItems[i];
+                        DateTime remoteTime = GetRemoteTimestamp(request3, pairIndex);
+                        StateStore.SaveRecordAt(request3, remoteTime, PairStates[pairIndex].StateKey);
                         break;
                     }
             }
         }
     }
 
-    public void ProcessTrash(int h)
+    public void ProcessTrash(int pairIndex)
     {
-        int count = PairStates[h].TrashItems.Count;
+        int count = PairStates[pairIndex].TrashItems.Count;
         for (int i = 0; i < count; i++)
         {
             for (int j = i + 1; j < count; j++)
             {
-                if (PairStates[h].TrashItems[i].StoragePath.StartsWith(PairStates[h].TrashItems[j].StoragePath + Messages.o()))
+                if (PairStates[pairIndex].TrashItems[i].StoragePath.StartsWith(PairStates[pairIndex].TrashItems[j].StoragePath + Messages.o()))
                 {
-                    PairStates[h].TrashItems[i].IsIncluded = false;
+                    PairStates[pairIndex].TrashItems[i].IsIncluded = false;
                     break;
                 }
             }
         }
         for (int k = 0; k < count; k++)
         {
-            if (PairStates[h].TrashItems[k].IsIncluded)
+            if (PairStates[pairIndex].TrashItems[k].IsIncluded)
             {
-                QueueTransfer(PairStates[h].TrashItems[k], null, SyncOperation.DeleteFromLocal, h);
+                QueueTransfer(PairStates[pairIndex].TrashItems[k], null, SyncOperation.DeleteFromLocal, pairIndex);
             }
             else
             {
-                StateStore.DeleteRecord(PairStates[h].TrashItems[k], PairStates[h].StateKey);
+                StateStore.DeleteRecord(PairStates[pairIndex].TrashItems[k], PairStates[pairIndex].StateKey);
             }
         }
     }
