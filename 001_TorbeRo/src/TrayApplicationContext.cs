@@ -123,8 +123,8 @@ public class TrayApplicationContext : ApplicationContext
             return;
         }
         m_syncManager = new SyncManager(ProductSettings.Instance, ProductSettings.RegisteredAccounts);
-        m_syncManager.AddPairsChanged(new EventHandler<EventArgs>(OnSyncStarted));
-        m_syncManager.AddPairsChanged(new EventHandler<TransferProgressEventArgs>(OnSyncResult));
+        m_syncManager.AddSyncStarted(new EventHandler<EventArgs>(OnSyncStarted));
+        m_syncManager.AddSyncResultReported(new EventHandler<TransferProgressEventArgs>(OnSyncResult));
         m_syncManager.AddItemProcessed(new EventHandler<TransferProgressEventArgs>(OnItemProcessed));
     }
 

@@ -138,7 +138,7 @@ public class SyncManager
 
     private SQLiteTransaction transaction;
 
-    private EventHandler<EventArgs> pairsChanged;
+    private EventHandler<EventArgs> syncStarted;
 
     private EventHandler<TransferProgressEventArgs> syncResultReported;
 
@@ -1312,7 +1312,7 @@ public class SyncManager
                     {
                         if (i == ActivePairIndex)
                         {
-                            RaisePairsChanged();
+                            RaiseSyncStarted();
                             ResetCounters();
                             Log.InfoFormat(Messages.P());
                             Log.InfoFormat(Messages.ac(), DateTime.Now.ToString());
@@ -1425,42 +1425,42 @@ public class SyncManager
         completionEvent.Set();
     }
 
-    public void AddPairsChanged(EventHandler<EventArgs> h)
+    public void AddSyncStarted(EventHandler<EventArgs> h)
     {
         EventHandler<EventArgs> source;
-        EventHandler<EventArgs> eventHandler = this.pairsChanged;
+        EventHandler<EventArgs> eventHandler = this.syncStarted;
         do
         {
             source = eventHandler;
             EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Combine(source, h);
-            eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.pairsChanged, value, source);
+            eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.syncStarted, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemovePairsChanged(EventHandler<EventArgs> h)
+    public void RemoveSyncStarted(EventHandler<EventArgs> h)
     {
         EventHandler<EventArgs> source;
-        EventHandler<EventArgs> eventHandler = this.pairsChanged;
+        EventHandler<EventArgs> eventHandler = this.syncStarted;
         do
         {
             source = eventHandler;
             EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Remove(source, h);
-            eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.pairsChanged, value, source);
+            eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.syncStarted, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RaisePairsChanged()
+    public void RaiseSyncStarted()
     {
-        EventHandler<EventArgs> eventHandler = this.pairsChanged;
+        EventHandler<EventArgs> eventHandler = this.syncStarted;
         if (eventHandler != null)
         {
             eventHandler.Invoke(this, new EventArgs());
         }
     }
 
-    public void AddPairsChanged(EventHandler<TransferProgressEventArgs> h)
+    public void AddSyncResultReported(EventHandler<TransferProgressEventArgs> h)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.syncResultReported;
@@ -1473,7 +1473,7 @@ public class SyncManager
         while (eventHandler != source);
     }
 
-    public void RemovePairsChanged(EventHandler<TransferProgressEventArgs> h)
+    public void RemoveSyncResultReported(EventHandler<TransferProgressEventArgs> h)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.syncResultReported;
@@ -1597,7 +1597,7 @@ public class SyncManager
         }
     }
 
-    public void AddItemProcessed(EventHandler<EventArgs> h)
+    public void AddStatusChanged(EventHandler<EventArgs> h)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.statusChanged;
@@ -1610,7 +1610,7 @@ public class SyncManager
         while (eventHandler != source);
     }
 
-    public void RemoveItemProcessed(EventHandler<EventArgs> h)
+    public void RemoveStatusChanged(EventHandler<EventArgs> h)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.statusChanged;

@@ -26,7 +26,7 @@ namespace TorbeRo.Tests
             public Engine()
             {
                 Manager = new SyncManager(ProductSettings.Instance, ProductSettings.RegisteredAccounts);
-                Manager.AddPairsChanged(new EventHandler<TransferProgressEventArgs>((sender, e) =>
+                Manager.AddSyncResultReported(new EventHandler<TransferProgressEventArgs>((sender, e) =>
                 {
                     Manager.SyncTimer.Stop();
                     m_results.Add(e.GetProgress());
@@ -212,7 +212,7 @@ namespace TorbeRo.Tests
                     engine.Manager.ToggleSyncMode();
                 };
                 var paused = new ManualResetEventSlim();
-                engine.Manager.AddPairsChanged(new EventHandler<EventArgs>((sender, e) =>
+                engine.Manager.AddSyncStarted(new EventHandler<EventArgs>((sender, e) =>
                 {
                     if (!paused.IsSet)
                         pressTrayIcon(ManualAuto.manual);

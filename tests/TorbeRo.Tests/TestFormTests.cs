@@ -33,7 +33,7 @@ namespace TorbeRo.Tests
                 ProductSettings.Save();
                 var done = new ManualResetEvent(false);
                 var manager = new SyncManager(ProductSettings.Instance, ProductSettings.RegisteredAccounts);
-                manager.AddPairsChanged(new EventHandler<TransferProgressEventArgs>((s, e) => { manager.SyncTimer.Stop(); done.Set(); }));
+                manager.AddSyncResultReported(new EventHandler<TransferProgressEventArgs>((s, e) => { manager.SyncTimer.Stop(); done.Set(); }));
                 Assert.True(done.WaitOne(60000));
 
                 using (var form = new TestForm())
