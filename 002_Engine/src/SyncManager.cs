@@ -475,12 +475,12 @@ public class SyncManager
         }
     }
 
-    public void SaveState(int pairIndex)
+    public void LoadState(int pairIndex)
     {
         StateStore.LoadFolderState(PairStates[pairIndex]);
     }
 
-    public void RestoreState(int pairIndex)
+    public void DeleteEntries(int pairIndex)
     {
         StateStore.DeleteEntries(PairStates[pairIndex]);
     }
@@ -564,7 +564,7 @@ public class SyncManager
         return localClient.GetFolder(PairStates[pairIndex].LocalFolder + path, true);
     }
 
-    public SyncRequest RefreshItemFromCloud(SyncRequest cloudItem, int pairIndex)
+    public SyncRequest GetLocalItem(SyncRequest cloudItem, int pairIndex)
     {
         if (!cloudItem.IsFile())
         {
@@ -991,7 +991,7 @@ public class SyncManager
         if (loadState)
         {
             StateStopwatch.Start();
-            SaveState(pairIndex);
+            LoadState(pairIndex);
             StateStopwatch.Stop();
         }
         if (scanLocal)
@@ -1097,7 +1097,7 @@ public class SyncManager
                 case SyncOperation.Update:
                     {
                         SyncRequest request3 = PairStates[pairIndex].CloudItems[i];
-                        SyncRequest request4 = RefreshItemFromCloud(request3, pairIndex);
+                        SyncRequest request4 = GetLocalItem(request3, pairIndex);
                         StateStore.SaveRecord(request4, request3, PairStates[pairIndex].StateKey);
                         break;
                     }
@@ -1650,7 +1650,7 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request = RefreshItemFromCloud(e.GetItem().Item, level);
+                        SyncRequest request = GetLocalItem(e.GetItem().Item, level);
                         StateStore.SaveRecord(request, e.GetItem().Item, PairStates[level].StateKey);
                     }
                     else
@@ -1666,7 +1666,7 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request2 = RefreshItemFromCloud(e.GetItem().Item, level);
+                        SyncRequest request2 = GetLocalItem(e.GetItem().Item, level);
                         StateStore.SaveRecord(request2, e.GetItem().Item, PairStates[level].StateKey);
                     }
                     else

@@ -138,7 +138,7 @@ namespace TorbeRo.Box.TrayApp
         private void localQuery2_Click(object sender, EventArgs e)
         {
             localListView.Items.Clear();
-            State.SaveState(State.FirstActivePair);
+            State.LoadState(State.FirstActivePair);
 
             for (int i = 0 ; i < State.PairStates[State.FirstActivePair].FileIndex.Entries.Count ; i++)
             {
