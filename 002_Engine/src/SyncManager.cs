@@ -1641,7 +1641,7 @@ public class SyncManager
     {
         Interlocked.Decrement(ref PendingOperations);
         SyncOperation operation = e.GetItem().Operation;
-        int level = e.GetItem().Item.Level;
+        int pairIndex = e.GetItem().Item.PairIndex;
         switch (operation)
         {
             case SyncOperation.Download:
@@ -1650,8 +1650,8 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request = GetLocalItem(e.GetItem().Item, level);
-                        StateStore.SaveRecord(request, e.GetItem().Item, PairStates[level].StateKey);
+                        SyncRequest request = GetLocalItem(e.GetItem().Item, pairIndex);
+                        StateStore.SaveRecord(request, e.GetItem().Item, PairStates[pairIndex].StateKey);
                     }
                     else
                     {
@@ -1666,8 +1666,8 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        SyncRequest request2 = GetLocalItem(e.GetItem().Item, level);
-                        StateStore.SaveRecord(request2, e.GetItem().Item, PairStates[level].StateKey);
+                        SyncRequest request2 = GetLocalItem(e.GetItem().Item, pairIndex);
+                        StateStore.SaveRecord(request2, e.GetItem().Item, PairStates[pairIndex].StateKey);
                     }
                     else
                     {
@@ -1682,8 +1682,8 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        DateTime remoteTime = GetRemoteTimestamp(e.GetItem().Item, level);
-                        StateStore.SaveRecordAt(e.GetItem().Item, remoteTime, PairStates[level].StateKey);
+                        DateTime remoteTime = GetRemoteTimestamp(e.GetItem().Item, pairIndex);
+                        StateStore.SaveRecordAt(e.GetItem().Item, remoteTime, PairStates[pairIndex].StateKey);
                     }
                     else
                     {
@@ -1698,7 +1698,7 @@ public class SyncManager
                     Interlocked.Increment(ref CompletedCount);
                     if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                     {
-                        StateStore.DeleteRecord(e.GetItem().Item, PairStates[level].StateKey);
+                        StateStore.DeleteRecord(e.GetItem().Item, PairStates[pairIndex].StateKey);
                     }
                     else
                     {
@@ -1712,7 +1712,7 @@ public class SyncManager
                 Interlocked.Increment(ref CompletedCount);
                 if (e.GetItem().Status == CommandQueue.QueueItemStatus.Done)
                 {
-                    StateStore.DeleteRecord(e.GetItem().Item, PairStates[level].StateKey);
+                    StateStore.DeleteRecord(e.GetItem().Item, PairStates[pairIndex].StateKey);
                 }
                 else
                 {

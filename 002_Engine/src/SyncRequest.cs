@@ -12,10 +12,10 @@ public class SyncRequest
     private DateTime m_accessTime = DateTime.MinValue;
     private DateTime? m_originalModified;
 
-    public SyncRequest(StorageEntry item, int level)
+    public SyncRequest(StorageEntry item, int pairIndex)
     {
         m_item = item;
-        Level = level;
+        PairIndex = pairIndex;
         IsIncluded = true;
     }
 
@@ -24,7 +24,7 @@ public class SyncRequest
     /// <summary>
     /// The index of the pair in SyncManager.PairStates.
     /// </summary>
-    public int Level { get; }
+    public int PairIndex { get; }
 
     /// <summary>
     /// False when the item goes with a folder that is deleted as well, so it needs no deletion of its own.
