@@ -239,7 +239,7 @@ public class SyncManager
                     PairStates[k].CloudItems = new List<SyncRequest>();
                     PairStates[k].TrashItems = new List<SyncRequest>();
                     PairStates[k].FolderHash = StringCodec.GetMd5Hash(PairStates[k].LocalFolder + PairStates[k].RemotePrefix);
-                    if ((int)settings.PairSettings[k].Settings == 0)
+                    if (settings.PairSettings[k].Settings == CommonUnique.common)
                     {
                         PairStates[k].DeleteToTrashOverride = settings.CommonOptions.DeleteToTrash;
                     }
@@ -266,8 +266,8 @@ public class SyncManager
     public SyncManager(ProductSettings settings, Accounts accounts)
     {
         loadedSettings = new ProductSettings();
-        MinTimestamp = DateTime.MinValue.Ticks / 10000000L;
-        MaxTimestamp = DateTime.MaxValue.Ticks / 10000000L;
+        MinTimestamp = DateTime.MinValue.Ticks / TimeSpan.TicksPerSecond;
+        MaxTimestamp = DateTime.MaxValue.Ticks / TimeSpan.TicksPerSecond;
         SyncStopwatch = new Stopwatch();
         ComparisonStopwatch = new Stopwatch();
         LocalScanStopwatch = new Stopwatch();
@@ -347,7 +347,7 @@ public class SyncManager
                     PairStates[k].CloudItems = new List<SyncRequest>();
                     PairStates[k].TrashItems = new List<SyncRequest>();
                     PairStates[k].FolderHash = StringCodec.GetMd5Hash(PairStates[k].LocalFolder + PairStates[k].RemotePrefix);
-                    if ((int)settings.PairSettings[k].Settings == 0)
+                    if (settings.PairSettings[k].Settings == CommonUnique.common)
                     {
                         PairStates[k].DeleteToTrashOverride = settings.CommonOptions.DeleteToTrash;
                     }
@@ -597,8 +597,8 @@ public class SyncManager
                 }
                 entry.Action = FolderState.EntryState.Skipped;
                 num = 1;
-                long num2 = entry.ModifiedUtc.Ticks / 10000000L;
-                long num3 = PairStates[pairIndex].LocalItems[j].GetModifiedTime().Ticks / 10000000L;
+                long num2 = entry.ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                long num3 = PairStates[pairIndex].LocalItems[j].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
                 flag = (num2 < num3);
                 entry.Revision = j;
                 break;
@@ -635,8 +635,8 @@ public class SyncManager
                     break;
                 }
                 num = 1;
-                long num2 = request.GetModifiedTime().Ticks / 10000000L;
-                long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                long num2 = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                 flag = (num2 > num3);
                 break;
             }
@@ -689,15 +689,15 @@ public class SyncManager
                     if (SyncPriority == DateProirity.local)
                     {
                         DateTime dateTime = request.GetOriginalModifiedTime();
-                        long num3 = dateTime.Ticks / 10000000L;
-                        long num4 = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / 10000000L;
+                        long num3 = dateTime.Ticks / TimeSpan.TicksPerSecond;
+                        long num4 = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                         flag = (num3 > num4);
                     }
                     else
                     {
                         DateTime universalTime = request.GetItem().LastModified.ToUniversalTime();
-                        long num5 = universalTime.Ticks / 10000000L;
-                        long num6 = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / 10000000L;
+                        long num5 = universalTime.Ticks / TimeSpan.TicksPerSecond;
+                        long num6 = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                         flag = (num5 > num6);
                     }
                     break;
@@ -758,8 +758,8 @@ public class SyncManager
                 PairStates[pairIndex].FileIndex.Entries[j].Action = FolderState.EntryState.Skipped;
                 if (!request.IsFolder())
                 {
-                    long num3 = request.GetModifiedTime().Ticks / 10000000L;
-                    long num4 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                    long num3 = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                    long num4 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                     flag = (num3 > num4);
                 }
                 break;
@@ -908,8 +908,8 @@ public class SyncManager
                     {
                         if (PairStates[pairIndex].LocalItems[i].IsFile())
                         {
-                            long num2 = PairStates[pairIndex].LocalItems[i].GetModifiedTime().Ticks / 10000000L;
-                            long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / 10000000L;
+                            long num2 = PairStates[pairIndex].LocalItems[i].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                            long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                             if (num2 == num3)
                             {
                                 num++;
@@ -1321,7 +1321,7 @@ public class SyncManager
                         Log.InfoFormat(Messages.aD(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder));
                         PairStates[i].PairAction = DecidePairDirection(i);
                         Log.InfoFormat(Messages.ad(), i, StringCodec.DecodeBase64(PairStates[i].CloudFolder), PairStates[i].PairAction.ToString());
-                        if (PairStates[i].PairAction != 0)
+                        if (PairStates[i].PairAction != SyncOperation.Nothing)
                         {
                             ComparisonStopwatch.Reset();
                             SyncStopwatch.Reset();
