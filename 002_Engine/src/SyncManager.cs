@@ -1425,27 +1425,27 @@ public class SyncManager
         completionEvent.Set();
     }
 
-    public void AddSyncStarted(EventHandler<EventArgs> h)
+    public void AddSyncStarted(EventHandler<EventArgs> handler)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.syncStarted;
         do
         {
             source = eventHandler;
-            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Combine(source, h);
+            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Combine(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.syncStarted, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemoveSyncStarted(EventHandler<EventArgs> h)
+    public void RemoveSyncStarted(EventHandler<EventArgs> handler)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.syncStarted;
         do
         {
             source = eventHandler;
-            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Remove(source, h);
+            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Remove(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.syncStarted, value, source);
         }
         while (eventHandler != source);
@@ -1460,27 +1460,27 @@ public class SyncManager
         }
     }
 
-    public void AddSyncResultReported(EventHandler<TransferProgressEventArgs> h)
+    public void AddSyncResultReported(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.syncResultReported;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.syncResultReported, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemoveSyncResultReported(EventHandler<TransferProgressEventArgs> h)
+    public void RemoveSyncResultReported(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.syncResultReported;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.syncResultReported, value, source);
         }
         while (eventHandler != source);
@@ -1525,27 +1525,27 @@ public class SyncManager
         }
     }
 
-    public void AddItemProcessed(EventHandler<TransferProgressEventArgs> h)
+    public void AddItemProcessed(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.itemProcessed;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.itemProcessed, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemoveItemProcessed(EventHandler<TransferProgressEventArgs> h)
+    public void RemoveItemProcessed(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.itemProcessed;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.itemProcessed, value, source);
         }
         while (eventHandler != source);
@@ -1561,27 +1561,27 @@ public class SyncManager
         }
     }
 
-    public void AddItemStateChanged(EventHandler<TransferProgressEventArgs> h)
+    public void AddItemStateChanged(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.itemStateChanged;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Combine(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.itemStateChanged, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemoveItemStateChanged(EventHandler<TransferProgressEventArgs> h)
+    public void RemoveItemStateChanged(EventHandler<TransferProgressEventArgs> handler)
     {
         EventHandler<TransferProgressEventArgs> source;
         EventHandler<TransferProgressEventArgs> eventHandler = this.itemStateChanged;
         do
         {
             source = eventHandler;
-            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, h);
+            EventHandler<TransferProgressEventArgs> value = (EventHandler<TransferProgressEventArgs>)Delegate.Remove(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<TransferProgressEventArgs>>(ref this.itemStateChanged, value, source);
         }
         while (eventHandler != source);
@@ -1597,27 +1597,27 @@ public class SyncManager
         }
     }
 
-    public void AddStatusChanged(EventHandler<EventArgs> h)
+    public void AddStatusChanged(EventHandler<EventArgs> handler)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.statusChanged;
         do
         {
             source = eventHandler;
-            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Combine(source, h);
+            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Combine(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.statusChanged, value, source);
         }
         while (eventHandler != source);
     }
 
-    public void RemoveStatusChanged(EventHandler<EventArgs> h)
+    public void RemoveStatusChanged(EventHandler<EventArgs> handler)
     {
         EventHandler<EventArgs> source;
         EventHandler<EventArgs> eventHandler = this.statusChanged;
         do
         {
             source = eventHandler;
-            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Remove(source, h);
+            EventHandler<EventArgs> value = (EventHandler<EventArgs>)Delegate.Remove(source, handler);
             eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.statusChanged, value, source);
         }
         while (eventHandler != source);
