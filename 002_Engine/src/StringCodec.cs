@@ -4,25 +4,23 @@ public class StringCodec
 {
     public static string GetMd5Hash(string s)
     {
-        byte[] asciibytes = System.Text.Encoding.Unicode.GetBytes(s);
+        byte[] unicodeBytes = System.Text.Encoding.Unicode.GetBytes(s);
 
         System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
-        byte[] hashbytes = md5.ComputeHash(asciibytes);
+        byte[] hashbytes = md5.ComputeHash(unicodeBytes);
 
         return System.BitConverter.ToString(hashbytes).Replace(Localization.Messages.HashSeparator(), string.Empty);
     }
 
-    public static string EncodeBase64(string sToEncrypt)
+    public static string EncodeBase64(string text)
     {
-        byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(sToEncrypt);
-        string tmp = Base64Codec.Encode(utf8Bytes);
-        return tmp;
+        byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(text);
+        return Base64Codec.Encode(utf8Bytes);
     }
 
-    public static string DecodeBase64(string sToDecrypt)
+    public static string DecodeBase64(string text)
     {
-        byte[] utf8Bytes = Base64Codec.Decode(sToDecrypt);
-        string res = System.Text.Encoding.UTF8.GetString(utf8Bytes);
-        return res;
+        byte[] utf8Bytes = Base64Codec.Decode(text);
+        return System.Text.Encoding.UTF8.GetString(utf8Bytes);
     }
 }
