@@ -45,8 +45,7 @@ public class MetadataDatabase
 
     public SQLiteTransaction BeginTransaction()
     {
-        SQLiteTransaction trans = m_Sqlcon.BeginTransaction();
-        return trans;
+        return m_Sqlcon.BeginTransaction();
     }
 
     public void CommitTransaction(SQLiteTransaction trans)

@@ -688,15 +688,13 @@ public class SyncManager
                 {
                     if (SyncPriority == DateProirity.local)
                     {
-                        DateTime dateTime = request.GetOriginalModifiedTime();
-                        long num3 = dateTime.Ticks / TimeSpan.TicksPerSecond;
+                        long num3 = request.GetOriginalModifiedTime().Ticks / TimeSpan.TicksPerSecond;
                         long num4 = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                         flag = (num3 > num4);
                     }
                     else
                     {
-                        DateTime universalTime = request.GetItem().LastModified.ToUniversalTime();
-                        long num5 = universalTime.Ticks / TimeSpan.TicksPerSecond;
+                        long num5 = request.GetItem().LastModified.ToUniversalTime().Ticks / TimeSpan.TicksPerSecond;
                         long num6 = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
                         flag = (num5 > num6);
                     }
