@@ -140,8 +140,8 @@ public class IssueReporter
 	            if (this.IncludeLogFile)
 	            {
 	                tmpFileName = LogPaths.CreateTempFile(LogPaths.CreateSendLogsFolder(), StringTable.GetString115());
-	                Diagnostics2.SetLogLevel(LoggingLevel.Debug);
-	                Diagnostics2.ZipLogFiles(tmpFileName);
+	                Diagnostics.SetLogLevel(LoggingLevel.Debug);
+	                Diagnostics.ZipLogFiles(tmpFileName);
 	                if (this.m_isExiting)
 	                {
 	                    e.Result = new OperationCanceledException();

@@ -18,9 +18,9 @@ static class Program
 
         try
         {   
-            Diagnostics2.SetMaxFileSize(200);
-            Diagnostics2.SetLogPath(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.Path);
-            Diagnostics2.SetLogLevel(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.LoggingLevel);
+            Diagnostics.SetMaxFileSize(200);
+            Diagnostics.SetLogPath(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.Path);
+            Diagnostics.SetLogLevel(TorbeRo.Box.Engine.ProductSettings.Instance.LoggingOptions.LoggingLevel);
 
             Log.InfoFormat(StringTable.GetString87(), TorbeRo.Box.Engine.ProductSettings.ProductName, TorbeRo.Box.Engine.ProductSettings.Version);
             TorbeRo.Box.Engine.ProductSettings.RegisteredAccounts.ProxySettings.Apply();

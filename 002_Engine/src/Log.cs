@@ -2,7 +2,7 @@ using System;
 using log4net;
 
 /// <summary>
-/// The program's log (engine and tray app), written through log4net; Diagnostics2 says where and how much.
+/// The program's log (engine and tray app), written through log4net; Diagnostics says where and how much.
 /// </summary>
 public static class Log
 {

@@ -25,7 +25,7 @@ namespace TorbeRo.Tests
         /// </summary>
         private static void WithDialog(Action<Diagnostic> send)
         {
-            Diagnostics2.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
+            Diagnostics.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
             Log.Warn("line of the diagnostic test");
             LicenseSettings.Instance.UserName = "User";
             LicenseSettings.Instance.UserEmail = "user@example.com";
@@ -36,8 +36,8 @@ namespace TorbeRo.Tests
                 dialog.Show();
                 var info = Ui.Get<Control>(dialog, "rtxtInfo");
                 Ui.Run(() => { }, seen => info.Text.Length > 0);
-                Assert.Contains(Diagnostics2.GetLogFilePath(), info.Text);
-                Assert.True(File.Exists(Diagnostics2.GetLogFilePath()));
+                Assert.Contains(Diagnostics.GetLogFilePath(), info.Text);
+                Assert.True(File.Exists(Diagnostics.GetLogFilePath()));
                 Assert.Equal(new[] { "User", "user@example.com" }, new[] { Ui.Get<TextBox>(dialog, "textUserName").Text, Ui.Get<TextBox>(dialog, "textUserEmail").Text });
                 Assert.False(Ui.Get<Button>(dialog, "btnSend").Enabled);
                 Ui.Get<TextBox>(dialog, "textBox").Text = Message;
@@ -62,7 +62,7 @@ namespace TorbeRo.Tests
                 foreach (string value in new[] { ProductSettings.ProductID, "User", "user@example.com", Message, LicenseChecker<LicenseInfo>.GetHash(), "KEY-1" })
                     Assert.Contains("\"" + value + "\"", fields);
                 using (var zip = new ZipArchive(File.OpenRead(Path.Combine(report, "report.zip"))))
-                    Assert.Contains("line of the diagnostic test", new StreamReader(zip.GetEntry(Path.GetFileName(Diagnostics2.GetLogFilePath())).Open()).ReadToEnd());
+                    Assert.Contains("line of the diagnostic test", new StreamReader(zip.GetEntry(Path.GetFileName(Diagnostics.GetLogFilePath())).Open()).ReadToEnd());
             }));
         }
 

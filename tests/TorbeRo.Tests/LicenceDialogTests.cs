@@ -77,8 +77,8 @@ namespace TorbeRo.Tests
         {
             for (DateTime until = DateTime.Now.AddSeconds(10); DateTime.Now < until; Thread.Sleep(50))
             {
-                Diagnostics2.FlushLog(TorbeRo.Base.LoggingLevel.NoLog);
-                string log = Diagnostics2.GetLogFilePath();
+                Diagnostics.FlushLog(TorbeRo.Base.LoggingLevel.NoLog);
+                string log = Diagnostics.GetLogFilePath();
                 if (File.Exists(log) && Read(log).Contains(text))
                     return true;
             }
@@ -101,7 +101,7 @@ namespace TorbeRo.Tests
         {
             LicensingTests.WithStandIn(reports =>
             {
-                Diagnostics2.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
+                Diagnostics.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
                 using (var form = new UnregisteredForm())
                 {
                     form.Show();
@@ -184,7 +184,7 @@ namespace TorbeRo.Tests
         {
             using (new TestProfile())
             {
-                Diagnostics2.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
+                Diagnostics.SetLogPath(Path.Combine(ProductSettings.LocalUserSettingsFolder, "Logs"));
                 using (var about = new About())
                 {
                     about.Show();

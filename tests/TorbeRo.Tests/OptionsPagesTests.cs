@@ -60,16 +60,16 @@ namespace TorbeRo.Tests
                     path.Text = folder;
 
                     Assert.True(page.Apply());
-                    Assert.Contains("Save product settings", File.ReadAllText(Diagnostics2.GetLogFilePath()));
-                    Assert.StartsWith(folder, Diagnostics2.GetLogFilePath());
+                    Assert.Contains("Save product settings", File.ReadAllText(Diagnostics.GetLogFilePath()));
+                    Assert.StartsWith(folder, Diagnostics.GetLogFilePath());
                     TestProfile.Reset();
                     Assert.Equal(LoggingLevel.Info, ProductSettings.Instance.LoggingOptions.LoggingLevel);
                     Assert.Equal(folder, ProductSettings.Instance.LoggingOptions.Path);
                 }
                 finally
                 {
-                    Diagnostics2.SetLogLevel(LoggingLevel.Warning);
-                    Diagnostics2.SetLogPath(null);
+                    Diagnostics.SetLogLevel(LoggingLevel.Warning);
+                    Diagnostics.SetLogPath(null);
                 }
             }
         }

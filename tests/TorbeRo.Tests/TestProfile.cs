@@ -37,7 +37,7 @@ namespace TorbeRo.Tests
                 .SetValue(null, s_root == null ? null : Path.Combine(s_root, "AllUsers"));
             typeof(LicenseSettings).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             // No log file of an earlier profile: a test that logs to a file sets its folder.
-            Diagnostics2.SetLogPath(null);
+            Diagnostics.SetLogPath(null);
         }
 
         public void Dispose()

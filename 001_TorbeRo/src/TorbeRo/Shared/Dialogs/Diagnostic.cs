@@ -216,7 +216,7 @@ namespace TorbeRo.Shared.Dialogs
             try
             {
                 var sender2 = (BackgroundWorker)sender;
-                var result = Diagnostics2.GetReport( showRequestCounters );
+                var result = Diagnostics.GetReport( showRequestCounters );
                 e.Result = result;
                 if (sender2.CancellationPending)
                 {
@@ -251,9 +251,9 @@ namespace TorbeRo.Shared.Dialogs
         {
             Cursor = Cursors.WaitCursor;
 
-            Diagnostics2.FlushLog(LoggingLevel.NoLog);
+            Diagnostics.FlushLog(LoggingLevel.NoLog);
         
-            var logInfo = new FileInfo( Diagnostics2.GetLogFilePath() );
+            var logInfo = new FileInfo( Diagnostics.GetLogFilePath() );
             if (logInfo.Exists)
             {
                 var startInfo = new ProcessStartInfo( logInfo.FullName );
@@ -275,9 +275,9 @@ namespace TorbeRo.Shared.Dialogs
         {
             Cursor = Cursors.WaitCursor;
 
-            Diagnostics2.FlushLog(LoggingLevel.NoLog);
+            Diagnostics.FlushLog(LoggingLevel.NoLog);
 
-            var logInfo = new FileInfo(Diagnostics2.GetLogFilePath());
+            var logInfo = new FileInfo(Diagnostics.GetLogFilePath());
             if (logInfo.Exists && (logInfo.Directory != null))
             {
                 var startInfo = new ProcessStartInfo(logInfo.Directory.FullName);

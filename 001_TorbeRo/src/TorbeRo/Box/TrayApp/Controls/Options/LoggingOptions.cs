@@ -65,8 +65,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         {
             ProductSettings.Instance.LoggingOptions.LoggingLevel = ((LoggingLevelItem)cbxLogLevel.SelectedItem).Level;
             ProductSettings.Instance.LoggingOptions.Path = txtPath.Text;
-            Diagnostics2.SetLogPath(ProductSettings.Instance.LoggingOptions.Path);
-            Diagnostics2.SetLogLevel(ProductSettings.Instance.LoggingOptions.LoggingLevel);
+            Diagnostics.SetLogPath(ProductSettings.Instance.LoggingOptions.Path);
+            Diagnostics.SetLogLevel(ProductSettings.Instance.LoggingOptions.LoggingLevel);
             ProductSettings.Save();
             return true;
         }

@@ -13,7 +13,7 @@ using TorbeRo.Box.Engine;
 /// <summary>
 /// Where the log is written and how much: a rolling log file in the folder of the logging options.
 /// </summary>
-public static class Diagnostics2
+public static class Diagnostics
 {
     private static readonly object s_sync = new object();
     private static RollingFileAppender s_appender;
@@ -60,7 +60,7 @@ public static class Diagnostics2
     public static string GetReport(bool showRequestCounters)
     {
         var report = new StringBuilder();
-        report.AppendLine("Product: " + ProductSettings.ProductName + " " + typeof(Diagnostics2).Assembly.GetName().Version);
+        report.AppendLine("Product: " + ProductSettings.ProductName + " " + typeof(Diagnostics).Assembly.GetName().Version);
         report.AppendLine("Operating system: " + Environment.OSVersion + (Environment.Is64BitOperatingSystem ? ", 64-bit" : ", 32-bit"));
         report.AppendLine("Runtime: " + Environment.Version);
         report.AppendLine("Settings folder: " + ProductSettings.LocalUserSettingsFolder);
@@ -103,7 +103,7 @@ public static class Diagnostics2
 
     private static void Configure()
     {
-        var hierarchy = (Hierarchy)LogManager.GetRepository(typeof(Diagnostics2).Assembly);
+        var hierarchy = (Hierarchy)LogManager.GetRepository(typeof(Diagnostics).Assembly);
         if (s_appender != null)
         {
             hierarchy.Root.RemoveAppender(s_appender);
