@@ -15,7 +15,7 @@ namespace TorbeRo.Box.Engine
 		private int m_port = 80;
 		private bool m_useAuthentication = false;
 		private string m_user = String.Empty;
-		private string m_domen = String.Empty;
+		private string m_domain = String.Empty;
 		private string m_password ;
 		private string m_passwordEncrypted ;
 
@@ -95,20 +95,20 @@ namespace TorbeRo.Box.Engine
 
 		public string Domain
 		{
-			get { return m_domen; }
-			set { m_domen = value; }
+			get { return m_domain; }
+			set { m_domain = value; }
 		}
 
-		public void Clone(ProxySettings sheep)
+		public void CopyFrom(ProxySettings source)
 		{
-			this.UseProxy = sheep.UseProxy;
-			this.UseDefault = sheep.UseDefault;
-			this.Address = sheep.Address;
-			this.Port = sheep.Port;
-			this.UseAuthentication = sheep.UseAuthentication;
-			this.Domain = sheep.Domain;
-			this.User = sheep.User;
-			this.Password = sheep.Password;
+			this.UseProxy = source.UseProxy;
+			this.UseDefault = source.UseDefault;
+			this.Address = source.Address;
+			this.Port = source.Port;
+			this.UseAuthentication = source.UseAuthentication;
+			this.Domain = source.Domain;
+			this.User = source.User;
+			this.Password = source.Password;
 		}
 
 		public void Apply()
