@@ -390,16 +390,16 @@ namespace TorbeRo.Box.Engine
 			return result;
 		}
 
-		public static string CheckLocalPath(string _localfolder, string _accid, string _localpath, string _cloudpath)
+		public static string CheckLocalPath(string oldLocalFolder, string accountId, string localFolder, string cloudFolder)
 		{
 			// способы, как зациклить диск:
 			// subst <path>: <drive>:\<path>\; file:///<drive>:/<path>/; 
 
 			string mess = String.Empty;
-			_localfolder += Path.DirectorySeparatorChar;
-			_localpath += Path.DirectorySeparatorChar;
+			oldLocalFolder += Path.DirectorySeparatorChar;
+			localFolder += Path.DirectorySeparatorChar;
 
-			if (Directory.Exists(_localpath))
+			if (Directory.Exists(localFolder))
 			{
 				List<PairSettings> ps = Instance.PairSettings;
 				int n = ps.Count;
@@ -409,26 +409,26 @@ namespace TorbeRo.Box.Engine
 					for (int i = 0; i < n; i++)
 					{
 						// The pair being edited (its old local folder) does not collide with itself.
-						if (ps[i].AccountID.ToString() == _accid && ps[i].LocalFolder + Path.DirectorySeparatorChar != _localfolder)
+						if (ps[i].AccountID.ToString() == accountId && ps[i].LocalFolder + Path.DirectorySeparatorChar != oldLocalFolder)
 						{
 							string el = ps[i].LocalFolder + Path.DirectorySeparatorChar;
 
-							if (_localpath.Contains(el) || el.Contains(_localpath))
+							if (localFolder.Contains(el) || el.Contains(localFolder))
 							{
 								// Для редактирования существующей паре
-								if (_localfolder != _localpath)
+								if (oldLocalFolder != localFolder)
 								{
-									mess = String.Format(Resources.strNotValidPathAlreadyInUse, _localpath);
+									mess = String.Format(Resources.strNotValidPathAlreadyInUse, localFolder);
 									break;
 								}
 							}
 
 							// Чтоб кэс кз папки вообще не выбирался
-							if (_cloudpath == ps[i].CloudFolder)
+							if (cloudFolder == ps[i].CloudFolder)
 							{
-								if (_localfolder != _localpath)
+								if (oldLocalFolder != localFolder)
 								{
-									mess = String.Format(Resources.strNotValidPathCloudFolderAlreadyInUse, StringCodec.DecodeBase64(_cloudpath), ps[i].LocalFolder);
+									mess = String.Format(Resources.strNotValidPathCloudFolderAlreadyInUse, StringCodec.DecodeBase64(cloudFolder), ps[i].LocalFolder);
 									break;
 								}
 							}
@@ -438,7 +438,7 @@ namespace TorbeRo.Box.Engine
 			}
 			else
 			{
-				mess = String.Format(Resources.strNotValidPathNotExists, _localpath);
+				mess = String.Format(Resources.strNotValidPathNotExists, localFolder);
 
 			}
 			return mess;
