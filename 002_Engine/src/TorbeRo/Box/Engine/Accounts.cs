@@ -31,8 +31,7 @@ namespace TorbeRo.Box.Engine
 
             using (var fs = File.OpenRead(fileName))
             {
-                var result = (Accounts)XmlSerializer.Deserialize(fs);
-                return result;
+                return (Accounts)XmlSerializer.Deserialize(fs);
             }
         }
 
@@ -113,10 +112,10 @@ namespace TorbeRo.Box.Engine
         public SolleToAccountSettings GetById(string id)
         {
 
-            foreach (var cbbset in CBSettingsCollection)
+            foreach (var accountSettings in CBSettingsCollection)
             {
-                if (cbbset.Settings.ID.Equals(id, StringComparison.InvariantCultureIgnoreCase))
-                    return cbbset;
+                if (accountSettings.Settings.ID.Equals(id, StringComparison.InvariantCultureIgnoreCase))
+                    return accountSettings;
             }
             return null;
         }
