@@ -347,7 +347,7 @@ namespace TorbeRo.Box.Engine
 				}
 				catch (Exception ex)
 				{
-					string fileName = m_productSettingsFullPath.Replace("\\", "\\");
+					string fileName = m_productSettingsFullPath;
 					string copyOldSettings = fileName.Replace(".xml", ".old"); 
 					
 					File.Copy(fileName, copyOldSettings, true);
@@ -395,7 +395,7 @@ namespace TorbeRo.Box.Engine
 			// способы, как зациклить диск:
 			// subst <path>: <drive>:\<path>\; file:///<drive>:/<path>/; 
 
-			string mess = String.Empty;
+			string message = String.Empty;
 			oldLocalFolder += Path.DirectorySeparatorChar;
 			localFolder += Path.DirectorySeparatorChar;
 
@@ -411,14 +411,14 @@ namespace TorbeRo.Box.Engine
 						// The pair being edited (its old local folder) does not collide with itself.
 						if (ps[i].AccountID.ToString() == accountId && ps[i].LocalFolder + Path.DirectorySeparatorChar != oldLocalFolder)
 						{
-							string el = ps[i].LocalFolder + Path.DirectorySeparatorChar;
+							string pairFolder = ps[i].LocalFolder + Path.DirectorySeparatorChar;
 
-							if (localFolder.Contains(el) || el.Contains(localFolder))
+							if (localFolder.Contains(pairFolder) || pairFolder.Contains(localFolder))
 							{
 								// Для редактирования существующей паре
 								if (oldLocalFolder != localFolder)
 								{
-									mess = String.Format(Resources.strNotValidPathAlreadyInUse, localFolder);
+									message = String.Format(Resources.strNotValidPathAlreadyInUse, localFolder);
 									break;
 								}
 							}
@@ -428,7 +428,7 @@ namespace TorbeRo.Box.Engine
 							{
 								if (oldLocalFolder != localFolder)
 								{
-									mess = String.Format(Resources.strNotValidPathCloudFolderAlreadyInUse, StringCodec.DecodeBase64(cloudFolder), ps[i].LocalFolder);
+									message = String.Format(Resources.strNotValidPathCloudFolderAlreadyInUse, StringCodec.DecodeBase64(cloudFolder), ps[i].LocalFolder);
 									break;
 								}
 							}
@@ -438,10 +438,10 @@ namespace TorbeRo.Box.Engine
 			}
 			else
 			{
-				mess = String.Format(Resources.strNotValidPathNotExists, localFolder);
+				message = String.Format(Resources.strNotValidPathNotExists, localFolder);
 
 			}
-			return mess;
+			return message;
 		}
 
 
