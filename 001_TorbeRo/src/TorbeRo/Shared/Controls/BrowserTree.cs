@@ -93,7 +93,7 @@ namespace TorbeRo.Shared.Controls
             if (node != null && (nodes.Count != 1 || nodes[0].Tag != null))
                 return;
             nodes.Clear();
-            nodes.Add(new TreeNode(StrRetrievingData) { Tag = (object)"loading" });
+            nodes.Add(new TreeNode(StrRetrievingData) { Tag = "loading" });
             StorageFolder folder = node == null ? m_root : (StorageFolder)node.Tag;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (s, e) => e.Result = folder.List("", null).OfType<StorageFolder>().ToArray();

@@ -199,20 +199,20 @@ namespace TorbeRo.Box.TrayApp.Controls
         }
 
         /// <summary>
-        /// baseConnection must not be null, since its BucketName is read below.
+        /// accountSettings must not be null, since its BucketName is read below.
         /// </summary>
-        public void Init(SolleToAccountSettings baseConnection)
+        public void Init(SolleToAccountSettings accountSettings)
         {   
             
             // The designer attaches this handler once; removing it before the re-add keeps exactly
             // one subscription however often Init runs.
             cmbBuckets.TextChanged -= new EventHandler(cmbBuckets_TextChanged);
-            m_accountSettings = baseConnection;
+            m_accountSettings = accountSettings;
             OnConnectionChanged();
 
             // A saved name becomes the only entry; with none, the prompt shows and BucketName
             // reads empty.
-            BucketName = string.IsNullOrEmpty(baseConnection.BucketName) ? m_specifyBucketString : baseConnection.BucketName;
+            BucketName = string.IsNullOrEmpty(accountSettings.BucketName) ? m_specifyBucketString : accountSettings.BucketName;
 
             //bind after really to avoid taking "spectify a bucket" as changed
             cmbBuckets.TextChanged += new EventHandler(cmbBuckets_TextChanged);
@@ -389,9 +389,9 @@ namespace TorbeRo.Box.TrayApp.Controls
                 List<string> directories = new List<string>();
                 StorageClient provider = StoreFactory.CreateStore(m_accountSettings.Settings);
 
-                foreach (StorageFolder item in provider.GetRoot().List("", null).OfType<StorageFolder>())
+                foreach (StorageFolder folder in provider.GetRoot().List("", null).OfType<StorageFolder>())
                 {
-                    directories.Add(((StorageEntry)item).Name);
+                    directories.Add(folder.Name);
                 }
                 // Sorted with the default string comparer, so the list is alphabetical whatever
                 // order the provider returns.

@@ -38,7 +38,7 @@ namespace TorbeRo.Box.TrayApp.Controls
             this.Controls.Add(this.comboBox);
             resources.ApplyResources(this, "$this");
             this.Name = "SelectDatabase";
-            this.Enter += new System.EventHandler(this.SelectDatabase_Enter);
+            this.Enter += new System.EventHandler(this.SelectCloudFolder_Enter);
             this.ResumeLayout(false);
 
         }

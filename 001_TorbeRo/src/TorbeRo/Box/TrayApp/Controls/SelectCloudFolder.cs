@@ -428,7 +428,7 @@ namespace TorbeRo.Box.TrayApp.Controls
         /// Wired to the control's Enter event, so focus entering the user control moves straight to
         /// the combo box.
         /// </summary>
-        private void SelectDatabase_Enter(object sender, EventArgs e)
+        private void SelectCloudFolder_Enter(object sender, EventArgs e)
         {
             comboBox.Select();
         }            
