@@ -71,7 +71,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             return true;
         }
 
-        private void logLevels_SelectedValueChanged(object sender, EventArgs e)
+        private void cbxLogLevel_SelectedValueChanged(object sender, EventArgs e)
         {
             bool isLoggingEnabled = ((LoggingLevelItem)cbxLogLevel.SelectedValue).Level != LoggingLevel.NoLog;
             txtPath.Enabled = isLoggingEnabled;
@@ -190,7 +190,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             this.cbxLogLevel.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbxLogLevel.FormattingEnabled = true;
             this.cbxLogLevel.Name = Resources.StringTable.GetString9();
-            this.cbxLogLevel.SelectedValueChanged += new System.EventHandler(this.logLevels_SelectedValueChanged);
+            this.cbxLogLevel.SelectedValueChanged += new System.EventHandler(this.cbxLogLevel_SelectedValueChanged);
             // 
             // lblLogLevel
             // 

@@ -15,7 +15,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
     {
         #region Properties
 
-        private string m_setExistingCloudFolder;
+        private string m_existingCloudFolderName;
 
         private string DisplayName
         {
@@ -49,7 +49,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             set
             {
                 string name = value ?? string.Empty;
-                m_setExistingCloudFolder = StringCodec.DecodeBase64(name);
+                m_existingCloudFolderName = StringCodec.DecodeBase64(name);
             }
         }
 
@@ -104,7 +104,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
                 lblSyncronization.Visible = true;
 
-                txtSynchronization.Text = m_setExistingCloudFolder;
+                txtSynchronization.Text = m_existingCloudFolderName;
                 txtSynchronization.Visible = true;
 
                 syncPanel.Enabled = false;
@@ -113,8 +113,8 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 rdbExistingSync.Checked = true;
 
                 cmbExistingSync.Items.Clear();
-                cmbExistingSync.Items.Add(m_setExistingCloudFolder);
-                cmbExistingSync.Text = m_setExistingCloudFolder;
+                cmbExistingSync.Items.Add(m_existingCloudFolderName);
+                cmbExistingSync.Text = m_existingCloudFolderName;
 
                 LocalFolder = PairSettings.LocalFolder;
 
@@ -310,9 +310,9 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             }
             else
             {
-                string[] array = (string[])e.Result;
+                string[] folders = (string[])e.Result;
                 cmbExistingSync.Items.Clear();
-                if (array.Length == 0)
+                if (folders.Length == 0)
                 {
                     cmbExistingSync.Items.Add("No existing synchronizations");
                     cmbExistingSync.Text = "No existing synchronizations";
@@ -320,7 +320,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 }
                 else
                 {
-                    cmbExistingSync.Items.AddRange((string[])e.Result);
+                    cmbExistingSync.Items.AddRange(folders);
                     cmbExistingSync.SelectedIndex = 0;
                     cmbExistingSync.Enabled = true;
                 }

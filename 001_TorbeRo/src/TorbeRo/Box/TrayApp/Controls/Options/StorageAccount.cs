@@ -117,24 +117,24 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
         {
             ImageHelpers.Initialize();
 
-            BackgroundWorker backgroundWorker1 = (BackgroundWorker)sender;
+            BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
                 // check if the account is valid and create system folder.
                 SolleToAccountSettings accountSettings = ((object[]) e.Argument)[0] as SolleToAccountSettings;
                 PairSettings pairSettings = ((object[]) e.Argument)[1] as PairSettings;
 
-                List<string> existingSynchrinizations = SyncManager.ListBucketFolders(accountSettings);
+                List<string> existingSynchronizations = SyncManager.ListBucketFolders(accountSettings);
                 // Folders are created only when no existing synchronization already has the pair's
                 // Name; if the name is found, nothing is created and the run counts as a success.
-                if (!existingSynchrinizations.Contains(pairSettings.Name))
+                if (!existingSynchronizations.Contains(pairSettings.Name))
                 {
                     if (SyncManager.CreateFolderMarker(pairSettings.CloudFolder, accountSettings) == 0
                         || SyncManager.CreateUploadMarker(pairSettings.CloudFolder, accountSettings) == 0)
                         throw new Exception("Could not create the cloud folder " + pairSettings.Name);
                 }
 
-                if (backgroundWorker1.CancellationPending)
+                if (worker.CancellationPending)
                 {
                     e.Cancel = true;
                 }
@@ -149,7 +149,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
             // Checked again outside the try so a cancel requested while an exception was handled
             // still marks the run cancelled.
-            if (backgroundWorker1.CancellationPending)
+            if (worker.CancellationPending)
             {
                 e.Cancel = true;
             }
@@ -210,9 +210,9 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             m_worker.RunWorkerAsync(new object[2]{ settings, pairSettings });
 
             // Blocks here until the completion handler or the user closes the dialog.
-            DialogResult p = m_progressForm.ShowDialog(this);
+            DialogResult result = m_progressForm.ShowDialog(this);
             m_progressForm.Dispose();
-            if (p != DialogResult.Yes)
+            if (result != DialogResult.Yes)
             {
                 // Cancel, Close after an error or the window's close box: the worker is only asked
                 // to stop; nothing is saved and Apply reports failure.
@@ -240,7 +240,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             // The control type comes from CloudStorageHelper.StoragesResources and is created with
             // Activator, so it needs a parameterless constructor and must derive from
             // BaseAccountOptions.
-            Type accountOption = CloudStorageHelper.StoragesResources[cloudType].SettingsControlType;
+            Type controlType = CloudStorageHelper.StoragesResources[cloudType].SettingsControlType;
             SuspendLayout();
             
             // The old control is unhooked so it cannot raise Changed for this page after it is
@@ -250,7 +250,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 m_accountOptionsControl.Changed -= m_accountOptionsControl_Changed;
                 m_accountOptionsControl.Dispose();
             }
-            m_accountOptionsControl = (BaseAccountOptions)Activator.CreateInstance(accountOption);
+            m_accountOptionsControl = (BaseAccountOptions)Activator.CreateInstance(controlType);
             m_accountOptionsControl.AccountCloudType = cloudType;
             m_accountOptionsControl.IsTopPanelVisible = showTopPanel;
             m_accountOptionsControl.Changed += m_accountOptionsControl_Changed;

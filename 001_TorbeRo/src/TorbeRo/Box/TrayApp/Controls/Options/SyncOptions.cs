@@ -67,12 +67,12 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
             {
                 // Items are taken out while Text is assigned, so the value is set as plain text
                 // rather than by matching an item. They are then put back in their original order.
-                object[] chItems = new object[cmbPeriod.Items.Count];
-                cmbPeriod.Items.CopyTo(chItems, 0);
+                object[] items = new object[cmbPeriod.Items.Count];
+                cmbPeriod.Items.CopyTo(items, 0);
                 cmbPeriod.Items.Clear();
                 cmbPeriod.Text = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                foreach (Object o in chItems)
-                    cmbPeriod.Items.Add(o);
+                foreach (Object item in items)
+                    cmbPeriod.Items.Add(item);
             }
         }
 

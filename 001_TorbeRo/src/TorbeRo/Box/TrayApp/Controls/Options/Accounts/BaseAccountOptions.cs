@@ -61,7 +61,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 
         protected StorageResources m_storageResources;
         protected string m_nameOfExplorerFreeForImport;
-        protected string m_nameofExplorerProForImport;
+        protected string m_nameOfExplorerProForImport;
 
         private BackgroundWorker m_worker;
         private ErrorForm m_progressForm;
@@ -79,7 +79,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
         {
             InitializeComponent();
             m_nameOfExplorerFreeForImport = "TordaFen Explorer for Amazon S3";
-            m_nameofExplorerProForImport = "TordaFen S3 Explorer PRO";
+            m_nameOfExplorerProForImport = "TordaFen S3 Explorer PRO";
         }
 
         public override bool Apply()
@@ -231,7 +231,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
         {
             var importDlg = new ImportSettings();
             importDlg.NameOfExplorerFree = m_nameOfExplorerFreeForImport;
-            importDlg.NameOfExplorerPro = m_nameofExplorerProForImport;
+            importDlg.NameOfExplorerPro = m_nameOfExplorerProForImport;
             importDlg.CloudType = m_cloudType;
 
             if (importDlg.ShowDialog(this) != DialogResult.OK)
