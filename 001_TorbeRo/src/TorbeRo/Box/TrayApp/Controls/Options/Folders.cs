@@ -72,13 +72,13 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
         private String PairToString(PairSettings pairSettings, Settings settings)
 		{
-			String pairPath = "{0}" +
+			String format = "{0}" +
 							Environment.NewLine +
 							"Local Folder: {1}"+
 							Environment.NewLine +
                             "Cloud Account: {2}";
 
-			return String.Format(pairPath, pairSettings.Name, ImageHelpers.ShortenPath(pairSettings.LocalFolder), settings != null ? settings.Name : String.Empty);
+			return String.Format(format, pairSettings.Name, ImageHelpers.ShortenPath(pairSettings.LocalFolder), settings != null ? settings.Name : String.Empty);
 		}
 
 		private void AddToGrid(PairSettings pairSettings)
@@ -92,7 +92,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                         {image,
                          PairToString(pairSettings, settings),
                          pairSettings,
-                         settings != null ? settings.CloudType : 0});
+                         settings != null ? settings.CloudType : CloudType.NotDefined});
 		    }
 		    catch (Exception ex)
 		    {
@@ -188,7 +188,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 
 			row.Cells["clmCloudType"].Value = image;
 			row.Cells["clmPath"].Value = PairToString(pairSettings, accountSettings);
-            row.Cells["CloudType"].Value = accountSettings != null ? accountSettings.CloudType : 0;
+            row.Cells["CloudType"].Value = accountSettings != null ? accountSettings.CloudType : CloudType.NotDefined;
 
 			dataGridView_SelectionChanged(this, EventArgs.Empty);
 		}

@@ -32,7 +32,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                     m_errorMessage = Properties.Resources.strProxyPortIsNotSpecified;
                     m_invalidControl = txtPort;
                 }
-                else if (txtPort.Enabled && (!Int32.TryParse(txtPort.Text.Trim(), out port) || port <= 0 || port > 65535))
+                else if (txtPort.Enabled && (!Int32.TryParse(txtPort.Text.Trim(), out port) || port <= 0 || port > System.Net.IPEndPoint.MaxPort))
                 {
                     m_errorMessage = Properties.Resources.strProxyPortHasInvalidFormat;
                     m_invalidControl = txtPort;
