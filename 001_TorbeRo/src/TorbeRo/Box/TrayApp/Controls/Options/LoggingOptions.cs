@@ -53,9 +53,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                 logLevels.Add(new LoggingLevelItem(LoggingLevel.Debug));
 
             cbxLogLevel.DataSource = logLevels;
-            var selectedLogLevelItem = logLevels.Find(new LoggingLevelItem(ProductSettings.Instance.LoggingOptions.LoggingLevel).IsEquivalentTo);
-
-            cbxLogLevel.SelectedItem = selectedLogLevelItem;
+            cbxLogLevel.SelectedItem = logLevels.Find(new LoggingLevelItem(ProductSettings.Instance.LoggingOptions.LoggingLevel).IsEquivalentTo);
             txtPath.Text = ProductSettings.Instance.LoggingOptions.Path;
 
             m_skipOnChanged = false;

@@ -133,8 +133,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
 
         protected override void OnChanged()
         {
-            SolleToAccountSettings settings = GetSettings();
-            selectBucket.Init(settings);
+            selectBucket.Init(GetSettings());
             lnkTestCertificate.Enabled = IsAccountSpecified;
             btnTest.Enabled = IsAccountSpecified;
 
