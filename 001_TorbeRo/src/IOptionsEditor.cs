@@ -11,6 +11,6 @@ public interface IOptionsEditor
     DialogResult ShowDialog(IWin32Window owner);
 }
 
-public delegate void ApplySettingsHandler(Settings settings, string value1, string value2, string value3, string value4, string value5, bool? flag);
+public delegate void ApplySettingsHandler(Settings accountSettings, string accessKey, string secretKey, string servicePoint, string authService, string rackspaceAccountType, bool? useSSL);
 
-public delegate Settings ReadSettingsHandler(XmlNode node, string name);
+public delegate Settings ReadSettingsHandler(XmlNode xmlNode, string masterPassword);
