@@ -96,9 +96,9 @@ public class TrayApplicationContext : ApplicationContext
     public bool SetState(TrayIconBase state)
     {
         if (m_state == state) return true;
-        if (!m_state.CloseMenu()) return false;
+        if (!m_state.TryLeave()) return false;
         m_state = state;
-        state.RefreshIcon();
+        state.Enter();
         state.OnStart();
         return true;
     }
@@ -136,7 +136,7 @@ public class TrayApplicationContext : ApplicationContext
     /// <summary>
     /// A click on the icon pauses or resumes syncing (the sync type of the common options).
     /// </summary>
-    public void ApplyInputSettings(object sender, EventArgs e)
+    public void ToggleSyncType(object sender, EventArgs e)
     {
         CommonOptions options = ProductSettings.Instance.CommonOptions;
         options.SyncType = options.SyncType == ManualAuto.auto ? ManualAuto.manual : ManualAuto.auto;

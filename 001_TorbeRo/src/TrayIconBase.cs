@@ -16,7 +16,7 @@ using TorbeRo.Box.Engine;
 public abstract class TrayIconBase
 {
     protected TrayApplicationContext Host;
-    protected IconAnimator TrayIconManager;
+    protected IconAnimator Animator;
 
     protected NotifyIcon TrayIcon;
     protected ContextMenuStrip TrayMenu;
@@ -35,18 +35,18 @@ public abstract class TrayIconBase
     protected TrayIconBase(TrayApplicationContext host)
     {
         Host = host;
-        TrayIconManager = host.Animator;
+        Animator = host.Animator;
         TrayIcon = host.TrayIcon;
         TrayMenu = host.TrayMenu;
     }
 
-    public virtual void RefreshIcon()
+    public virtual void Enter()
     {
         UpdateIcon();
         this.SetTooltip(null);
     }
 
-    public virtual bool CloseMenu()
+    public virtual bool TryLeave()
     {
         if (TrayIcon != null && TrayIcon.ContextMenuStrip != null && TrayIcon.ContextMenuStrip.IsDropDown)
         {
@@ -59,7 +59,7 @@ public abstract class TrayIconBase
     public virtual void UpdateIcon()
     {
         TrayIcon.Icon = ProductSettings.Instance.CommonOptions.SyncType == ManualAuto.auto ? TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIcon : TorbeRo.Box.TrayApp.Properties.Resources.BoxTrayIconDisabled;
-        TrayIconManager.SetBaseIcon(TrayIcon.Icon);
+        Animator.SetBaseIcon(TrayIcon.Icon);
     }
 
     public virtual void SetTooltip(string statusText = null)
@@ -126,7 +126,7 @@ public abstract class TrayIconBase
     {
         if (e.Button == MouseButtons.Left)
         {
-            Host.ApplyInputSettings(this, EventArgs.Empty);
+            Host.ToggleSyncType(this, EventArgs.Empty);
         }
     }
 
@@ -148,14 +148,14 @@ public class WindowTrayIcon : TrayIconBase
     {
     }
 
-    public override void RefreshIcon()
+    public override void Enter()
     {
-        base.RefreshIcon();
-        TrayIconManager.SetAnimating(false);
+        base.Enter();
+        Animator.SetAnimating(false);
         TrayIcon.ContextMenuStrip = null;
     }
 
-    public override bool CloseMenu()
+    public override bool TryLeave()
     {
         return Host.UnregisteredWindow == null;
     }
@@ -184,14 +184,14 @@ public class DisabledTrayIcon : TrayIconBase
     {
     }
 
-    public override void RefreshIcon()
+    public override void Enter()
     {
-        base.RefreshIcon();
-        TrayIconManager.SetAnimating(false);
+        base.Enter();
+        Animator.SetAnimating(false);
         TrayIcon.ContextMenuStrip = null;
     }
 
-    public override bool CloseMenu()
+    public override bool TryLeave()
     {
         return Host.LicenseReleaseCancelled;
     }
@@ -238,11 +238,11 @@ public class StatusTrayIcon : TrayIconBase
     {
     }
 
-    public override void RefreshIcon()
+    public override void Enter()
     {
-        base.RefreshIcon();
+        base.Enter();
         TrayIcon.ContextMenuStrip = TrayMenu;
-        TrayIconManager.SetAnimating(true);
+        Animator.SetAnimating(true);
         Host.ActivationItem.Visible = true;
         if (Host.IsFirstRun)
         {
@@ -256,10 +256,10 @@ public class StatusTrayIcon : TrayIconBase
         }
     }
 
-    public override bool CloseMenu()
+    public override bool TryLeave()
     {
         Host.Animator.SetAnimating(false);
         Host.ActivationItem.Visible = false;
-        return base.CloseMenu();
+        return base.TryLeave();
     }
 }

@@ -9,10 +9,10 @@ public class TrayIconContext : TrayIconBase
     public TrayIconContext(TrayApplicationContext host) : base(host)
     {
     }
-    public override void RefreshIcon()
+    public override void Enter()
     {
-        base.RefreshIcon();
-        TrayIconManager.SetAnimating(true);
+        base.Enter();
+        Animator.SetAnimating(true);
         Host.ReleaseItem.Visible = true;
         TrayIcon.ContextMenuStrip = TrayMenu;
         if (Host.IsFirstRun)
@@ -21,10 +21,10 @@ public class TrayIconContext : TrayIconBase
         if (Host.NoAccountsRegistered)
             Host.ShowOptionsFirstRun();
     }
-    public override bool CloseMenu()
+    public override bool TryLeave()
     {
         Host.Animator.SetAnimating(false);
         Host.ReleaseItem.Visible = false;
-        return base.CloseMenu();
+        return base.TryLeave();
     }
 }
