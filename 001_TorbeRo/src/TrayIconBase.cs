@@ -70,28 +70,28 @@ public abstract class TrayIconBase
             text = text + Environment.NewLine + statusText;
         }
 
-        int textLength1 = text.Length;
+        int textLength = text.Length;
 
-        if (textLength1 >= 128)
+        if (textLength >= 128)
         {
-            var baseText = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-            if (baseText.Length == 1)
+            var lines = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            if (lines.Length == 1)
             {
                 text = text.Substring(0, 127);
             }
             else
             {
                 // The message is the last line; the lines before it (one more in manual mode) stay whole.
-                int last = baseText.Length - 1;
-                int lenSecondLine = baseText[last].Length;
-                int lenIntro = textLength1 - lenSecondLine;
+                int last = lines.Length - 1;
+                int lenLastLine = lines[last].Length;
+                int lenIntro = textLength - lenLastLine;
 
                 // 126 = 128 -1 -1
                 // 126 - text length before message - 3 symbols for ellipsis
-                lenSecondLine = 126 - lenIntro - 3;
-                baseText[last] = baseText[last].Substring(0, lenSecondLine) + Resources.StringTable.GetString29();
+                lenLastLine = 126 - lenIntro - 3;
+                lines[last] = lines[last].Substring(0, lenLastLine) + Resources.StringTable.GetString29();
 
-                text = string.Join(Environment.NewLine, baseText);
+                text = string.Join(Environment.NewLine, lines);
             }
         }
 
@@ -101,19 +101,17 @@ public abstract class TrayIconBase
     protected static void SetNotifyText(NotifyIcon notifyIcon, string text)
     {
         if (text.Length >= 128) text = text.Substring(0, 127);
-        Type typeFromHandle = typeof(NotifyIcon);
+        Type notifyIconType = typeof(NotifyIcon);
         BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
-        string name = Resources.StringTable.GetString30();
-        FieldInfo field = typeFromHandle.GetField(name, bindingFlags);
+        FieldInfo field = notifyIconType.GetField(Resources.StringTable.GetString30(), bindingFlags);
         field.SetValue(notifyIcon, text);
         // Mono's NotifyIcon keeps its shown state in "systray_active" and refreshes with UpdateSystray().
-        FieldInfo shownField = typeFromHandle.GetField(Resources.StringTable.GetString31(), bindingFlags) ?? typeFromHandle.GetField("systray_active", bindingFlags);
-        bool flag = (bool)shownField.GetValue(notifyIcon);
-        if (flag)
+        FieldInfo shownField = notifyIconType.GetField(Resources.StringTable.GetString31(), bindingFlags) ?? notifyIconType.GetField("systray_active", bindingFlags);
+        if ((bool)shownField.GetValue(notifyIcon))
         {
-            MethodInfo method = typeFromHandle.GetMethod(Resources.StringTable.GetString32(), bindingFlags);
+            MethodInfo method = notifyIconType.GetMethod(Resources.StringTable.GetString32(), bindingFlags);
             if (method == null)
-                typeFromHandle.GetMethod("UpdateSystray", bindingFlags).Invoke(notifyIcon, null);
+                notifyIconType.GetMethod("UpdateSystray", bindingFlags).Invoke(notifyIcon, null);
             else
             method.Invoke(notifyIcon, new object[]
                        {
