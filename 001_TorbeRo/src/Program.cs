@@ -50,7 +50,7 @@ static class Program
 
                 Application.Run(context);
                 Application.ThreadException -= new System.Threading.ThreadExceptionEventHandler(OnThreadException);
-                return 0;
+                return SuccessExitCode;
             }
         }
         catch (Exception ex)
