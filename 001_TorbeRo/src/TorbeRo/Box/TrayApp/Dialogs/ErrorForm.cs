@@ -216,20 +216,20 @@ namespace TorbeRo.Box.TrayApp.Dialogs // ReSharper restore CheckNamespace
         /// <summary>
         /// Shows the outcome of an operation in the dialog.
         /// </summary>
-        public void ApplyErrorSource(object formObj)
+        public void ShowResult(object result)
         {
             progressBar.Visible = false;
             bOk.Text = Resources.strClose;
 
-            if (formObj is Exception)
+            if (result is Exception)
             {
-                ShowMessageAndDetails(_connectionFailedCheckCredentials, ((Exception)formObj).Message);
+                ShowMessageAndDetails(_connectionFailedCheckCredentials, ((Exception)result).Message);
                 pbImage.Image = Resources.error32;
                 bOpenDetails.Visible = true;
             }
-            else if (formObj is DialogMessage)
+            else if (result is DialogMessage)
             {
-                DialogMessage dialogMessage = (DialogMessage) formObj;
+                DialogMessage dialogMessage = (DialogMessage) result;
                 lblDescr.Text = dialogMessage.GetMessage();
                 switch (dialogMessage.GetIcon())
                 {

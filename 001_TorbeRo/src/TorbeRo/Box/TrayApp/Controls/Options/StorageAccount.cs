@@ -170,7 +170,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
                     return;
                 if (!m_progressForm.Visible)
                     return;
-                m_progressForm.ApplyErrorSource(e.Result);
+                m_progressForm.ShowResult(e.Result);
             }
             else
             {

@@ -223,7 +223,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options.Accounts
                 return;
             }
 
-            m_progressForm.ApplyErrorSource(e.Result);
+            m_progressForm.ShowResult(e.Result);
         }
 
         private void lnkImport_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
