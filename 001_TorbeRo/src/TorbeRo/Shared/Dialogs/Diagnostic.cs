@@ -112,7 +112,7 @@ namespace TorbeRo.Shared.Dialogs
         }
 
 
-        private void IsValid()
+        private void UpdateSendButton()
         {
             btnSend.Enabled = false;
 
@@ -207,7 +207,7 @@ namespace TorbeRo.Shared.Dialogs
             if (e.Result is string)
             {
                 rtxtInfo.Text = (string)e.Result;
-                IsValid();
+                UpdateSendButton();
             }
         }
 
@@ -215,10 +215,9 @@ namespace TorbeRo.Shared.Dialogs
         {
             try
             {
-                var sender2 = (BackgroundWorker)sender;
-                var result = Diagnostics.GetReport( showRequestCounters );
-                e.Result = result;
-                if (sender2.CancellationPending)
+                var worker = (BackgroundWorker)sender;
+                e.Result = Diagnostics.GetReport( showRequestCounters );
+                if (worker.CancellationPending)
                 {
                     e.Cancel = true;
                 }
@@ -301,7 +300,7 @@ namespace TorbeRo.Shared.Dialogs
 
         protected virtual void textBox_TextChanged(object sender, EventArgs e)
         {
-            IsValid();
+            UpdateSendButton();
         }
 
         private void btnSend_Click(object sender, EventArgs e)
