@@ -58,7 +58,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
                 var currentControl = (IOptionsPage)tabControl.SelectedTab.Controls[0];
                 if (!currentControl.IsValid)
                 {
-                    ((IOptionsPage)tabControl.SelectedTab.Controls[0]).SetFocusToInvalidControl();
+                    currentControl.SetFocusToInvalidControl();
                     return false;
                 }
 
