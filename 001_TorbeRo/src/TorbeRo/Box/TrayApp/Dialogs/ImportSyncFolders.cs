@@ -86,16 +86,16 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 
 			try
 			{
-				var m_doc = new XmlDocument();
-				m_doc.XmlResolver = null;
+				var doc = new XmlDocument();
+				doc.XmlResolver = null;
 				using (var stream = new SettingsFileStream(ExplorerProSettingsPath, FileMode.Open, FileAccess.Read))
 				{
-					m_doc.Load(stream);
+					doc.Load(stream);
 				}
-				var nsmgr = new XmlNamespaceManager(m_doc.NameTable);
+				var nsmgr = new XmlNamespaceManager(doc.NameTable);
 				nsmgr.AddNamespace("xsd", "http://www.w3.org/2001/XMLSchema");
 				const string xPath = "//Serializer//";
-				var node = m_doc.SelectSingleNode(xPath + "GeneralOptions//UseMasterPassword");
+				var node = doc.SelectSingleNode(xPath + "GeneralOptions//UseMasterPassword");
 				m_useMasterPassword = false;
 				m_hashCode = string.Empty;
 				if (node != null)
@@ -103,7 +103,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					m_useMasterPassword = Convert.ToBoolean(node.InnerText);
 					if (m_useMasterPassword)
 					{
-						node = m_doc.SelectSingleNode(xPath + "GeneralOptions//HashCode");
+						node = doc.SelectSingleNode(xPath + "GeneralOptions//HashCode");
 						if (node != null)
 						{
 							m_hashCode = node.InnerText;
@@ -111,7 +111,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					}
 				}
 
-				var nodes = m_doc.SelectNodes(xPath + "SettingsCollection//Settings", nsmgr);
+				var nodes = doc.SelectNodes(xPath + "SettingsCollection//Settings", nsmgr);
 				foreach (XmlNode xmlNode in nodes)
 				{
 					if (xmlNode.Attributes["xsi:type"].Value != "S3Settings")
@@ -154,16 +154,16 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 			{
 				listView.Items.Clear();
 				Cursor = Cursors.WaitCursor;
-				var m_doc = new XmlDocument();
-				m_doc.XmlResolver = null;
+				var doc = new XmlDocument();
+				doc.XmlResolver = null;
 				using (var stream = new SettingsFileStream(ExplorerProSyncFoldersSettingsPath, FileMode.Open, FileAccess.Read))
 				{
-					m_doc.Load(stream);
+					doc.Load(stream);
 				}
-				var nsmgr = new XmlNamespaceManager(m_doc.NameTable);
+				var nsmgr = new XmlNamespaceManager(doc.NameTable);
 				nsmgr.AddNamespace("xsd", "http://www.w3.org/2001/XMLSchema");
 				const string xPath = "//SyncFolders//";
-				var nodes = m_doc.SelectNodes(xPath + "SettingsCollection//SyncSettings", nsmgr);
+				var nodes = doc.SelectNodes(xPath + "SettingsCollection//SyncSettings", nsmgr);
 				foreach (XmlNode xmlNode in nodes)
 				{
 					var pairSettings = new PairSettings();
@@ -178,8 +178,7 @@ namespace TorbeRo.Box.TrayApp.Dialogs
 					item.SubItems.Add(pairSettings.CloudFolder);
 					item.Checked = false;
 					item.ImageIndex = TrayApp.Utils.CloudStorageHelper.ImageList16.Images.IndexOfKey(CloudType.AmazonS3.ToString());
-					var accountXmlNodeForSyncFolder = accountXmlNode1 ?? accountXmlNode2;
-					item.Tag = new object[] { pairSettings, xmlNode, accountXmlNodeForSyncFolder };
+					item.Tag = new object[] { pairSettings, xmlNode, accountXmlNode1 ?? accountXmlNode2 };
 					listView.Items.Add(item);
 				}
 				Cursor = Cursors.Default;
