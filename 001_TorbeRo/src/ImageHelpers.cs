@@ -152,10 +152,9 @@ public static class ImageHelpers
 			StringTable.GetString129(),
 			StringTable.GetString130()
 		};
-		string[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < array.Length; i++)
 		{
-			string str = array2[i];
+			string str = array[i];
 			string pattern = string.Format(StringTable.GetString131(), str);
 			Regex regex = new Regex(pattern);
 			log = regex.Replace(log, StringTable.GetString132());
