@@ -61,7 +61,7 @@ public class IssueReporter
 		}
 	}
 	private ReportIssue m_webServiceAgent;
-	private bool m_isExiting;
+	private bool m_isCancelled;
 	private bool m_includeLogFile;
 	private string m_userName;
 	private string m_companyName;
@@ -125,7 +125,7 @@ public class IssueReporter
 	}
 	public void SendReportAsync()
 	{
-	    this.m_isExiting = false;
+	    this.m_isCancelled = false;
 	    BackgroundWorker worker = new BackgroundWorker();
 	    worker.DoWork += delegate(object s, DoWorkEventArgs e)
 	    {
@@ -136,21 +136,21 @@ public class IssueReporter
 	            {
 	                this.m_webServiceAgent = new ReportIssue();
 	            }
-	            string base64EncodedZipFileName = null;
+	            string base64EncodedZip = null;
 	            if (this.IncludeLogFile)
 	            {
 	                tmpFileName = LogPaths.CreateTempFile(LogPaths.CreateSendLogsFolder(), StringTable.GetString115());
 	                Diagnostics.SetLogLevel(LoggingLevel.Debug);
 	                Diagnostics.ZipLogFiles(tmpFileName);
-	                if (this.m_isExiting)
+	                if (this.m_isCancelled)
 	                {
 	                    e.Result = new OperationCanceledException();
 	                    return;
 	                }
 	                byte[] buffer = FileHelper.ReadAllBytes(tmpFileName);
-	                base64EncodedZipFileName = Convert.ToBase64String(buffer);
+	                base64EncodedZip = Convert.ToBase64String(buffer);
 	            }
-	            if (this.m_isExiting)
+	            if (this.m_isCancelled)
 	            {
 	                e.Result = new OperationCanceledException();
 	            }
@@ -160,7 +160,7 @@ public class IssueReporter
 	                bool success = this.m_webServiceAgent.SubmitNotRegistered4(ProductSettings.ProductID,
 	                    Assembly.GetExecutingAssembly().GetName().Version.ToString(),
 	                    this.UserName, this.CompanyName, this.ContactEmail,
-	                    this.SendContactDetails, base64EncodedZipFileName, LicenseChecker<LicenseInfo>.GetHash(),
+	                    this.SendContactDetails, base64EncodedZip, LicenseChecker<LicenseInfo>.GetHash(),
 	                    LicenseSettings.Instance.ActivateKey, out errorStatus);
 	                if (!success)
 	                {
@@ -212,6 +212,6 @@ public class IssueReporter
 	}
 	public void CancelReport()
 	{
-		this.m_isExiting = true;
+		this.m_isCancelled = true;
 	}
 }
