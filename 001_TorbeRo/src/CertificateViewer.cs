@@ -18,19 +18,19 @@ public static class CertificateViewer
         [MarshalAs(UnmanagedType.LPWStr)]
         public String Title;
         public IntPtr CertificateHandle;  
-        public IntPtr StoreHandle;
+        public IntPtr Purposes;
         public Int32 PurposeCount;
-        public IntPtr PurposeArray;
-        public Boolean AllowPurposeSelection;
-        public Int32 PopupFlags;
+        public IntPtr ProviderData;
+        public Boolean ProviderDataTrustedUsage;
+        public Int32 SignerIndex;
+        public Int32 CertificateIndex;
+        public Boolean CounterSigner;
+        public Int32 CounterSignerIndex;
+        public Int32 StoreCount;
+        public IntPtr Stores;
+        public Int32 PropertySheetPageCount;
+        public IntPtr PropertySheetPages;
         public Int32 StartPage;
-        public Boolean ShowPropertiesPage;
-        public Int32 PropertyPageCount;
-        public Int32 ContextFlags;
-        public IntPtr ParentCallback;
-        public Int32 PaddingValue;
-        public IntPtr ParentPointer;
-        public Int32 ExtraFlags;
     }
 
     [DllImport("CryptUI.dll", EntryPoint = "CryptUIDlgViewCertificate", CharSet = CharSet.Auto, SetLastError = true)]
@@ -45,7 +45,7 @@ public static class CertificateViewer
         viewInfo.CertificateHandle = cert.Handle;
         viewInfo.Title = title;
         viewInfo.Flags = DefaultFlags;
-        viewInfo.ExtraFlags = 0; 
+        viewInfo.StartPage = 0; 
         Boolean propertiesChanged = false;
 
         if (!CryptUIDlgViewCertificate(ref viewInfo, ref propertiesChanged))
