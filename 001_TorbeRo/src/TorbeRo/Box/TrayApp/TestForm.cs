@@ -13,7 +13,7 @@ namespace TorbeRo.Box.TrayApp
     public class TestForm : Form
     {
         
-        public SyncManager State;
+        public SyncManager Manager;
         private System.ComponentModel.IContainer components;
         private Button globalQueryButton;
         private ListView queryListView;
@@ -58,13 +58,13 @@ namespace TorbeRo.Box.TrayApp
             syncWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(Worker_RunWorkerCompleted);
         }
 
-        public void ApplyState(SyncManager state)
+        public void ApplyState(SyncManager manager)
         {
-            State = state;
-            if (State.PairStates.Count > 0)
+            Manager = manager;
+            if (Manager.PairStates.Count > 0)
             {
                 Text = Application.StartupPath;
-                accountLabel.Text = StringTable.GetString34() + State.PairStates[State.FirstActivePair].DisplayName + StringTable.GetString35() + State.PairStates[State.FirstActivePair].LocalFolder + StringTable.GetString36() + State.PairStates[State.FirstActivePair].RemotePrefix + StringTable.GetString37();
+                accountLabel.Text = StringTable.GetString34() + Manager.PairStates[Manager.FirstActivePair].DisplayName + StringTable.GetString35() + Manager.PairStates[Manager.FirstActivePair].LocalFolder + StringTable.GetString36() + Manager.PairStates[Manager.FirstActivePair].RemotePrefix + StringTable.GetString37();
                 
             }
         }
@@ -77,37 +77,37 @@ namespace TorbeRo.Box.TrayApp
             localQuery1Button.Enabled = true;
             globalQueryButton.Enabled = true;
 
-            summaryLabel.Text = State.StateStore.GetTotalElapsed();
+            summaryLabel.Text = Manager.StateStore.GetTotalElapsed();
             if (e.Error != null)
             {
                 resultLabel.Text = e.Error.Message;
             }
             else
             {
-                resultLabel.Text = State.OperationCount.ToString();
+                resultLabel.Text = Manager.OperationCount.ToString();
             }
-            timer1Label.Text = State.ComparisonStopwatch.Elapsed.ToString();
-            timer2Label.Text = State.LocalScanStopwatch.Elapsed.ToString();
-            timer3Label.Text = State.RemoteScanStopwatch.Elapsed.ToString();
-            timer4Label.Text = State.StateStopwatch.Elapsed.ToString();
-            countersLabel.Text = StringTable.GetString38() + State.UploadedCount.ToString() + StringTable.GetString39() + State.DownloadedCount.ToString() + StringTable.GetString40() + State.DeletedLocalCount.ToString() + StringTable.GetString41() + State.DeletedCloudCount.ToString() + StringTable.GetString42();
+            timer1Label.Text = Manager.ComparisonStopwatch.Elapsed.ToString();
+            timer2Label.Text = Manager.LocalScanStopwatch.Elapsed.ToString();
+            timer3Label.Text = Manager.RemoteScanStopwatch.Elapsed.ToString();
+            timer4Label.Text = Manager.StateStopwatch.Elapsed.ToString();
+            countersLabel.Text = StringTable.GetString38() + Manager.UploadedCount.ToString() + StringTable.GetString39() + Manager.DownloadedCount.ToString() + StringTable.GetString40() + Manager.DeletedLocalCount.ToString() + StringTable.GetString41() + Manager.DeletedCloudCount.ToString() + StringTable.GetString42();
 
         }
 
         private void Worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            State.ExecuteSyncCycle();
+            Manager.ExecuteSyncCycle();
         }
 
         private void GlobalQuery_Click(object sender, EventArgs e)
         {
-            State.RefreshLocalItems(State.FirstActivePair);
+            Manager.RefreshLocalItems(Manager.FirstActivePair);
             queryListView.Items.Clear();
-            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].LocalItems.Count ; i++)
+            for (int i = 0 ; i < Manager.PairStates[Manager.FirstActivePair].LocalItems.Count ; i++)
             {
-                queryListView.Items.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetFullPath());
-                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
-                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].LocalItems[i].GetModifiedTime().ToLocalTime().ToString());
+                queryListView.Items.Add(Manager.PairStates[Manager.FirstActivePair].LocalItems[i].GetFullPath());
+                queryListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].LocalItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].LocalItems[i].GetModifiedTime().ToLocalTime().ToString());
             }
         }
 
@@ -118,15 +118,15 @@ namespace TorbeRo.Box.TrayApp
             localQuery3Button.Enabled = false;
             globalQueryButton.Enabled = false;
 
-            State.RefreshCloudItems(State.FirstActivePair);
+            Manager.RefreshCloudItems(Manager.FirstActivePair);
             queryListView.Items.Clear();
-            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].CloudItems.Count ; i++)
+            for (int i = 0 ; i < Manager.PairStates[Manager.FirstActivePair].CloudItems.Count ; i++)
             {
                
-                queryListView.Items.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetFullPath());
+                queryListView.Items.Add(Manager.PairStates[Manager.FirstActivePair].CloudItems[i].GetFullPath());
                 queryListView.Items[i].SubItems.Add(StringTable.GetString43());
-                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
-                queryListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].CloudItems[i].GetModifiedTime().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].CloudItems[i].GetOriginalModifiedTime().ToLocalTime().ToString());
+                queryListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].CloudItems[i].GetModifiedTime().ToLocalTime().ToString());
             }
             
             localQuery2Button.Enabled = true;
@@ -138,15 +138,15 @@ namespace TorbeRo.Box.TrayApp
         private void localQuery2_Click(object sender, EventArgs e)
         {
             localListView.Items.Clear();
-            State.LoadState(State.FirstActivePair);
+            Manager.LoadState(Manager.FirstActivePair);
 
-            for (int i = 0 ; i < State.PairStates[State.FirstActivePair].FileIndex.Entries.Count ; i++)
+            for (int i = 0 ; i < Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries.Count ; i++)
             {
-                localListView.Items.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].Path);
-                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].CreatedUtc.ToLocalTime().ToString());
-                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].ModifiedUtc.ToLocalTime().ToString());
-                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].ServerModifiedUtc.ToLocalTime().ToString()); 
-                localListView.Items[i].SubItems.Add(State.PairStates[State.FirstActivePair].FileIndex.Entries[i].Etag);                
+                localListView.Items.Add(Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries[i].Path);
+                localListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries[i].CreatedUtc.ToLocalTime().ToString());
+                localListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries[i].ModifiedUtc.ToLocalTime().ToString());
+                localListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries[i].ServerModifiedUtc.ToLocalTime().ToString()); 
+                localListView.Items[i].SubItems.Add(Manager.PairStates[Manager.FirstActivePair].FileIndex.Entries[i].Etag);                
             }
         }
 
@@ -162,7 +162,7 @@ namespace TorbeRo.Box.TrayApp
 
         private void cleanQuery_Click(object sender, EventArgs e)
         {
-            State.SyncTimer.Start(30L, 30L);
+            Manager.SyncTimer.Start(30L, 30L);
         }
 
         
