@@ -16,7 +16,7 @@ public class ComboBoxBase : ComboBox
 	/// every drawn item.
 	/// </summary>
 	private System.Windows.Forms.ImageList m_imageList = new System.Windows.Forms.ImageList();
-	private readonly System.Collections.Generic.Dictionary<object, int> m_indexById = new System.Collections.Generic.Dictionary<object, int>();
+	private readonly System.Collections.Generic.Dictionary<object, int> m_imageIndexByItem = new System.Collections.Generic.Dictionary<object, int>();
 	
 	
 	public System.Windows.Forms.ImageList GetImageList()
@@ -34,13 +34,13 @@ public class ComboBoxBase : ComboBox
 	}
 	public void AddItem(object item, int imgIndex)
 	{
-		if (m_indexById.ContainsKey(item))
+		if (m_imageIndexByItem.ContainsKey(item))
 		{
-			m_indexById[item] = imgIndex;
+			m_imageIndexByItem[item] = imgIndex;
 		}
 		else
 		{
-			m_indexById.Add(item, imgIndex);
+			m_imageIndexByItem.Add(item, imgIndex);
 		}
 		Items.Add(item);
 	}
@@ -49,7 +49,7 @@ public class ComboBoxBase : ComboBox
 	{
 		// Out-of-range indexes are ignored.
 		if (ind < 0 | ind > Items.Count - 1) return;
-		m_indexById.Remove(Items[ind]);
+		m_imageIndexByItem.Remove(Items[ind]);
 		Items.RemoveAt(ind);
 	}
 
@@ -57,34 +57,34 @@ public class ComboBoxBase : ComboBox
 	{
 		// ind must be a valid index, since Items[ind] is read first; the old item's entry is
 		// dropped before the new one is stored.
-		m_indexById.Remove(Items[ind]);
-		if (m_indexById.ContainsKey(item))
+		m_imageIndexByItem.Remove(Items[ind]);
+		if (m_imageIndexByItem.ContainsKey(item))
 		{
-			m_indexById[item] = imgIndex;
+			m_imageIndexByItem[item] = imgIndex;
 		}
 		else
 		{
-			m_indexById.Add(item, imgIndex);
+			m_imageIndexByItem.Add(item, imgIndex);
 		}
 		Items[ind] = item;
 	}
 
 	public void InsertItem(int ind, object item, int imgIndex)
 	{
-		if (m_indexById.ContainsKey(item))
+		if (m_imageIndexByItem.ContainsKey(item))
 		{
-			m_indexById[item] = imgIndex;
+			m_imageIndexByItem[item] = imgIndex;
 		}
 		else
 		{
-			m_indexById.Add(item, imgIndex);
+			m_imageIndexByItem.Add(item, imgIndex);
 		}
 		Items.Insert(ind, item);
 	}
 
 	public void ClearItems()
 	{
-		m_indexById.Clear();
+		m_imageIndexByItem.Clear();
 		Items.Clear();
 	}
 
@@ -122,9 +122,9 @@ public class ComboBoxBase : ComboBox
 				{
 					e.Graphics.FillRectangle(objBrushBackgroundColor, e.Bounds);
 
-					if (this.m_indexById.ContainsKey(Items[e.Index]))
+					if (this.m_imageIndexByItem.ContainsKey(Items[e.Index]))
 					{
-						imageIndex = this.m_indexById[Items[e.Index]];
+						imageIndex = this.m_imageIndexByItem[Items[e.Index]];
 
 						// An index outside the image list skips the image, but the text is still
 						// placed after the image width so the text lines up.
