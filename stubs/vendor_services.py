@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the vendor's licence and support web services (SOAP 1.1), for runs and tests on 127.0.0.1.
 
-It answers the requests of the proxies TrialActivation, Activation2 and ReportIssue (002_Engine):
+It answers the requests of the proxies TrialActivation, Activation2 and ReportIssue (Engine):
 - GetTrialKey, GetTrialKey2: refused (no key, errorCode 2 = ActivationResult.Refused);
 - GetActivationExpiresKey: refused (no activation key, no licence key);
 - ReleaseActivationKey: refused (2 = ActivationResult.Refused);
