@@ -16,9 +16,9 @@ public class MetadataDatabase
     public Stopwatch UpdateTimer = new Stopwatch();
     public Stopwatch InsertTimer = new Stopwatch();
 
-    public MetadataDatabase(SyncManager ScanResultsObj)
+    public MetadataDatabase(SyncManager syncManager)
     {
-        this.ComputeItemHashes(ScanResultsObj);
+        this.ComputeItemHashes(syncManager);
 
         if (m_Sqlcon == null)
         {
@@ -26,15 +26,15 @@ public class MetadataDatabase
             m_Sqlcon.Open();
         }
 
-        InitializeSchema(ScanResultsObj);
+        InitializeSchema(syncManager);
     }
 
-    public void ComputeItemHashes(SyncManager ScanResultsObj)
+    public void ComputeItemHashes(SyncManager syncManager)
     {
         Int32 j;
-        for (j = 0; j < ScanResultsObj.PairStates.Count; j++)
+        for (j = 0; j < syncManager.PairStates.Count; j++)
         {
-            ScanResultsObj.PairStates[j].StateKey = StringCodec.GetMd5Hash(ScanResultsObj.PairStates[j].LocalFolder + ScanResultsObj.PairStates[j].RemotePrefix);
+            syncManager.PairStates[j].StateKey = StringCodec.GetMd5Hash(syncManager.PairStates[j].LocalFolder + syncManager.PairStates[j].RemotePrefix);
         }
     }
 
@@ -58,7 +58,7 @@ public class MetadataDatabase
         return trans;
     }
 
-    public void InitializeSchema(SyncManager ScanResultsObj)
+    public void InitializeSchema(SyncManager syncManager)
     {
         SQLiteCommand command = new SQLiteCommand(m_Sqlcon);
 
@@ -70,8 +70,8 @@ public class MetadataDatabase
 
         if (command.ExecuteNonQuery() == 0)
         {
-            SaveMapping(Localization.Messages.BaseNameKey(), ScanResultsObj.BaseName);
-            SaveMapping(Localization.Messages.VersionKey(), ScanResultsObj.VersionString);
+            SaveMapping(Localization.Messages.BaseNameKey(), syncManager.BaseName);
+            SaveMapping(Localization.Messages.VersionKey(), syncManager.VersionString);
         }
 
         sql = Localization.Messages.SQLInit002();
@@ -117,12 +117,12 @@ public class MetadataDatabase
         }
     }
 
-    public void LoadFolderState(SyncManager.PairState PrimaryRecord)
+    public void LoadFolderState(SyncManager.PairState pairState)
     {
-        PrimaryRecord.FileIndex.Entries.Clear();
-        SQLiteTransaction tranTest = BeginTransaction();
+        pairState.FileIndex.Entries.Clear();
+        SQLiteTransaction transaction = BeginTransaction();
 
-        using (SQLiteCommand command = CreateCommand(m_Sqlcon, Localization.Messages.SQLSelectEntries(), PrimaryRecord.StateKey))
+        using (SQLiteCommand command = CreateCommand(m_Sqlcon, Localization.Messages.SQLSelectEntries(), pairState.StateKey))
         {
             try
             {
@@ -139,7 +139,7 @@ public class MetadataDatabase
                         currentItem.Etag = sqlite_datareader[Localization.Messages.ColumnEtag()].ToString();
                         currentItem.Action = FolderState.EntryState.Pending;
 
-                        PrimaryRecord.FileIndex.Entries.Add(currentItem);
+                        pairState.FileIndex.Entries.Add(currentItem);
                     }
 
                     sqlite_datareader.Close();
@@ -153,7 +153,7 @@ public class MetadataDatabase
 
         ClearDateRange();
 
-        using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, Localization.Messages.SQLSelectTimestamp(), PrimaryRecord.StateKey))
+        using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, Localization.Messages.SQLSelectTimestamp(), pairState.StateKey))
         {
             try
             {
@@ -161,11 +161,11 @@ public class MetadataDatabase
                 {
                     if (sqlite_datareader.Read())
                     {
-                        PrimaryRecord.FileIndex.LastSyncTime = DateHelper.StringTicksToDateTime(sqlite_datareader[Localization.Messages.ColumnTimestamp()], DateTime.MinValue);
+                        pairState.FileIndex.LastSyncTime = DateHelper.StringTicksToDateTime(sqlite_datareader[Localization.Messages.ColumnTimestamp()], DateTime.MinValue);
                     }
                     else
                     {
-                        PrimaryRecord.FileIndex.LastSyncTime = DateTime.MinValue;
+                        pairState.FileIndex.LastSyncTime = DateTime.MinValue;
                     }
 
                     sqlite_datareader.Close();
@@ -177,7 +177,7 @@ public class MetadataDatabase
             }
         }
 
-        CommitTransaction(tranTest);
+        CommitTransaction(transaction);
 
         // performance output
         ReadTimer.Reset();
@@ -200,9 +200,9 @@ public class MetadataDatabase
 
     public void SaveMapping(string Key, string Value)
     {
-        string strxml = Localization.Messages.SQLUpdateMapping();
+        string sql = Localization.Messages.SQLUpdateMapping();
 
-        using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml, Value, Key))
+        using (SQLiteCommand command = CreateCommand(m_Sqlcon, sql, Value, Key))
         {
             try
             {
@@ -211,9 +211,9 @@ public class MetadataDatabase
                     UpdateTimer.Stop();
                     InsertTimer.Start();
 
-                    string strxml2 = Localization.Messages.SQLInsertMapping();
+                    string insertSql = Localization.Messages.SQLInsertMapping();
 
-                    using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, strxml2, Key, Value))
+                    using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, insertSql, Key, Value))
                     {
                         try
                         {
@@ -268,9 +268,9 @@ public class MetadataDatabase
 
     public void SaveTimestamp(string Key, DateTime dt)
     {
-        string strxml = Localization.Messages.SQLUpdateTimestamp();
+        string sql = Localization.Messages.SQLUpdateTimestamp();
 
-        using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml, DateHelper.DateTimeToTickToString(dt), Key))
+        using (SQLiteCommand command = CreateCommand(m_Sqlcon, sql, DateHelper.DateTimeToTickToString(dt), Key))
         {
             try
             {
@@ -279,9 +279,9 @@ public class MetadataDatabase
                     UpdateTimer.Stop();
                     InsertTimer.Start();
 
-                    string strxml2 = Localization.Messages.SQLInsertTimestamp();
+                    string insertSql = Localization.Messages.SQLInsertTimestamp();
 
-                    using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, strxml2, Key, DateHelper.DateTimeToTickToString(dt)))
+                    using (SQLiteCommand command2 = CreateCommand(m_Sqlcon, insertSql, Key, DateHelper.DateTimeToTickToString(dt)))
                     {
                         try
                         {
@@ -309,9 +309,9 @@ public class MetadataDatabase
 
         string path = item.StoragePath.Replace(Localization.Messages.FileMarker(), Localization.Messages.EscapedFileMarker());
         string itemType = item.IsFile() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
-        string strxml = Localization.Messages.SQLUpdateRecord();
+        string sql = Localization.Messages.SQLUpdateRecord();
 
-        using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml,
+        using (SQLiteCommand command = CreateCommand(m_Sqlcon, sql,
             DateHelper.DateTimeToTickToString(item.GetCreatedTime().ToUniversalTime()),
             DateHelper.DateTimeToTickToString(item.GetModifiedTime().ToUniversalTime()),
             DateHelper.DateTimeToTickToString(source.GetModifiedTime().ToUniversalTime()),
@@ -362,9 +362,9 @@ public class MetadataDatabase
 
         string path = item.StoragePath.Replace(Localization.Messages.FileMarker(), Localization.Messages.EscapedFileMarker());
         string itemType = item.IsFile() ? Localization.Messages.FolderMarker() : Localization.Messages.FileMarker();
-        string strxml = Localization.Messages.SQLUpdateRecord();
+        string sql = Localization.Messages.SQLUpdateRecord();
 
-        using (SQLiteCommand command = CreateCommand(m_Sqlcon, strxml,
+        using (SQLiteCommand command = CreateCommand(m_Sqlcon, sql,
             DateHelper.DateTimeToTickToString(item.GetCreatedTime().ToUniversalTime()),
             DateHelper.DateTimeToTickToString(item.GetModifiedTime().ToUniversalTime()),
             DateHelper.DateTimeToTickToString(serverModified.ToUniversalTime()),
@@ -430,17 +430,17 @@ public class MetadataDatabase
         DeleteTimer.Stop();
     }
 
-    public void DeleteEntries(SyncManager.PairState PrimaryRecord)
+    public void DeleteEntries(SyncManager.PairState pairState)
     {
-        SQLiteTransaction tranTest = BeginTransaction();
+        SQLiteTransaction transaction = BeginTransaction();
 
-        for (int i = 0; i < PrimaryRecord.FileIndex.Entries.Count; i++)
+        for (int i = 0; i < pairState.FileIndex.Entries.Count; i++)
         {
-            if (PrimaryRecord.FileIndex.Entries[i].Action != FolderState.EntryState.Skipped)
+            if (pairState.FileIndex.Entries[i].Action != FolderState.EntryState.Skipped)
             {
                 DeleteTimer.Start();
 
-                using (SQLiteCommand commandDelete = CreateCommand(m_Sqlcon, Localization.Messages.SQLDeleteRecord(), PrimaryRecord.FileIndex.Entries[i].Path, PrimaryRecord.StateKey))
+                using (SQLiteCommand commandDelete = CreateCommand(m_Sqlcon, Localization.Messages.SQLDeleteRecord(), pairState.FileIndex.Entries[i].Path, pairState.StateKey))
                 {
                     try
                     {
@@ -448,7 +448,7 @@ public class MetadataDatabase
                     }
                     catch
                     {
-                        Log.Error(Localization.Messages.ErrorDelete() + PrimaryRecord.FileIndex.Entries[i].Path + Localization.Messages.ErrorRecordSeparator() + PrimaryRecord.StateKey);
+                        Log.Error(Localization.Messages.ErrorDelete() + pairState.FileIndex.Entries[i].Path + Localization.Messages.ErrorRecordSeparator() + pairState.StateKey);
                     }
                 }
 
@@ -456,6 +456,6 @@ public class MetadataDatabase
             }
         }
 
-        CommitTransaction(tranTest);
+        CommitTransaction(transaction);
     }
 }
