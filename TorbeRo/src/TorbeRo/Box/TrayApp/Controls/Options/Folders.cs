@@ -105,7 +105,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 		{
 			// Clear the list and update the grid
 			m_dataSource.Clear();
-			EnableButtonsForSelectedDrive(false);
+			EnableButtonsForSelectedPair(false);
 
 			// Fill the grid view
 			Settings settings;
@@ -130,7 +130,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 			}
 		}
 
-		private void EnableButtonsForSelectedDrive(bool enabled)
+		private void EnableButtonsForSelectedPair(bool enabled)
 		{
 			btnEdit.Enabled = enabled;
 			btnRemove.Enabled = enabled;
@@ -241,7 +241,7 @@ namespace TorbeRo.Box.TrayApp.Controls.Options
 		{
 			if (dataGridView.SelectedRows.Count <= 0) 
 			{
-				EnableButtonsForSelectedDrive(false);
+				EnableButtonsForSelectedPair(false);
 				return;
 			}
 
