@@ -581,36 +581,36 @@ public class SyncManager
     public SyncOperation ResolveIndexedAction(FolderState.Entry entry, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
-        bool flag = false;
-        int num = 0;
-        string text = entry.Path.Replace(Messages.O(), Messages.o());
+        bool localIsNewer = false;
+        int foundLocal = 0;
+        string localPath = entry.Path.Replace(Messages.O(), Messages.o());
         for (int j = 0; j < PairStates[pairIndex].LocalItems.Count; j++)
         {
-            if (text == PairStates[pairIndex].LocalItems[j].StoragePath)
+            if (localPath == PairStates[pairIndex].LocalItems[j].StoragePath)
             {
                 if (PairStates[pairIndex].LocalItems[j].IsFolder())
                 {
                     entry.Action = FolderState.EntryState.Skipped;
-                    num = 2;
+                    foundLocal = 2;
                     entry.Revision = j;
                     break;
                 }
                 entry.Action = FolderState.EntryState.Skipped;
-                num = 1;
-                long num2 = entry.ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                long num3 = PairStates[pairIndex].LocalItems[j].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
-                flag = (num2 < num3);
+                foundLocal = 1;
+                long indexedSeconds = entry.ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                long localSeconds = PairStates[pairIndex].LocalItems[j].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                localIsNewer = (indexedSeconds < localSeconds);
                 entry.Revision = j;
                 break;
             }
         }
-        switch (num)
+        switch (foundLocal)
         {
             case 0:
                 result = SyncOperation.Delete;
                 break;
             case 1:
-                if (flag)
+                if (localIsNewer)
                 {
                     result = SyncOperation.Upload;
                 }
@@ -622,8 +622,8 @@ public class SyncManager
     public SyncOperation DecideCloudUpload(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
-        bool flag = false;
-        int num = 0;
+        bool localIsNewer = false;
+        int foundIndexed = 0;
         string storagePath = request.StoragePath;
         for (int j = 0; j < PairStates[pairIndex].FileIndex.Entries.Count; j++)
         {
@@ -631,23 +631,23 @@ public class SyncManager
             {
                 if (request.IsFolder())
                 {
-                    num = 2;
+                    foundIndexed = 2;
                     break;
                 }
-                num = 1;
-                long num2 = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
-                long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                flag = (num2 > num3);
+                foundIndexed = 1;
+                long localSeconds = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                long indexedSeconds = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                localIsNewer = (localSeconds > indexedSeconds);
                 break;
             }
         }
-        switch (num)
+        switch (foundIndexed)
         {
             case 0:
                 result = SyncOperation.Upload;
                 break;
             case 1:
-                if (flag)
+                if (localIsNewer)
                 {
                     result = SyncOperation.Upload;
                 }
@@ -659,57 +659,57 @@ public class SyncManager
     public SyncOperation DecideSyncAction(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
-        bool flag = false;
-        int num = 0;
-        int num2 = 0;
-        string text = request.StoragePath.Replace(Messages.O(), Messages.o());
+        bool cloudIsNewer = false;
+        int foundLocal = 0;
+        int foundIndexed = 0;
+        string localPath = request.StoragePath.Replace(Messages.O(), Messages.o());
         ComparisonStopwatch.Start();
         for (int j = 0; j < PairStates[pairIndex].LocalItems.Count; j++)
         {
-            if (text == PairStates[pairIndex].LocalItems[j].StoragePath)
+            if (localPath == PairStates[pairIndex].LocalItems[j].StoragePath)
             {
                 if (request.IsFolder())
                 {
-                    num = 2;
+                    foundLocal = 2;
                 }
                 else
                 {
-                    num = 1;
+                    foundLocal = 1;
                 }
                 break;
             }
         }
         for (int k = 0; k < PairStates[pairIndex].FileIndex.Entries.Count; k++)
         {
-            if (text == PairStates[pairIndex].FileIndex.Entries[k].Path)
+            if (localPath == PairStates[pairIndex].FileIndex.Entries[k].Path)
             {
-                num2 = 1;
+                foundIndexed = 1;
                 if (!request.IsFolder() && PairStates[pairIndex].PairAction != SyncOperation.OnlyUpload)
                 {
                     if (SyncPriority == DateProirity.local)
                     {
-                        long num3 = request.GetOriginalModifiedTime().Ticks / TimeSpan.TicksPerSecond;
-                        long num4 = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                        flag = (num3 > num4);
+                        long cloudSeconds = request.GetOriginalModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                        long indexedSeconds = PairStates[pairIndex].FileIndex.Entries[k].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                        cloudIsNewer = (cloudSeconds > indexedSeconds);
                     }
                     else
                     {
-                        long num5 = request.GetItem().LastModified.ToUniversalTime().Ticks / TimeSpan.TicksPerSecond;
-                        long num6 = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                        flag = (num5 > num6);
+                        long serverSeconds = request.GetItem().LastModified.ToUniversalTime().Ticks / TimeSpan.TicksPerSecond;
+                        long indexedServerSeconds = PairStates[pairIndex].FileIndex.Entries[k].ServerModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                        cloudIsNewer = (serverSeconds > indexedServerSeconds);
                     }
                     break;
                 }
                 break;
             }
         }
-        switch (num << 1 | num2)
+        switch (foundLocal << 1 | foundIndexed)
         {
             case 0:
                 result = SyncOperation.Download;
                 break;
             case 1:
-                if (!flag)
+                if (!cloudIsNewer)
                 {
                     result = SyncOperation.Delete;
                 }
@@ -723,7 +723,7 @@ public class SyncManager
                 result = SyncOperation.Update;
                 break;
             case 3:
-                if (flag)
+                if (cloudIsNewer)
                 {
                     result = SyncOperation.Download;
                 }
@@ -742,53 +742,53 @@ public class SyncManager
     public SyncOperation DecideBothSidesAction(SyncRequest request, int pairIndex)
     {
         SyncOperation result = SyncOperation.Nothing;
-        int num = 0;
-        int num2 = 0;
-        bool flag = false;
-        bool flag2 = false;
-        string text = request.StoragePath;
+        int foundIndexed = 0;
+        int foundCloud = 0;
+        bool localIsNewer = false;
+        bool uploadNeeded = false;
+        string path = request.StoragePath;
         ComparisonStopwatch.Start();
         for (int j = 0; j < PairStates[pairIndex].FileIndex.Entries.Count; j++)
         {
-            if (text == PairStates[pairIndex].FileIndex.Entries[j].Path)
+            if (path == PairStates[pairIndex].FileIndex.Entries[j].Path)
             {
-                num = 1;
+                foundIndexed = 1;
                 PairStates[pairIndex].FileIndex.Entries[j].Action = FolderState.EntryState.Skipped;
                 if (!request.IsFolder())
                 {
-                    long num3 = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
-                    long num4 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                    flag = (num3 > num4);
+                    long localSeconds = request.GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                    long indexedSeconds = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                    localIsNewer = (localSeconds > indexedSeconds);
                 }
                 break;
             }
         }
-        text = text.Replace(Messages.o(), Messages.O());
+        path = path.Replace(Messages.o(), Messages.O());
         for (int k = 0; k < PairStates[pairIndex].CloudItems.Count; k++)
         {
-            if (text == PairStates[pairIndex].CloudItems[k].StoragePath)
+            if (path == PairStates[pairIndex].CloudItems[k].StoragePath)
             {
                 if (request.IsFolder())
                 {
-                    num2 = 4;
+                    foundCloud = 4;
                     break;
                 }
-                num2 = 1;
-                if (num == 1 && flag)
+                foundCloud = 1;
+                if (foundIndexed == 1 && localIsNewer)
                 {
-                    flag2 = true;
+                    uploadNeeded = true;
                     break;
                 }
                 break;
             }
         }
-        switch (num << 1 | num2)
+        switch (foundIndexed << 1 | foundCloud)
         {
             case 0:
                 result = SyncOperation.Upload;
                 break;
             case 2:
-                if (flag)
+                if (localIsNewer)
                 {
                     result = SyncOperation.Upload;
                 }
@@ -798,13 +798,13 @@ public class SyncManager
                 }
                 break;
             case 1:
-                if (flag2)
+                if (uploadNeeded)
                 {
                     result = SyncOperation.Upload;
                 }
                 break;
             case 3:
-                if (flag2)
+                if (uploadNeeded)
                 {
                     result = SyncOperation.Upload;
                 }
@@ -849,36 +849,36 @@ public class SyncManager
         {
             PairStates[pairIndex].CloudCheckNeeded = YesNo.no;
         }
-        DateTime dateTime;
+        DateTime lastSyncTime;
         try
         {
             StateStore.ClearDateRange();
-            dateTime = StateStore.GetTimestamp(PairStates[pairIndex].StateKey);
+            lastSyncTime = StateStore.GetTimestamp(PairStates[pairIndex].StateKey);
         }
         catch
         {
             Log.ErrorFormat(Messages.X(), PairStates[pairIndex].StateKey, PairStates[pairIndex].LocalFolder);
-            dateTime = DateTime.MinValue;
+            lastSyncTime = DateTime.MinValue;
         }
-        if (PairStates[pairIndex].LastCloudTime > dateTime)
+        if (PairStates[pairIndex].LastCloudTime > lastSyncTime)
         {
             result = SyncOperation.OnlyDownload;
         }
-        if (PairStates[pairIndex].LastCloudTime == dateTime)
+        if (PairStates[pairIndex].LastCloudTime == lastSyncTime)
         {
             Log.InfoFormat(Messages.x(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
             result = SyncOperation.OnlyUpload;
         }
-        bool flag = HasLocalChanges(pairIndex);
-        if (flag && result != SyncOperation.OnlyDownload)
+        bool localChanged = HasLocalChanges(pairIndex);
+        if (localChanged && result != SyncOperation.OnlyDownload)
         {
             result = SyncOperation.OnlyUpload;
         }
-        if (flag && result == SyncOperation.OnlyDownload)
+        if (localChanged && result == SyncOperation.OnlyDownload)
         {
             result = SyncOperation.Both;
         }
-        if (!flag && result == SyncOperation.OnlyUpload)
+        if (!localChanged && result == SyncOperation.OnlyUpload)
         {
             result = SyncOperation.Nothing;
         }
@@ -887,16 +887,16 @@ public class SyncManager
 
     private bool HasLocalChanges(int pairIndex)
     {
-        bool flag = false;
+        bool changed = false;
         Log.InfoFormat(Messages.Y(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
         RunIndexPhases(true, true, false, false, pairIndex);
-        int num = 0;
+        int unchangedCount = 0;
         if (PairStates[pairIndex].LocalItems.Count != PairStates[pairIndex].FileIndex.Entries.Count)
         {
-            flag = true;
+            changed = true;
         }
         int count = PairStates[pairIndex].LocalItems.Count;
-        if (!flag)
+        if (!changed)
         {
             for (int i = 0; i < count; i++)
             {
@@ -906,30 +906,30 @@ public class SyncManager
                     {
                         if (PairStates[pairIndex].LocalItems[i].IsFile())
                         {
-                            long num2 = PairStates[pairIndex].LocalItems[i].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
-                            long num3 = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
-                            if (num2 == num3)
+                            long localSeconds = PairStates[pairIndex].LocalItems[i].GetModifiedTime().Ticks / TimeSpan.TicksPerSecond;
+                            long indexedSeconds = PairStates[pairIndex].FileIndex.Entries[j].ModifiedUtc.Ticks / TimeSpan.TicksPerSecond;
+                            if (localSeconds == indexedSeconds)
                             {
-                                num++;
+                                unchangedCount++;
                                 continue;
                             }
-                            flag = true;
+                            changed = true;
                             break;
                         }
-                        num++;
+                        unchangedCount++;
                     }
                 }
-                if (flag)
+                if (changed)
                 {
                     break;
                 }
             }
         }
-        if (!flag && num != count)
+        if (!changed && unchangedCount != count)
         {
-            flag = true;
+            changed = true;
         }
-        if (flag)
+        if (changed)
         {
             Log.InfoFormat(Messages.y(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
         }
@@ -937,7 +937,7 @@ public class SyncManager
         {
             Log.InfoFormat(Messages.Z(), pairIndex, StringCodec.DecodeBase64(PairStates[pairIndex].CloudFolder));
         }
-        return flag;
+        return changed;
     }
 
     public StorageFolder GetPairRoot(int pairIndex)
