@@ -450,12 +450,12 @@ public class SyncManager
 
     private List<SyncRequest> ToSyncRequests(List<StorageEntry> entries, int pairIndex)
     {
-        List<SyncRequest> list = new List<SyncRequest>();
+        List<SyncRequest> requests = new List<SyncRequest>();
         foreach (StorageEntry entry in entries)
         {
-            list.Add(new SyncRequest(entry, pairIndex));
+            requests.Add(new SyncRequest(entry, pairIndex));
         }
-        return list;
+        return requests;
     }
 
     private void CaptureModifiedTimes(List<SyncRequest> items)
@@ -533,18 +533,18 @@ public class SyncManager
 
     public StorageFolder ResolveCloudFolder(SyncRequest request, int pairIndex)
     {
-        string str = request.GetParentPath().Replace(PairStates[pairIndex].LocalFolder, Messages.P()).Replace(Messages.o(), Messages.O());
-        return PairStates[pairIndex].Storage.GetFolder(PairStates[pairIndex].RemotePrefix + str, true);
+        string relativePath = request.GetParentPath().Replace(PairStates[pairIndex].LocalFolder, Messages.P()).Replace(Messages.o(), Messages.O());
+        return PairStates[pairIndex].Storage.GetFolder(PairStates[pairIndex].RemotePrefix + relativePath, true);
     }
 
     public DateTime GetRemoteTimestamp(SyncRequest request, int pairIndex)
     {
-        string text = PairStates[pairIndex].RemotePrefix + Messages.O() + request.StoragePath.Replace(Messages.o(), Messages.O());
+        string remotePath = PairStates[pairIndex].RemotePrefix + Messages.O() + request.StoragePath.Replace(Messages.o(), Messages.O());
         try
         {
             if (request.IsFile())
             {
-                StorageFile file = PairStates[pairIndex].Storage.GetFile(text, true);
+                StorageFile file = PairStates[pairIndex].Storage.GetFile(remotePath, true);
                 string value = file.Headers[Messages.V()].Value;
                 return DateTime.Parse(value).ToUniversalTime();
             }
@@ -552,7 +552,7 @@ public class SyncManager
         }
         catch (Exception ex)
         {
-            Log.ErrorFormat(Messages.v(), text, request.StoragePath, ex);
+            Log.ErrorFormat(Messages.v(), remotePath, request.StoragePath, ex);
             return DateTime.MinValue;
         }
     }
@@ -570,9 +570,9 @@ public class SyncManager
         {
             return cloudItem;
         }
-        string text = PairStates[pairIndex].LocalFolder + Messages.o() + cloudItem.StoragePath.Replace(Messages.O(), Messages.o());
+        string localPath = PairStates[pairIndex].LocalFolder + Messages.o() + cloudItem.StoragePath.Replace(Messages.O(), Messages.o());
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        StorageFile file = localClient.GetFile(text, true);
+        StorageFile file = localClient.GetFile(localPath, true);
         SyncRequest request = new SyncRequest(file, pairIndex);
         request.StoragePath = request.GetFullPath().Replace(PairStates[pairIndex].LocalFolder + Messages.o(), Messages.P());
         return request;
@@ -947,12 +947,12 @@ public class SyncManager
 
     public DateTime ProbeRemoteTime(SyncOperation operation, int pairIndex)
     {
-        string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-        string text = environmentVariable + Messages.o() + PairStates[pairIndex].FolderHash;
-        FileInfo fileInfo = new FileInfo(text);
+        string tempFolder = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
+        string tempPath = tempFolder + Messages.o() + PairStates[pairIndex].FolderHash;
+        FileInfo fileInfo = new FileInfo(tempPath);
         fileInfo.Create().Close();
         StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-        StorageFile file = localClient.GetFile(text, true);
+        StorageFile file = localClient.GetFile(tempPath, true);
         SyncRequest request = new SyncRequest(file, pairIndex);
         request.StoragePath = PairStates[pairIndex].CloudFolder;
         DateTime result = request.GetModifiedTime();
@@ -1047,8 +1047,8 @@ public class SyncManager
 
     private SyncRequest CreateRequestFromEntry(FolderState.Entry entry, int pairIndex)
     {
-        string text = entry.Path.Replace(Messages.o(), Messages.O());
-        string path = PairStates[pairIndex].RemotePrefix + Messages.O() + text;
+        string storagePath = entry.Path.Replace(Messages.o(), Messages.O());
+        string path = PairStates[pairIndex].RemotePrefix + Messages.O() + storagePath;
         SyncRequest request;
         if (entry.Etag == Messages.O())
         {
@@ -1060,7 +1060,7 @@ public class SyncManager
             StorageFile file = PairStates[pairIndex].Storage.GetFile(path, true);
             request = new SyncRequest(file, pairIndex);
         }
-        request.StoragePath = text;
+        request.StoragePath = storagePath;
         return request;
     }
 
@@ -1726,19 +1726,19 @@ public class SyncManager
         CommandScheduler markerScheduler = new CommandScheduler();
         int result = 1;
         StorageClient storage = StoreFactory.CreateStore(account.Settings);
-        string text = account.BucketName + Messages.aK() + cloudFolder;
-        string str = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
+        string markerPath = account.BucketName + Messages.aK() + cloudFolder;
+        string displayPath = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
         try
         {
-            StorageFile file = storage.GetFile(text, true);
+            StorageFile file = storage.GetFile(markerPath, true);
             if (!file.Exists())
             {
-                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-                string text2 = environmentVariable + Messages.o() + cloudFolder;
-                FileInfo fileInfo = new FileInfo(text2);
+                string tempFolder = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
+                string tempPath = tempFolder + Messages.o() + cloudFolder;
+                FileInfo fileInfo = new FileInfo(tempPath);
                 fileInfo.Create().Close();
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-                StorageFile localFile = localClient.GetFile(text2, true);
+                StorageFile localFile = localClient.GetFile(tempPath, true);
                 SyncRequest request = new SyncRequest(localFile, 0);
                 request.StoragePath = cloudFolder;
                 request.SetAccessTime(DateTime.Now);
@@ -1749,7 +1749,7 @@ public class SyncManager
                 }
                 catch (Exception ex)
                 {
-                    Log.ErrorFormat(Messages.aL(), str, ex);
+                    Log.ErrorFormat(Messages.aL(), displayPath, ex);
                     result = 0;
                 }
                 fileInfo.Delete();
@@ -1759,9 +1759,9 @@ public class SyncManager
                 result = 2;
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            Log.ErrorFormat(Messages.al(), str, ex2);
+            Log.ErrorFormat(Messages.al(), displayPath, ex);
             result = 0;
         }
         return result;
@@ -1772,22 +1772,22 @@ public class SyncManager
         CommandScheduler markerScheduler = new CommandScheduler();
         int result = 1;
         StorageClient storage = StoreFactory.CreateStore(account.Settings);
-        string text = account.BucketName + Messages.ak() + cloudFolder;
-        string str = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
+        string markerPath = account.BucketName + Messages.ak() + cloudFolder;
+        string displayPath = account.BucketName + Messages.ak() + StringCodec.DecodeBase64(cloudFolder);
         try
         {
-            StorageFolder folder = storage.GetFolder(text, true);
+            StorageFolder folder = storage.GetFolder(markerPath, true);
             if (!folder.Exists())
             {
-                string environmentVariable = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-                string text2 = environmentVariable + Messages.o() + cloudFolder;
-                DirectoryInfo directoryInfo = new DirectoryInfo(text2);
+                string tempFolder = Environment.GetEnvironmentVariable(Messages.z(), EnvironmentVariableTarget.User) ?? Path.GetTempPath();
+                string tempPath = tempFolder + Messages.o() + cloudFolder;
+                DirectoryInfo directoryInfo = new DirectoryInfo(tempPath);
                 if (!directoryInfo.Exists)
                 {
                     directoryInfo.Create();
                 }
                 StorageClient localClient = new SettingsStorageClient(new PhysicalFileSettings());
-                StorageFolder localFolder = localClient.GetFolder(text2, false);
+                StorageFolder localFolder = localClient.GetFolder(tempPath, false);
                 SyncRequest request = new SyncRequest(localFolder, 0);
                 request.StoragePath = cloudFolder;
                 StorageFolder targetFolder = storage.GetFolder(account.BucketName + Messages.ak(), true);
@@ -1797,7 +1797,7 @@ public class SyncManager
                 }
                 catch (Exception ex)
                 {
-                    Log.ErrorFormat(Messages.aM(), str, ex);
+                    Log.ErrorFormat(Messages.aM(), displayPath, ex);
                     result = 0;
                 }
                 directoryInfo.Delete();
@@ -1807,9 +1807,9 @@ public class SyncManager
                 result = 2;
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            Log.ErrorFormat(Messages.am(), str, ex2);
+            Log.ErrorFormat(Messages.am(), displayPath, ex);
             result = 0;
         }
         return result;
@@ -1818,19 +1818,19 @@ public class SyncManager
     public static List<string> ListBucketFolders(SolleToAccountSettings account)
     {
         StorageClient storage = StoreFactory.CreateStore(account.Settings);
-        List<string> list = new List<string>();
+        List<string> folders = new List<string>();
         StorageFolder root = storage.GetRoot();
         StorageFolder folder = root.GetFolder(account.BucketName + Messages.aN(), true);
         StorageListOptions options = null;
-        StorageEntry[] array = folder.List(Messages.P(), options);
-        foreach (StorageEntry entry in array)
+        StorageEntry[] entries = folder.List(Messages.P(), options);
+        foreach (StorageEntry entry in entries)
         {
             if (!(entry.Name == Messages.an()))
             {
                 try
                 {
-                    string item = StringCodec.DecodeBase64(entry.Name);
-                    list.Add(item);
+                    string folderName = StringCodec.DecodeBase64(entry.Name);
+                    folders.Add(folderName);
                 }
                 catch (Exception ex)
                 {
@@ -1838,6 +1838,6 @@ public class SyncManager
                 }
             }
         }
-        return list;
+        return folders;
     }
 }
